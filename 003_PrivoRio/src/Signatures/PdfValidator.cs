@@ -1,0 +1,140 @@
+using iTextSharp.text.pdf;
+using Org.BouncyCastle.X509;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Security.Cryptography.X509Certificates;
+using PrivoRio.Common;
+using PrivoRio.Exceptions;
+using PrivoRio.SdkException;
+
+namespace PrivoRio.Signatures
+{
+
+    public class PdfValidatorResponse
+    {
+        public int code { get; set; }
+
+        public string error { get; set; }
+
+        public List<VerifyResult> data { get; set; }
+
+        public PdfValidatorResponse()
+        {
+        }
+
+        public PdfValidatorResponse(int code, string error, List<VerifyResult> data)
+        {
+            this.code = code;
+            this.error = error;
+            this.data = data;
+        }
+    }
+
+    public class PdfValidator
+    {
+        public  List<VerifyResult> Verify(byte[] data, bool iCheckOcsp = false)
+        {
+            List<VerifyResult> t_svrs = new List<VerifyResult>();
+
+            if (data == null)
+            {
+                throw new PrivoRio.SdkException.SdkExceptionCommon("Đầu vào file null");
+            }
+
+            PdfReader reader = null;
+
+            try
+            {
+                reader = new PdfReader(data);
+            }
+            catch (Exception e)
+            {
+                throw new PrivoRio.SdkException.SdkExceptionCommon("File không đúng định dạng PDF hoặc file bị lỗi" + e.Message);
+            }
+
+            AcroFields fields = reader.AcroFields;
+            ArrayList names = fields.GetSignatureNames();
+            if (names.Count == 0)
+                throw new InvalidOperationException("No signatures found");
+
+            int index = 0;
+            foreach (string name in names)
+            {
+                VerifyResult msore = new VerifyResult();
+                t_svrs.Add(msore);
+                msore.signatureIndex = index;
+                msore.certStatus = ValidateStatus.UNKNOW;
+                PdfPKCS7 sig = fields.VerifySignature(name);
+                DateTime cal = sig.SignDate;
+                msore.signingTime = ConvertDateToStringTZ(cal);
+                msore.signatureStatus = sig.Verify();
+                if (msore.signatureStatus)
+                {
+                    Org.BouncyCastle.X509.X509Certificate[] pkc = sig.Certificates;
+                    foreach (Org.BouncyCastle.X509.X509Certificate pk in pkc)
+                    {
+                        if (pk.GetBasicConstraints() == -1)
+                        {
+                            msore.certificate = Convert.ToBase64String(pk.GetEncoded());
+                        }
+                    }
+
+                    X509Certificate2 cert2 = new X509Certificate2(Convert.FromBase64String(msore.certificate));
+
+                    msore.serialNumber = cert2.GetSerialNumberString();
+                    msore.validTo = cert2.NotAfter.ToShortDateString().Replace("/", "-");
+                    msore.validFrom = cert2.NotBefore.ToShortDateString().Replace("/", "-");
+                    msore.thumbprint = cert2.Thumbprint;
+                    if (iCheckOcsp)
+                    {
+                        if (!String.IsNullOrEmpty(msore.certificate))
+                        {
+                            CertificateHandle ch = new CertificateHandle();
+                            int result = 0;
+                            result = ch.CheckOCSPBase64(msore.certificate, null, null);
+                            msore.certStatus = (ValidateStatus)Enum.ToObject(typeof(ValidateStatus), result);                            
+                            if (msore.certStatus == ValidateStatus.GOOD)
+                            {
+                                msore.code = VERIFY_RESULT.vefSigSucess;
+                            }
+                            else
+                            {
+                                msore.code = VERIFY_RESULT.vefCertNotGood;
+                            }
+                        }
+                        else
+                        {
+                            msore.code = VERIFY_RESULT.vefCertNotGood;
+                        }
+                    } else
+                    {
+                        msore.code = VERIFY_RESULT.vefSigSucess;
+                    }
+
+                }
+                else
+                {
+                    msore.code = VERIFY_RESULT.vefSigInValid;
+                }
+                index++;
+            }    
+
+            return t_svrs;
+        }
+
+        public static String ConvertDateToStringTZ(DateTime t)
+        {
+            Boolean nhay = true;
+            try
+            {
+                return t.ToUniversalTime().ToString("yyyyMMddHHmmss+0'700''");
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+    }
+}
