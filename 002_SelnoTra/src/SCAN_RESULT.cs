@@ -11,6 +11,7 @@ namespace SelnoTra
 		scScanFailed,
 		scFileNull,
 		scUserCancel,
-		scUnknown
+		scUnknown,
+		SCAN_EXCEPTION
 	}
 }
