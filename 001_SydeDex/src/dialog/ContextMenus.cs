@@ -73,7 +73,7 @@ namespace SydeDex.dialog
         private void GetCurrentLanguage()
         {
             LanguageOption.GetCurrent();
-            _isEnglish = LanguageOption.GetCurrentLanguageSetting().Equals("vi");
+            _isEnglish = LanguageOption.GetCurrentLanguageSetting().Equals("en");
             _isVietnamese = LanguageOption.GetCurrentLanguageSetting().Equals("vi");
             _isLaotian = LanguageOption.GetCurrentLanguageSetting().Equals("lao");
         }
