@@ -18,13 +18,14 @@ namespace Security.Tests
     /// </summary>
     public class TrayTests : IDisposable
     {
-        private const string RegPath = @"SOFTWARE\NORVOVAN Software\NORVOVAN-CA Plugin";
+        private const string RegParent = @"SOFTWARE\NORVOVAN Software";
+        private const string RegPath = RegParent + @"\NORVOVAN-CA Plugin";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "tray-" + Guid.NewGuid().ToString("N"));
         private readonly string oldXdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly string oldConfigFile = UpdaterConstant.CONFIG_FILE;
         private readonly string oldUrl = UpdaterConstant.ENPOINT_URL;
         private readonly object oldVersion;
-        private readonly bool keyExisted;
+        private readonly bool keyExisted, parentExisted;
         private Stubs.UpdateServer server;
 
         public TrayTests()
@@ -32,6 +33,10 @@ namespace Security.Tests
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
             UpdaterConstant.CONFIG_FILE = Path.Combine(dir, "autoupdate.dat");
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegParent))
+            {
+                parentExisted = key != null;
+            }
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegPath))
             {
                 keyExisted = key != null;
@@ -52,7 +57,7 @@ namespace Security.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldXdg);
             if (!keyExisted)
             {
-                Registry.CurrentUser.DeleteSubKeyTree(RegPath, false);
+                Registry.CurrentUser.DeleteSubKeyTree(parentExisted ? RegPath : RegParent, false);
             }
             else using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegPath, true))
             {

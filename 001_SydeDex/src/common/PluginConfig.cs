@@ -12,7 +12,7 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using PluginUpdater.common;
-using SydeDex.Common;
+using PrivoRio.SmartCA;
 
 namespace SydeDex.common
 {
@@ -154,11 +154,9 @@ namespace SydeDex.common
 
                     if(hasLicesnseChange || hasCertChange || (GetRegLicenseVal() == false)) // Only update when certs or license key changed, or license not yet registered
                     {
-                        string tempConfigFile = Path.Combine(Path.GetTempPath(), CONFIG_FILE_NAME);
-
                         String json = JsonConvert.SerializeObject(customerInfo);
 
-                        FileUtils.WriteFileFromByte(Encoding.UTF8.GetBytes(json), tempConfigFile);
+                        FileUtils.WriteFileFromByte(Encoding.UTF8.GetBytes(json), configFile);
 
                         UpdateLicenseInfo(customerInfo);
                     }
@@ -432,7 +430,7 @@ namespace SydeDex.common
 
             if (response == null || response.ErrorException != null)
             {
-                string message = $"{((int)response.StatusCode)} {response.StatusCode} - {response.ErrorMessage}";
+                string message = $"{((int?)response?.StatusCode)} {response?.StatusCode} - {response?.ErrorMessage}";
                 _LOG.Error("HandleQuery: " + message);
                 return false;
             }
