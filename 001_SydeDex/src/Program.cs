@@ -31,9 +31,15 @@ namespace SydeDex
             {
                 pi.Display();
                 Timer timer = new Timer { Interval = 5000 };
-                timer.Tick += (s, e) => { timer.Interval = UpdaterConstant.TIMER_INTERVAL; AutoCheckUpdate(); };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Interval = UpdaterConstant.TIMER_INTERVAL;
+                    UpdaterConstant.NextUpdateTime = DateTime.Now.AddMilliseconds(timer.Interval);
+                    AutoCheckUpdate();
+                };
                 if (UpdaterConstant.AUTO_CHECK_UPDATE)
                 {
+                    UpdaterConstant.NextUpdateTime = DateTime.Now.AddMilliseconds(timer.Interval);
                     timer.Start();
                 }
                 Application.Run();

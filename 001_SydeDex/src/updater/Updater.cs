@@ -53,7 +53,6 @@ namespace PluginUpdater.common
         /// </summary>
         public static bool CheckForUpdate()
         {
-            UpdaterConstant.NextUpdateTime = DateTime.Now.AddMilliseconds(UpdaterConstant.TIMER_INTERVAL);
             _msgType = MessageDialog.ERROR_MESSAGE;
             try
             {
