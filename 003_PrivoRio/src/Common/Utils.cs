@@ -18,6 +18,19 @@ namespace PrivoRio.Common
     /// </summary>
     public class Utils
     {
+        // Log categories (first argument of LOG)
+        public const string KEY_CREDENTIALS = "CREDENTIALS";
+        public const string KEY_SIGNATURE = "SIGNATURE";
+        // Keys of the signature labels in LanguageOption.LANGUAGE_DICT
+        public const string KEY_DESCRPTION = "LABEL_SIG_SIGNER";
+        public const string KEY_EMAIL = "LABEL_SIG_MAIL";
+        public const string KEY_COMPANY = "LABEL_SIG_ORGANIZATION";
+        public const string KEY_POSITION = "LABEL_SIG_POSITION";
+        public const string KEY_SIGNED_TIME = "LABEL_SIG_SIGNING_TIME";
+        public const string KEY_ENCRYPT_PDF = "ENCRYPT_PDF";
+        public const string KEY_CONNECTION = "CONNECTION";
+        public const string KEY_OTP = "OTP";
+
         static string pathLogFolder;
         static string pathLogFile;
 

@@ -152,4 +152,28 @@ internal class Resources
             return ((System.Drawing.Bitmap)(obj));
         }
     }
+
+    internal static string logo_cks
+    {
+        get
+        {
+            return ResourceManager.GetString("logo_cks", resourceCulture);
+        }
+    }
+
+    internal static string SignatureComment
+    {
+        get
+        {
+            return ResourceManager.GetString("SignatureComment", resourceCulture);
+        }
+    }
+
+    internal static string SignatureComment_sha1
+    {
+        get
+        {
+            return ResourceManager.GetString("SignatureComment_sha1", resourceCulture);
+        }
+    }
 }

@@ -1,0 +1,39 @@
+using System.Security.Cryptography.Xml;
+using System.Xml;
+
+namespace PrivoRio.Signatures
+{
+    public class DataObjectCustom : DataObject
+    {
+    }
+
+    public class ReferenceCustom : Reference
+    {
+        public ReferenceCustom()
+        {
+        }
+
+        public ReferenceCustom(string uri) : base(uri)
+        {
+        }
+    }
+
+    public class SignedXmlCustom : SignedXml
+    {
+        public SignedXmlCustom(XmlDocument document) : base(document)
+        {
+        }
+    }
+
+    public class XmlDsigC14NTransformCustom : XmlDsigC14NTransform
+    {
+    }
+
+    /// <summary>
+    /// OPC relationship types that System.IO.Packaging does not name.
+    /// </summary>
+    public static class PackageRelationshipTypes
+    {
+        public const string DigitalSignatureOrigin = "http://schemas.openxmlformats.org/package/2006/relationships/digital-signature/origin";
+    }
+}
