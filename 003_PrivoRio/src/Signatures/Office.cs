@@ -56,7 +56,7 @@ namespace PrivoRio.Signatures
                 dsm = new PackageDigitalSignatureManager(package)
                 {
                     CertificateOption = CertificateEmbeddingOption.InSignaturePart,
-                    HashAlgorithm = "SHA1"
+                    HashAlgorithm = SignedXml.XmlDsigSHA1Url
                 };
 
             }

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using PrivoRio.Common;
-using PrivoRio.Exceptions;
 using PrivoRio.SdkException;
 
 namespace PrivoRio.Signatures
@@ -54,7 +53,7 @@ namespace PrivoRio.Signatures
             }
 
             AcroFields fields = reader.AcroFields;
-            ArrayList names = fields.GetSignatureNames();
+            IList<string> names = fields.GetSignatureNames();
             if (names.Count == 0)
                 throw new InvalidOperationException("No signatures found");
 
@@ -65,7 +64,7 @@ namespace PrivoRio.Signatures
                 t_svrs.Add(msore);
                 msore.signatureIndex = index;
                 msore.certStatus = ValidateStatus.UNKNOW;
-                PdfPKCS7 sig = fields.VerifySignature(name);
+                PdfPkcs7 sig = fields.VerifySignature(name);
                 DateTime cal = sig.SignDate;
                 msore.signingTime = ConvertDateToStringTZ(cal);
                 msore.signatureStatus = sig.Verify();
@@ -128,7 +127,7 @@ namespace PrivoRio.Signatures
             Boolean nhay = true;
             try
             {
-                return t.ToUniversalTime().ToString("yyyyMMddHHmmss+0'700''");
+                return t.ToUniversalTime().AddHours(7).ToString("yyyyMMddHHmmss+0'700''");
             }
             catch (Exception)
             {
