@@ -15,7 +15,7 @@ namespace PrivoRio.SmartCA
     {
         static string sp_id = "YOUR_SP_ID";
         static string sp_password = "YOUR_SP_PASSWORD";
-        static string service_url = "https://signing-api.example:9443/SAPI/api/";
+        static string service_url = Environment.GetEnvironmentVariable("SMARTCA_SERVICE_URL") ?? "https://signing-api.example:9443/SAPI/api/";
 
 
         /// <summary>

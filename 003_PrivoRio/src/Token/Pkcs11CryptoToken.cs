@@ -30,6 +30,8 @@ namespace PrivoRio.Token
         /// </summary>
         static string _dllNameFixed = "FTSafesignCSP11.dll";
 
+        static readonly Pkcs11InteropFactories Factories = new Pkcs11InteropFactories();
+
         /// <summary>
         /// Tên dll usb token đang kết nối
         /// </summary>
@@ -85,26 +87,26 @@ namespace PrivoRio.Token
         /// Lãy thông tin banner của token
         /// </summary>
         /// <param name="pkcs11Driver">Dll name.</param> 
-        public static List<TokenInfo> GetListTokenInfo(string pkcs11Driver)
+        public static List<ITokenInfo> GetListTokenInfo(string pkcs11Driver)
         {
             // The name is given without extension and resolved against the system directory, so
             // only drivers installed there are found.
-            List<TokenInfo> tokenInfos = new List<TokenInfo>();
+            List<ITokenInfo> tokenInfos = new List<ITokenInfo>();
             try
             {
-                using (Pkcs11 pkcs11 = new Pkcs11(
+                using (IPkcs11Library pkcs11 = Factories.Pkcs11LibraryFactory.LoadPkcs11Library(Factories,
                     System.IO.Path.Combine(Environment.SystemDirectory, pkcs11Driver + ".dll"),
                     AppType.MultiThreaded))
                 {
                     // Stops at the first slot holding a token, so the result has at most one
                     // entry; any exception yields an empty list.
-                    foreach (Slot slot in pkcs11.GetSlotList(SlotsType.WithTokenPresent))
+                    foreach (ISlot slot in pkcs11.GetSlotList(SlotsType.WithTokenPresent))
                     {
-                        SlotInfo slotInfo = slot.GetSlotInfo();
+                        ISlotInfo slotInfo = slot.GetSlotInfo();
 
                         if (slotInfo.SlotFlags.TokenPresent)
                         {
-                            TokenInfo tokenInfo = slot.GetTokenInfo();
+                            ITokenInfo tokenInfo = slot.GetTokenInfo();
                             tokenInfos.Add(tokenInfo);
                             return tokenInfos;
                         }
@@ -132,39 +134,35 @@ namespace PrivoRio.Token
                 // loadable library name or full path, not the bare name used by DetectToken.
                 string dllDirPath = System.IO.Path.Combine(Environment.SystemDirectory, pkcs11Driver + ".dll");
                 dllDirPath = pkcs11Driver;
-                using (Pkcs11 pkcs11 = new Pkcs11(dllDirPath, AppType.MultiThreaded))
+                using (IPkcs11Library pkcs11 = Factories.Pkcs11LibraryFactory.LoadPkcs11Library(Factories, dllDirPath, AppType.MultiThreaded))
                 {
-                    LibraryInfo libraryInfo = pkcs11.GetInfo();
+                    ILibraryInfo libraryInfo = pkcs11.GetInfo();
                     Utils.LOG(MethodBase.GetCurrentMethod().Name, "0. DLL implementation: " + pkcs11Driver);
 
                     var slots = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
-                    foreach (Slot slot in slots)
+                    foreach (ISlot slot in slots)
                     {
-                        SlotInfo slotInfo = slot.GetSlotInfo();
+                        ISlotInfo slotInfo = slot.GetSlotInfo();
                         // Only the slot matching slotID is read; a token moved to another slot
                         // returns an empty list.
                         if (slotInfo.SlotId == slotID && slotInfo.SlotFlags.TokenPresent)
                         {
-                            TokenInfo tokenInfo = slot.GetTokenInfo();
-                            using (Session session = slot.OpenSession(SessionType.ReadOnly))
+                            ITokenInfo tokenInfo = slot.GetTokenInfo();
+                            using (ISession session = slot.OpenSession(SessionType.ReadOnly))
                             {
-                                List<ObjectAttribute> attributes = new List<ObjectAttribute>();
-                                attributes.Add(new ObjectAttribute(CKA.CLASS, CKO.CERTIFICATE));
-                                attributes.Add(new ObjectAttribute(CKA.TOKEN, true));
+                                List<IObjectAttribute> attributes = new List<IObjectAttribute>();
+                                attributes.Add(Factories.ObjectAttributeFactory.Create(CKA.CKA_CLASS, CKO.CKO_CERTIFICATE));
+                                attributes.Add(Factories.ObjectAttributeFactory.Create(CKA.CKA_TOKEN, true));
 
-                                // Init and Final bracket the search; leaving out FindObjectsFinal
-                                // keeps the session in search state and later operations on it
-                                // fail.
-                                session.FindObjectsInit(attributes);
-                                List<ObjectHandle> foundObjects = session.FindAllObjects(attributes);
-                                session.FindObjectsFinal();
+                                // FindAllObjects runs the whole search (Init, Find, Final) itself.
+                                List<IObjectHandle> foundObjects = session.FindAllObjects(attributes);
 
                                 foreach (var item in foundObjects)
                                 {
-                                    List<CKA> list = new List<CKA>() { CKA.VALUE, CKA.ID };
+                                    List<CKA> list = new List<CKA>() { CKA.CKA_VALUE, CKA.CKA_ID };
                                     // Only the first requested attribute, CKA.VALUE (the DER
                                     // certificate), is used; CKA.ID is read but ignored.
-                                    ObjectAttribute objAttr = session.GetAttributeValue(item, list)[0];
+                                    IObjectAttribute objAttr = session.GetAttributeValue(item, list)[0];
                                     byte[] bytes = objAttr.GetValueAsByteArray();
                                     // A malformed value throws here and the catch returns only the
                                     // certificates read before it.
@@ -246,7 +244,7 @@ namespace PrivoRio.Token
                     var dir = System.IO.Path.Combine(Environment.SystemDirectory, dllName + ".dll");
                     if (System.IO.File.Exists(dir))
                     {
-                        List<TokenInfo> tokekTkInfos = GetListTokenInfo(dllName.Trim());
+                        List<ITokenInfo> tokekTkInfos = GetListTokenInfo(dllName.Trim());
                         foreach (var itemTokenInfo in tokekTkInfos)
                         {
 
@@ -465,7 +463,7 @@ namespace PrivoRio.Token
         {
             try
             {
-                using (Pkcs11 pkcs11 = new Pkcs11(pkcs11Driver, AppType.MultiThreaded))
+                using (IPkcs11Library pkcs11 = Factories.Pkcs11LibraryFactory.LoadPkcs11Library(Factories, pkcs11Driver, AppType.MultiThreaded))
                 {
                     return true;
                 }
@@ -501,13 +499,13 @@ namespace PrivoRio.Token
                                 try
                                 {
                                     object appName = keyCsp.GetValue("Image Path");
-                                    string value = (string)keyCsp.GetValue("Signature");
+                                    string value = (string)appName;
                                     // Subkeys containing "eps-" are skipped.
                                     if (subKey.Contains("eps-") == false) // loai bo ngoai le
                                     {
                                         try
                                         {
-                                            // A missing Signature value makes value null and
+                                            // A missing Image Path value makes value null and
                                             // throws; the inner catch logs it and moves on to the
                                             // next provider.
                                             string[] dirList = value.Split(new char[] { '\\' });
@@ -580,23 +578,21 @@ namespace PrivoRio.Token
             }
             foreach (FileInfo file in Files)
             {
-                // Names here carry ".dll", while the checked lists hold bare names, so those lists
-                // rarely match; the negative cache uses the same form, so it does skip known
-                // failures.
-                if (dllListChecked.Contains(file.Name) ||
-                    _pkcs11Driver.dllListNotPkcs11.Contains(file.Name))
+                // Bare names (without ".dll"), the form the checked lists and DetectToken use.
+                string name = System.IO.Path.GetFileNameWithoutExtension(file.Name);
+                if (dllListChecked.Contains(name) ||
+                    _pkcs11Driver.dllListNotPkcs11.Contains(name))
                 {
                     continue;
                 }
 
-                // The appended ".dll" makes a doubled extension such as x.dll.dll.
-                if (CheckPkcs11Driver(System.IO.Path.Combine(Environment.SystemDirectory, file.Name + ".dll")) == true)
+                if (CheckPkcs11Driver(System.IO.Path.Combine(Environment.SystemDirectory, name + ".dll")) == true)
                 {
-                    listResults.Add(file.Name);
+                    listResults.Add(name);
                 }
                 else
                 {
-                    _pkcs11Driver.dllListNotPkcs11.Add(file.Name);
+                    _pkcs11Driver.dllListNotPkcs11.Add(name);
                 }
             }
 
