@@ -1,6 +1,14 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Windows.Forms;
+using PrivoRio.Signatures;
 
 namespace WebSocketsCmd.Server
 {
@@ -17,6 +25,12 @@ namespace WebSocketsCmd.Server
         public static string RESPONSE_DATA_JOIN = "*";
 
         public static List<string> IgnoreListFiles { get; set; }
+
+        /// <summary>Settings of SET_SHOW_CERT_DIALOG, SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program.</summary>
+        private static bool showCertListDialog = true;
+        private static bool getCertFromUsbToken = false;
+        private static string pkcs11Drivers = null;
+        private static X509Certificate2 issuerCert = null;
 
         private readonly object _logger;
 
@@ -42,11 +56,129 @@ namespace WebSocketsCmd.Server
 
         private static string NotDone() => CreateJsonResult(-1, "", ERR_WRONG_ARGS);
 
+        private static string Arg(List<string> args, int i) => args.Count > i && !string.IsNullOrEmpty(args[i]) ? args[i] : null;
+
+        private static bool IsTrue(string value) => value != null && (value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>Runs a job that may open a window on its own STA thread, as ScanProcessing does, and waits for it.</summary>
+        private static T RunSta<T>(Func<T> job)
+        {
+            T result = default(T);
+            Exception error = null;
+            var thread = new Thread(delegate ()
+            {
+                try { result = job(); }
+                catch (Exception ex) { error = ex; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null)
+                throw new InvalidOperationException(error.Message, error);
+            return result;
+        }
+
+        private static List<X509Certificate2> StoreCertificates()
+        {
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+            try { return store.Certificates.Cast<X509Certificate2>().ToList(); }
+            finally { store.Close(); }
+        }
+
+        private static CertificateInfo ToCertificateInfo(X509Certificate2 cert)
+        {
+            return new CertificateInfo(cert.GetSerialNumberString(), Convert.ToBase64String(cert.Export(X509ContentType.Cert)),
+                cert.GetNameInfo(X509NameType.SimpleName, false), cert.GetNameInfo(X509NameType.SimpleName, true),
+                cert.NotBefore.ToShortDateString(), cert.NotAfter.ToShortDateString())
+            {
+                email = cert.GetNameInfo(X509NameType.EmailName, false)
+            };
+        }
+
+        private static CertificateInfoAdvanced ToCertificateInfoAdvanced(X509Certificate2 cert)
+        {
+            var info = ToCertificateInfo(cert);
+            var usage = new CertKeyusage();
+            var ext = cert.Extensions.OfType<X509KeyUsageExtension>().FirstOrDefault();
+            if (ext != null)
+            {
+                X509KeyUsageFlags f = ext.KeyUsages;
+                usage.EncipherOnly = f.HasFlag(X509KeyUsageFlags.EncipherOnly);
+                usage.CrlSign = f.HasFlag(X509KeyUsageFlags.CrlSign);
+                usage.KeyCertSign = f.HasFlag(X509KeyUsageFlags.KeyCertSign);
+                usage.KeyAgreement = f.HasFlag(X509KeyUsageFlags.KeyAgreement);
+                usage.DataEncipherment = f.HasFlag(X509KeyUsageFlags.DataEncipherment);
+                usage.KeyEncipherment = f.HasFlag(X509KeyUsageFlags.KeyEncipherment);
+                usage.NonRepudiation = f.HasFlag(X509KeyUsageFlags.NonRepudiation);
+                usage.DigitalSignature = f.HasFlag(X509KeyUsageFlags.DigitalSignature);
+                usage.DecipherOnly = f.HasFlag(X509KeyUsageFlags.DecipherOnly);
+            }
+            return new CertificateInfoAdvanced(info.serial, info.base64, info.subjectCN, info.issuerCN, info.notBefore, info.notAfter)
+            {
+                email = info.email,
+                KeySize = cert.PublicKey.Key.KeySize,
+                SignatureAlgorithm = cert.SignatureAlgorithm.FriendlyName,
+                KeyUsage = usage
+            };
+        }
+
         public string GetCertInfo(JArray args) => NotDone();
-        public string GetAllCertificates() => NotDone();
-        public string GetAllCertificatesBase64() => NotDone();
+
+        /// <summary>GET_ALL_CERTIFICATE: every certificate of CurrentUser\My as a CertificateInfo list.</summary>
+        public string GetAllCertificates()
+        {
+            try
+            {
+                return CreateJsonResult(0, JsonConvert.SerializeObject(StoreCertificates().Select(ToCertificateInfo).ToList()), null);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+        }
+
+        /// <summary>GET_LIST_CERTIFICATES: the DER (Base64) of every certificate of CurrentUser\My.</summary>
+        public string GetAllCertificatesBase64()
+        {
+            try
+            {
+                return CreateJsonResult(0, JsonConvert.SerializeObject(StoreCertificates().Select(c => Convert.ToBase64String(c.Export(X509ContentType.Cert))).ToList()), null);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+        }
+
         public string GetCertInfoAdvanced() => NotDone();
-        public string ChooseFile() => NotDone();
+
+        /// <summary>CHOOSE_FILE: an open-file dialog; answers a PluginFileInfo (error 0 read, 1 cancelled, 2 unreadable).</summary>
+        public string ChooseFile()
+        {
+            var info = RunSta(delegate ()
+            {
+                var result = new PluginFileInfo { error = 1 };
+                using (var dialog = new OpenFileDialog())
+                {
+                    if (dialog.ShowDialog() != DialogResult.OK)
+                        return result;
+                    result.path = dialog.FileName;
+                    try
+                    {
+                        result.base64 = Convert.ToBase64String(File.ReadAllBytes(dialog.FileName));
+                        result.error = 0;
+                    }
+                    catch (Exception)
+                    {
+                        result.error = 2;
+                    }
+                }
+                return result;
+            });
+            return JsonConvert.SerializeObject(info);
+        }
+
         public string SignXML(JArray args) => NotDone();
         public string SignPDF(JArray args) => NotDone();
         public string SignOffice(JArray args) => NotDone();
@@ -56,12 +188,77 @@ namespace WebSocketsCmd.Server
         public string SinArrDataAdvanced(JArray args) => NotDone();
         public string SignPDFMutilplePages(JArray args) => NotDone();
         public string ViewValidFile(JArray args) => NotDone();
-        public string SetLicenseKey(JArray args) => NotDone();
+
+        /// <summary>SET_LICENSE_KEY: the key material to check a licence is not in the program, so every key is refused.</summary>
+        public string SetLicenseKey(JArray args)
+        {
+            return CreateJsonResult(-1, "", "License key refused");
+        }
+
         public string SetLanguage(JArray args) => NotDone();
-        public string SetGetCertFromUsbToken(JArray args) => NotDone();
-        public string SetGetCertByPkcs11(JArray args) => NotDone();
-        public string SetShowCertListDialog(JArray args) => NotDone();
-        public string ConvertOfficeToPdf(JArray args) => NotDone();
+
+        /// <summary>SET_GET_CERT_FROM_USBTOKEN: ["true"|"false"], certificate lists come from the USB token.</summary>
+        public string SetGetCertFromUsbToken(JArray args)
+        {
+            getCertFromUsbToken = IsTrue(Arg(JArrayToArray(args), 0));
+            return ERR_NONE;
+        }
+
+        /// <summary>SET_GET_CERT_BY_PKCS11: [driver list, comma separated], the PKCS#11 libraries the token functions try.</summary>
+        public string SetGetCertByPkcs11(JArray args)
+        {
+            pkcs11Drivers = Arg(JArrayToArray(args), 0);
+            return ERR_NONE;
+        }
+
+        /// <summary>SET_SHOW_CERT_DIALOG: ["true"|"false"], whether the certificate list is shown when no serial is given.</summary>
+        public string SetShowCertListDialog(JArray args)
+        {
+            showCertListDialog = IsTrue(Arg(JArrayToArray(args), 0));
+            return ERR_NONE;
+        }
+
+        /// <summary>CONVERT_OFFICE_TO_PDF: [document Base64, file extension (default docx)]; LibreOffice headless converts it.</summary>
+        public string ConvertOfficeToPdf(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            string data = Arg(list, 0);
+            if (data == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            string folder = Path.Combine(Path.GetTempPath(), "office2pdf-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Directory.CreateDirectory(folder);
+                string input = Path.Combine(folder, "document." + (Arg(list, 1) ?? "docx").TrimStart('.'));
+                File.WriteAllBytes(input, Convert.FromBase64String(data));
+                var start = new ProcessStartInfo("soffice", "-env:UserInstallation=file://" + folder.Replace('\\', '/') + "/profile --headless --convert-to pdf --outdir \"" + folder + "\" \"" + input + "\"")
+                {
+                    UseShellExecute = false,
+                    CreateNoWindow = true
+                };
+                using (var process = Process.Start(start))
+                {
+                    if (!process.WaitForExit(180000))
+                    {
+                        process.Kill();
+                        return CreateJsonResult(-1, "", "Conversion timed out");
+                    }
+                }
+                string output = Path.ChangeExtension(input, ".pdf");
+                if (!File.Exists(output))
+                    return CreateJsonResult(-1, "", "Conversion failed");
+                return CreateJsonResult(0, Convert.ToBase64String(File.ReadAllBytes(output)), null);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (Exception) { }
+            }
+        }
+
         public string ClearPinCache(JArray args) => NotDone();
         public string VerifyPdfAdvanced(JArray args) => NotDone();
         public string SignArrDataSmartCA(JArray args) => NotDone();
@@ -74,8 +271,43 @@ namespace WebSocketsCmd.Server
         public int CheckOCSPBase64(JArray args) => -1;
         public int CheckCRL(JArray args) => -1;
         public int CheckCRLBase64(JArray args) => -1;
-        public int ShowCertificateViewer(JArray args) => -1;
-        public int SetIssuerCert(JArray args) => -1;
+
+        /// <summary>SHOW_CERT_VIEWER: [certificate Base64]; the system certificate viewer on its own STA thread. 0 shown, 1 bad certificate, -1 failed.</summary>
+        public int ShowCertificateViewer(JArray args)
+        {
+            X509Certificate2 cert;
+            try
+            {
+                cert = new X509Certificate2(Convert.FromBase64String(Arg(JArrayToArray(args), 0)));
+            }
+            catch (Exception)
+            {
+                return 1;
+            }
+            try
+            {
+                return RunSta(delegate () { X509Certificate2UI.DisplayCertificate(cert); return 0; });
+            }
+            catch (Exception)
+            {
+                return -1;
+            }
+        }
+
+        /// <summary>SET_ISSUER_CERT: [issuer certificate Base64], used by the checks when neither the store nor the certificate gives the issuer. 0 kept, 1 bad certificate.</summary>
+        public int SetIssuerCert(JArray args)
+        {
+            try
+            {
+                issuerCert = new X509Certificate2(Convert.FromBase64String(Arg(JArrayToArray(args), 0)));
+                return 0;
+            }
+            catch (Exception)
+            {
+                return 1;
+            }
+        }
+
         public int CheckToken() => -1;
         public bool VerifyPdf(JArray args) => false;
     }
