@@ -27,7 +27,6 @@ namespace WebSocketsCmd.Server
         public static List<string> IgnoreListFiles { get; set; }
 
         /// <summary>Settings of SET_SHOW_CERT_DIALOG, SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program.</summary>
-        private static bool showCertListDialog = true;
         private static bool getCertFromUsbToken = false;
         private static string pkcs11Drivers = null;
         private static X509Certificate2 issuerCert = null;
@@ -55,6 +54,55 @@ namespace WebSocketsCmd.Server
         }
 
         private static string NotDone() => CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+
+        private static string Base64(byte[] bytes) => bytes == null ? "" : Convert.ToBase64String(bytes);
+
+        private static byte[] FromBase64(string text) => string.IsNullOrEmpty(text) ? null : Convert.FromBase64String(text);
+
+        /// <summary>The certificate of this serial in CurrentUser\My, or the one chosen from the store when serial is empty.</summary>
+        private static X509Certificate2 FindCertificate(string serial, out int code)
+        {
+            var handle = new CertificateHandle();
+            return string.IsNullOrEmpty(serial) ? handle.LoadCertificateFromWindowsStore(out code, false) : handle.GetCertificate(serial, out code, false);
+        }
+
+        private static DataResponse Answer(int code, byte[] output, string type, X509Certificate2 cert)
+        {
+            return new DataResponse(code, Base64(output), type, code == (int)ERROR.SUCCESS ? null : ((ERROR)code).ToString(), cert?.GetSerialNumberString());
+        }
+
+        /// <summary>Runs a request on its own STA thread (the certificate list, PIN and placement windows need one); a throw answers code -1.</summary>
+        private string OnSta(Func<string> job)
+        {
+            try
+            {
+                return RunSta(job);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+        }
+
+        /// <summary>Signs one document with cert by its kind: pdf, xml, office, else CMS (options: the digest).</summary>
+        private static DataResponse SignOne(byte[] data, string type, string options, X509Certificate2 cert)
+        {
+            byte[] output;
+            int code;
+            switch (type)
+            {
+                case "xml":
+                    code = new Xml(data).Sign(out output, cert, options == null ? null : JsonConvert.DeserializeObject<XmlSigner>(options));
+                    break;
+                case "office":
+                    code = new Office(data).Sign(out output, cert);
+                    break;
+                default:
+                    code = new Cms(data) { DigestAlgrothim = options ?? "SHA1" }.Sign(out output, cert);
+                    break;
+            }
+            return Answer(code, output, type, cert);
+        }
 
         private static string Arg(List<string> args, int i) => args.Count > i && !string.IsNullOrEmpty(args[i]) ? args[i] : null;
 
@@ -123,7 +171,18 @@ namespace WebSocketsCmd.Server
             };
         }
 
-        public string GetCertInfo(JArray args) => NotDone();
+        /// <summary>GET_INFO_DEVICE: [serial], the CertificateInfo of that certificate or of the one chosen.</summary>
+        public string GetCertInfo(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                int code;
+                X509Certificate2 cert = FindCertificate(Arg(JArrayToArray(args), 0), out code);
+                if (cert == null)
+                    return JsonConvert.SerializeObject(Answer(code, null, null, null));
+                return JsonConvert.SerializeObject(new DataResponse(code, JsonConvert.SerializeObject(ToCertificateInfo(cert)), null, null, cert.GetSerialNumberString()));
+            });
+        }
 
         /// <summary>GET_ALL_CERTIFICATE: every certificate of CurrentUser\My as a CertificateInfo list.</summary>
         public string GetAllCertificates()
@@ -151,7 +210,18 @@ namespace WebSocketsCmd.Server
             }
         }
 
-        public string GetCertInfoAdvanced() => NotDone();
+        /// <summary>GET_CERT_INFO_ADVANCED: the CertificateInfoAdvanced of the certificate chosen from the store.</summary>
+        public string GetCertInfoAdvanced()
+        {
+            return OnSta(delegate ()
+            {
+                int code;
+                X509Certificate2 cert = FindCertificate(null, out code);
+                if (cert == null)
+                    return JsonConvert.SerializeObject(Answer(code, null, null, null));
+                return JsonConvert.SerializeObject(new DataResponse(code, JsonConvert.SerializeObject(ToCertificateInfoAdvanced(cert)), null, null, cert.GetSerialNumberString()));
+            });
+        }
 
         /// <summary>CHOOSE_FILE: an open-file dialog; answers a PluginFileInfo (error 0 read, 1 cancelled, 2 unreadable).</summary>
         public string ChooseFile()
@@ -179,13 +249,97 @@ namespace WebSocketsCmd.Server
             return JsonConvert.SerializeObject(info);
         }
 
-        public string SignXML(JArray args) => NotDone();
+        /// <summary>SIGNATURE_XML: [Base64 XML, XmlSigner JSON]; XmlSigner.CertificateSerial picks the certificate.</summary>
+        public string SignXML(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                XmlSigner options = Arg(list, 1) == null ? null : JsonConvert.DeserializeObject<XmlSigner>(Arg(list, 1));
+                int code;
+                X509Certificate2 cert = FindCertificate(options?.CertificateSerial, out code);
+                return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "xml", Arg(list, 1), cert));
+            });
+        }
         public string SignPDF(JArray args) => NotDone();
-        public string SignOffice(JArray args) => NotDone();
-        public string SignCMS(JArray args) => NotDone();
-        public string SignHash(JArray args) => NotDone();
-        public string SinArrData(JArray args) => NotDone();
-        public string SinArrDataAdvanced(JArray args) => NotDone();
+        /// <summary>SIGNATURE_DOCUMENT_OFFICE: [Base64 package, serial].</summary>
+        public string SignOffice(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                int code;
+                X509Certificate2 cert = FindCertificate(Arg(list, 1), out code);
+                return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "office", null, cert));
+            });
+        }
+
+        /// <summary>SIGNATURE_CMS: [Base64 data, serial, digest].</summary>
+        public string SignCMS(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                int code;
+                X509Certificate2 cert = FindCertificate(Arg(list, 1), out code);
+                return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "cms", Arg(list, 2), cert));
+            });
+        }
+
+        /// <summary>SIGN_HASH: [Base64 hash, serial, digest]; the raw RSA signature of the hash.</summary>
+        public string SignHash(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                int code;
+                X509Certificate2 cert = FindCertificate(Arg(list, 1), out code);
+                byte[] output;
+                code = new Cms(FromBase64(Arg(list, 0))) { DigestAlgrothim = Arg(list, 2) ?? "SHA1" }.SignHash(out output, cert);
+                return JsonConvert.SerializeObject(Answer(code, output, "hash", cert));
+            });
+        }
+
+        /// <summary>SIGN_RAW_DATA: [SignerParameters JSON]; every item of jsArr signed with the one certificate, stopping at the first failure.</summary>
+        public string SinArrData(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                string json = Arg(JArrayToArray(args), 0);
+                if (json == null)
+                    return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+                SignerParameters parameters = JsonConvert.DeserializeObject<SignerParameters>(json);
+                List<string> items = parameters.jsArr == null ? new List<string>() : JsonConvert.DeserializeObject<List<string>>(parameters.jsArr);
+                int code;
+                X509Certificate2 cert = FindCertificate(parameters.serial, out code);
+                var signatures = new List<string>();
+                foreach (string item in items)
+                {
+                    byte[] output;
+                    var cms = new Cms(FromBase64(item)) { DigestAlgrothim = parameters.sigOptions ?? "SHA1" };
+                    code = parameters.type == "hash" ? cms.SignHash(out output, cert) : parameters.type == "data" ? cms.SignData(out output, cert) : cms.Sign(out output, cert);
+                    if (code != (int)ERROR.SUCCESS)
+                        return JsonConvert.SerializeObject(Answer(code, null, parameters.type, cert));
+                    signatures.Add(Base64(output));
+                }
+                return JsonConvert.SerializeObject(new DataResponse(code, JsonConvert.SerializeObject(signatures), parameters.type, null, cert?.GetSerialNumberString()));
+            });
+        }
+
+        /// <summary>SIGN_RAW_DATA_ADVACED: [JSON list of ObjData, serial]; each item signed by its type with the one certificate.</summary>
+        public string SinArrDataAdvanced(JArray args)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                if (Arg(list, 0) == null)
+                    return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+                List<ObjData> items = JsonConvert.DeserializeObject<List<ObjData>>(Arg(list, 0));
+                int code;
+                X509Certificate2 cert = FindCertificate(Arg(list, 1), out code);
+                return JsonConvert.SerializeObject(items.Select(item => SignOne(FromBase64(item.data), item.type, item.sigOptions, cert)).ToList());
+            });
+        }
         public string SignPDFMutilplePages(JArray args) => NotDone();
         public string ViewValidFile(JArray args) => NotDone();
 
@@ -214,7 +368,7 @@ namespace WebSocketsCmd.Server
         /// <summary>SET_SHOW_CERT_DIALOG: ["true"|"false"], whether the certificate list is shown when no serial is given.</summary>
         public string SetShowCertListDialog(JArray args)
         {
-            showCertListDialog = IsTrue(Arg(JArrayToArray(args), 0));
+            CertificateHandle.ShowCertListDialog = IsTrue(Arg(JArrayToArray(args), 0));
             return ERR_NONE;
         }
 
@@ -263,14 +417,67 @@ namespace WebSocketsCmd.Server
         public string VerifyPdfAdvanced(JArray args) => NotDone();
         public string SignArrDataSmartCA(JArray args) => NotDone();
         public string GetCertsSmartCA(JArray args) => NotDone();
-        public int ValidateCertificate(JArray args) => -1;
-        public int ValidateCertificateBase64(JArray args) => -1;
-        public int CheckValidTime(JArray args) => -1;
-        public int CheckValidTimeBase64(JArray args) => -1;
-        public int CheckOCSP(JArray args) => -1;
-        public int CheckOCSPBase64(JArray args) => -1;
-        public int CheckCRL(JArray args) => -1;
-        public int CheckCRLBase64(JArray args) => -1;
+        /// <summary>The certificate of Args[0]: a serial of CurrentUser\My, or (base64) the DER itself.</summary>
+        private static X509Certificate2 CheckedCertificate(List<string> list, bool base64)
+        {
+            string value = Arg(list, 0);
+            if (value == null)
+                return null;
+            int code;
+            return base64 ? new X509Certificate2(Convert.FromBase64String(value)) : new CertificateHandle().GetCertificate(value, out code, false);
+        }
+
+        /// <summary>The issuer from the stores or the certificate's AIA, else the one SET_ISSUER_CERT gave.</summary>
+        private static X509Certificate2 IssuerOf(X509Certificate2 cert) => CertificateHandle.GetIssuerCert(cert) ?? issuerCert;
+
+        private static int Check(JArray args, bool base64, Func<X509Certificate2, List<string>, ValidateStatus> check)
+        {
+            try
+            {
+                List<string> list = JArrayToArray(args);
+                X509Certificate2 cert = CheckedCertificate(list, base64);
+                return (int)(cert == null ? ValidateStatus.GENERAL : check(cert, list));
+            }
+            catch (Exception)
+            {
+                return (int)ValidateStatus.GENERAL;
+            }
+        }
+
+        private static ValidateStatus ValidTime(X509Certificate2 cert, List<string> list)
+        {
+            return CertificateHandle.CheckValidTime(cert, Arg(list, 1) == null ? DateTime.Now : CertificateHandle.ConverStringToDate(Arg(list, 1)));
+        }
+
+        private static ValidateStatus Ocsp(X509Certificate2 cert, List<string> list)
+        {
+            X509Certificate2 issuer = IssuerOf(cert);
+            return (ValidateStatus)new CertificateHandle().CheckOCSPBase64(Convert.ToBase64String(cert.RawData), issuer == null ? null : Convert.ToBase64String(issuer.RawData), Arg(list, 1));
+        }
+
+        private static ValidateStatus Crl(X509Certificate2 cert, List<string> list)
+        {
+            return new CrlClient().CheckCRL(cert, IssuerOf(cert), Arg(list, 1), Arg(list, 2));
+        }
+
+        /// <summary>The time check; then OCSP, and the CRL when OCSP gives no answer.</summary>
+        private static ValidateStatus Standard(X509Certificate2 cert, List<string> list)
+        {
+            ValidateStatus status = ValidTime(cert, list);
+            if (status != ValidateStatus.SUCCESS)
+                return status;
+            status = Ocsp(cert, list);
+            return status == ValidateStatus.UNKNOW ? Crl(cert, list) : status;
+        }
+
+        public int ValidateCertificate(JArray args) => Check(args, false, Standard);
+        public int ValidateCertificateBase64(JArray args) => Check(args, true, Standard);
+        public int CheckValidTime(JArray args) => Check(args, false, ValidTime);
+        public int CheckValidTimeBase64(JArray args) => Check(args, true, ValidTime);
+        public int CheckOCSP(JArray args) => Check(args, false, Ocsp);
+        public int CheckOCSPBase64(JArray args) => Check(args, true, Ocsp);
+        public int CheckCRL(JArray args) => Check(args, false, Crl);
+        public int CheckCRLBase64(JArray args) => Check(args, true, Crl);
 
         /// <summary>SHOW_CERT_VIEWER: [certificate Base64]; the system certificate viewer on its own STA thread. 0 shown, 1 bad certificate, -1 failed.</summary>
         public int ShowCertificateViewer(JArray args)
