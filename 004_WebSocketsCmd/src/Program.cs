@@ -188,12 +188,12 @@ namespace WebSocketsCmd
                                 {
                                     VERSION = ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TIqzvXc"];
                                 }
-                                // Any setting other than LANG_ENG gets the LANG_VI text.
-                                if (PrivoRio.Common.LanguageOption.GetCurrentLanguageSetting().Equals("LANG_VI"))
+                                // Any setting other than "en" gets the Vietnamese text.
+                                if (PrivoRio.Common.LanguageOption.GetCurrentLanguageSetting().Equals(PrivoRio.Common.LanguageOption.LANGUAGE_VI_SHORT_NAME))
                                 {
                                     notifyIcon.BalloonTipText = "Ph  PluginPlugin+Version" + VERSION + " x-ng d-ch vtrn";
                                 }
-                                else if (PrivoRio.Common.LanguageOption.GetCurrentLanguageSetting().Equals("LANG_ENG"))
+                                else if (PrivoRio.Common.LanguageOption.GetCurrentLanguageSetting().Equals(PrivoRio.Common.LanguageOption.LANGUAGE_EN_SHORT_NAME))
                                 {
                                     notifyIcon.BalloonTipText = "Ph  PluginPlugin+Version" + VERSION + " is running";
                                 }
@@ -295,9 +295,7 @@ namespace WebSocketsCmd
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Error(System.Type type, System.Exception exception)
         {
-            // The format string has no placeholder, so the exception details are not written to
-            // the log.
-            LOG(type.ToString(), string.Format("0CJIs4kjJ0", exception));
+            LOG(type.ToString(), string.Format("0CJIs4kjJ0", exception) + " " + exception);
         }
     }
 }
