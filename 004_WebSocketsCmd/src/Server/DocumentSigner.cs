@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using PrivoRio.Signatures;
+using WebSockets.Common;
 
 namespace WebSocketsCmd.Server
 {
@@ -31,9 +32,9 @@ namespace WebSocketsCmd.Server
         private static string pkcs11Drivers = null;
         private static X509Certificate2 issuerCert = null;
 
-        private readonly object _logger;
+        private readonly IWebSocketLogger _logger;
 
-        public DocumentSigner(object logger)
+        public DocumentSigner(IWebSocketLogger logger)
         {
             _logger = logger;
         }
@@ -80,6 +81,7 @@ namespace WebSocketsCmd.Server
             }
             catch (Exception ex)
             {
+                _logger?.Error(GetType(), ex);
                 return CreateJsonResult(-1, "", ex.Message);
             }
         }
