@@ -415,7 +415,8 @@ namespace WebSocketsCmd.Server
             }
         }
 
-        public string ClearPinCache(JArray args) => NotDone();
+        /// <summary>CLEAR_PIN_CACHE: this program keeps no PIN (each request opens the store afresh), so there is nothing to clear.</summary>
+        public string ClearPinCache(JArray args) => ERR_NONE;
         public string VerifyPdfAdvanced(JArray args) => NotDone();
         public string SignArrDataSmartCA(JArray args) => NotDone();
         public string GetCertsSmartCA(JArray args) => NotDone();
