@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Packaging;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -57,6 +58,25 @@ namespace Security.Tests
             var tampered = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(signed).Replace(">100<", ">900<"));
             Assert.False(Xml.Verify(tampered));
             Assert.Equal(10, new Xml(tampered).Sign(out _, f.Good, new XmlSigner { ValidateBefore = true }));
+        }
+
+        [Fact]
+        public void Office_SignThenVerify()
+        {
+            var docx = new MemoryStream();
+            using (var package = Package.Open(docx, FileMode.Create))
+            {
+                var part = package.CreatePart(new Uri("/word/document.xml", UriKind.Relative), "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
+                using (var w = new StreamWriter(part.GetStream()))
+                    w.Write("<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body/></w:document>");
+                package.CreateRelationship(part.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument");
+            }
+            Assert.False(Office.Verify(docx.ToArray()));
+            Assert.Equal(0, new Office(docx.ToArray()).Sign(out byte[] signed, f.Good));
+            Assert.True(Office.Verify(signed));
+            // signing again also signs the first signature, through the origin's relationships
+            Assert.Equal(0, new Office(signed) { DigestAlgrothim = "SHA1" }.Sign(out byte[] twice, f.Good));
+            Assert.True(Office.Verify(twice));
         }
 
         [Fact]

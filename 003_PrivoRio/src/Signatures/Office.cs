@@ -72,7 +72,7 @@ namespace PrivoRio.Signatures
             DataObjectCustom officeObject = CreateOfficeObject();
 
             //add reference for add attribute time to signature
-            ReferenceCustom s_reference = new ReferenceCustom("#idPackage-SignedInfo");
+            ReferenceCustom s_reference = new ReferenceCustom("#" + officeObject.Id);
 
             dsm.Sign(parts2BeSigned, certificate,
                     relationships2BeSigned, "idPackageSignature", new[] { officeObject }, new[] { s_reference });
