@@ -87,6 +87,10 @@ namespace Security.Tests
             Assert.Equal(ValidateStatus.GOOD, good.certStatus);
             Assert.Equal(VERIFY_RESULT.vefSigSucess, good.code);
             Assert.Equal(f.Good.Thumbprint, good.thumbprint);
+            // the signing time is written as yyyyMMddHHmmss+0700
+            var signedAt = DateTime.ParseExact(good.signingTime.Substring(0, 14), "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange((signedAt - DateTime.UtcNow.AddHours(7)).TotalMinutes, -5, 5);
+            Assert.EndsWith("+0700", good.signingTime);
 
             var changed = SignPdf(f.Good);
             changed[11] ^= 0x01; // inside the binary comment of the header, covered by the signature

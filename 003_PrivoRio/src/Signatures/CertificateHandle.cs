@@ -119,8 +119,9 @@ namespace PrivoRio.Signatures
         public static ValidateStatus CheckValidTime(X509Certificate2 cert, DateTime time)
         {
             if (cert == null) return ValidateStatus.GENERAL;
-            if (time < cert.NotBefore) return ValidateStatus.NOT_YET_VALID;
-            if (time > cert.NotAfter) return ValidateStatus.EXPIRED;
+            // compared in UTC: the time may be local (the callers' clock) or UTC (ConverStringToDate)
+            if (time.ToUniversalTime() < cert.NotBefore.ToUniversalTime()) return ValidateStatus.NOT_YET_VALID;
+            if (time.ToUniversalTime() > cert.NotAfter.ToUniversalTime()) return ValidateStatus.EXPIRED;
             return ValidateStatus.SUCCESS;
         }
 

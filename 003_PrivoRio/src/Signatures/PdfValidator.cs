@@ -127,7 +127,7 @@ namespace PrivoRio.Signatures
             Boolean nhay = true;
             try
             {
-                return t.ToUniversalTime().AddHours(7).ToString("yyyyMMddHHmmss+0'700''");
+                return t.ToUniversalTime().AddHours(7).ToString("yyyyMMddHHmmss+0'700'");
             }
             catch (Exception)
             {
