@@ -50,6 +50,25 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Cms_SignWithStoreCertificate_ListDialogOff()
+        {
+            CertificateHandle.ShowCertListDialog = false;
+            try
+            {
+                var cert = new CertificateHandle().LoadCertificateFromWindowsStore(out int code, false);
+                Assert.Equal((int)ERROR.SUCCESS, code);
+                Assert.True(cert.HasPrivateKey);
+                var cms = new Cms(Encoding.UTF8.GetBytes("hello"));
+                Assert.Equal(0, cms.Sign(out byte[] signed));
+                Assert.True(cms.Verify(signed, DateTime.Now));
+            }
+            finally
+            {
+                CertificateHandle.ShowCertListDialog = true;
+            }
+        }
+
+        [Fact]
         public void Xml_SignThenVerify_TamperedFails()
         {
             var xml = new Xml(Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>"));

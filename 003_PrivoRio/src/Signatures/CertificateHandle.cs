@@ -30,7 +30,7 @@ namespace PrivoRio.Signatures
             {
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.ReadOnly);
-                X509Certificate2Collection certs = validOnly ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, true) : store.Certificates;
+                X509Certificate2Collection certs = validOnly ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, true) : new X509Certificate2Collection(store.Certificates);
                 store.Close();
                 X509Certificate2 cert = null;
                 if (ShowCertListDialog)
