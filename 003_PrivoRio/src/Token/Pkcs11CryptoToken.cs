@@ -28,7 +28,7 @@ namespace PrivoRio.Token
         /// Used as the list to try when neither the constructor argument nor the saved config
         /// supplies one.
         /// </summary>
-        static string _dllNameFixed = "FTSafesignCSP11.dll";
+        static string _dllNameFixed = "FTSafesignCSP11";
 
         static readonly Pkcs11InteropFactories Factories = new Pkcs11InteropFactories();
 
