@@ -91,7 +91,6 @@ namespace SelnoTra
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                Console.ReadKey();
             }
         }
 
