@@ -6,6 +6,11 @@ namespace Security.Tests
 {
     public class SelnoTraTests
     {
+        public SelnoTraTests()
+        {
+            Assert.NotNull(ScanHome.Dir);
+        }
+
         [Fact]
         public void LanguageFilesAreListedLoadedAndMadeDefault()
         {

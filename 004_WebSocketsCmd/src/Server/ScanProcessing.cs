@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using PrivoRio;
 using PrivoRio.Common;
-using PrivoRio.Pdf;
 using PrivoRio.Signatures;
 using SelnoTra;
 using WebSockets.Server;
@@ -35,7 +34,15 @@ namespace WebSocketsCmd.Server
                 {
                     Thread.CurrentThread.IsBackground = true;
                     Thread.Sleep(2000);
-                    ProcessManager.SetProcessAlwaysTop(process);
+                    // User32 is not there under Mono; an exception here would end the whole process.
+                    try
+                    {
+                        ProcessManager.SetProcessAlwaysTop(process);
+                    }
+                    catch (Exception ex)
+                    {
+                        SelnoTraCommon.LOG("SetProcessAlwaysTop: ", ex.Message);
+                    }
                 });
                 thread.Start();
                 MainForm form = null;
