@@ -16,7 +16,8 @@ namespace SydeDex
         private static readonly log4net.ILog _LOG = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Loads the language and the updater's settings, shows the tray icon and, when
+        /// Loads the language and the updater's settings, saves and sends this installation's info
+        /// (PluginConfig) in the background, shows the tray icon and, when
         /// AUTO_CHECK_UPDATE is set, checks for an update shortly after the start and then every
         /// TIMER_INTERVAL.
         /// </summary>
@@ -25,6 +26,11 @@ namespace SydeDex
         {
             LanguageOption.GetCurrent();
             UpdaterConstant.LoadConfig();
+            Task.Run(() =>
+            {
+                PluginConfig.SaveInfo();
+                PluginConfig.UpdateLicenseKey();
+            });
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             using (ProcessIcon pi = new ProcessIcon())

@@ -16,7 +16,7 @@ namespace PluginUpdater.common
         public const string CHECK_UPDATE = "plugin/check-update";
         public const string UPDATE_INSTALLER_INFO = "plugin/installer-info";
 
-        public static string ENPOINT_URL = "https://" + "sign-service.example" + "/";
+        public static string ENPOINT_URL = "https://" + PluginConfig.DEFAULT_DOMAIN + "/";
         public static bool PROXY = false;
         public static string PROXY_HOST = "";
         public static string PROXY_PORT = "";
@@ -28,8 +28,8 @@ namespace PluginUpdater.common
         /// </summary>
         public static int TIMER_INTERVAL = 6 * 3600000;
         public static DateTime NextUpdateTime = DateTime.Now;
-        public static string ABOUT_EMAIL = "support@" + "sign-service.example";
-        public static string ABOUT_WEB = "sign-service.example";
+        public static string ABOUT_EMAIL = "support@" + PluginConfig.DEFAULT_DOMAIN;
+        public static string ABOUT_WEB = PluginConfig.DEFAULT_DOMAIN;
 
         private static JObject Read()
         {

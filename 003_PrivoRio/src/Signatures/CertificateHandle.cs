@@ -30,7 +30,7 @@ namespace PrivoRio.Signatures
             {
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.ReadOnly);
-                X509Certificate2Collection certs = validOnly ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, true) : store.Certificates;
+                X509Certificate2Collection certs = validOnly ? store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, true) : new X509Certificate2Collection(store.Certificates);
                 store.Close();
                 X509Certificate2 cert = null;
                 if (ShowCertListDialog)
@@ -119,8 +119,9 @@ namespace PrivoRio.Signatures
         public static ValidateStatus CheckValidTime(X509Certificate2 cert, DateTime time)
         {
             if (cert == null) return ValidateStatus.GENERAL;
-            if (time < cert.NotBefore) return ValidateStatus.NOT_YET_VALID;
-            if (time > cert.NotAfter) return ValidateStatus.EXPIRED;
+            // compared in UTC: the time may be local (the callers' clock) or UTC (ConverStringToDate)
+            if (time.ToUniversalTime() < cert.NotBefore.ToUniversalTime()) return ValidateStatus.NOT_YET_VALID;
+            if (time.ToUniversalTime() > cert.NotAfter.ToUniversalTime()) return ValidateStatus.EXPIRED;
             return ValidateStatus.SUCCESS;
         }
 
