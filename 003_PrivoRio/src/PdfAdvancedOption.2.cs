@@ -495,7 +495,7 @@ namespace PrivoRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void btApply_Click_1(object sender, EventArgs e)
+        public void btApply_Click_1(object sender, EventArgs e)
         {
             // Checks run in this order: document number, send date, notes, then signature boxes.
             // Only the first unmet one is reported, and nothing is saved until all pass.
@@ -736,14 +736,15 @@ namespace PrivoRio
                 string json = JsonConvert.SerializeObject(loadSigner);
 
                 // The folder is created on first use so that the write below has a target.
-                string folderDNTN_Local = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/DataStorage";
+                string folderDNTN_Local = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\DJ\\CKY";
                 if (!Directory.Exists(folderDNTN_Local))
                 {
                     Directory.CreateDirectory(folderDNTN_Local);
                 }
 
-                // There is one file per certificate serial, overwritten on each Apply.
-                Common.FileUtils.WriteFileFromByte(Encoding.UTF8.GetBytes(json), folderDNTN_Local + @"/config" + _serial + ".txt");
+                // There is one file per certificate serial, overwritten on each Apply, where
+                // PdfCommon.GetConfigFromFile reads it.
+                Common.FileUtils.WriteFileFromByte(Encoding.UTF8.GetBytes(json), folderDNTN_Local + "\\pdf-sig-param-" + _serial + ".config");
               
             }
         }

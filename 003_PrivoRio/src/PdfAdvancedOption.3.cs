@@ -371,11 +371,11 @@ K√Ω ng√†y: @signerDate";
         private void btRotate_Click(object sender, EventArgs e)
         {
             PdfDictionary page = _pdfSigner.PdfReader.GetPageN(_currentPage);
-            PdfNumber rotate = page.GetAsNumber(PdfName.ROTATE);
+            PdfNumber rotate = page.GetAsNumber(PdfName.Rotate);
             // A page with no /Rotate entry counts as 0, so the first click gives 90. The modulo
             // keeps the values at 0, 90, 180 and 270.
             int rotation = (rotate == null) ? 90 : (rotate.IntValue + 90) % 360;
-            page.Put(PdfName.ROTATE, new PdfNumber(rotation));
+            page.Put(PdfName.Rotate, new PdfNumber(rotation));
 
             // The changed rotation only takes effect once it is written out. The document is
             // stamped to TEMP_FILE and then reloaded from it, so later pages and the signature

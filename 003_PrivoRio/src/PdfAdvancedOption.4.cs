@@ -13,6 +13,7 @@ using PrivoRio.PDF;
 using PrivoRio.Token;
 using RestSharp;
 using System.Runtime.CompilerServices;
+using static PrivoRio.Common.CommentUtil;
 
 namespace PrivoRio
 {
@@ -99,8 +100,6 @@ namespace PrivoRio
                 tableLayoutPanelComment.Controls.Add(checkBoxCmtItalic, 3, tableLayoutPanelComment.RowCount - 1);
                 tableLayoutPanelComment.Controls.Add(checkBoxCmtBold, 4, tableLayoutPanelComment.RowCount - 1);
             }
-            // _tableRow is shared with TableSignatureRepaint, so it holds the row count of
-            // whichever table was rebuilt last.
             _tableRow = tableLayoutPanelComment.RowCount;
             // After a rebuild no comment is being edited. Passing -1 matches no row, so every edit
             // and delete button is enabled.
@@ -158,11 +157,9 @@ namespace PrivoRio
                 sigBox.btnName = buttonEditSignature.Name;
                 sigBox.btnDeleteName = buttonDeleteSignature.Name;
             }
-            _tableRow = tabPanelSignature.RowCount;
+            _tableSigRow = tabPanelSignature.RowCount;
             _currentSigIndex = -1;
-            // This passes _currentCmtIndex, not _currentSigIndex. The row that is left out
-            // therefore depends on the comment state.
-            EditBtnDeleteSignature(true, _currentCmtIndex);
+            EditBtnDeleteSignature(true, _currentSigIndex);
         }
 
         /// <summary>
@@ -366,11 +363,10 @@ namespace PrivoRio
                         RemoveRow(tabPanelSignature, cmtBox.index);
                         _listSignatureBox.Remove(cmtDelete);
                         buttonAddCmt.Enabled = true;
-                        // This compares against the comment index, not the signature index.
-                        if (_currentCmtIndex == cmtBox.index)
+                        if (_currentSigIndex == cmtBox.index)
                         {
-                            _currentCmtIndex = -1;
-                            EditBtnDeleteSignature(true, _currentCmtIndex);
+                            _currentSigIndex = -1;
+                            EditBtnDeleteSignature(true, _currentSigIndex);
                         }
                         TableSignatureRepaint();
                         pdfPictureReview.AddNewSignatureBox(_listSignatureBox, -1, false);

@@ -8,8 +8,6 @@ using PrivoRio.Signatures;
 
 namespace PrivoRio {
     public partial class PdfAdvancedOption: Form {
-        private TableLayoutPanel tbPanelDocumentNumber;
-
         void btDocSendDate_Click(object sender, EventArgs e) {
             // Every other open edit is confirmed first; if any of them refuses, this box stays in
             // its current state.

@@ -130,7 +130,7 @@ public class PdfAdvancedView : Form
 		// The data is a base64-encoded PDF. Malformed input throws out of the constructor.
 		pdfReader = new iTextSharp.text.pdf.PdfReader(Convert.FromBase64String(data));
 		iTextSharp.text.pdf.AcroFields acroFields = pdfReader.AcroFields;
-		System.Collections.ArrayList signatureNames = acroFields.GetSignatureNames();
+		System.Collections.Generic.IList<string> signatureNames = acroFields.GetSignatureNames();
 		System.Windows.Forms.TreeNode treeNode;
 		if (signatureNames.Count == 0)
 		{
@@ -147,9 +147,9 @@ public class PdfAdvancedView : Form
 				treeViewValid.Nodes[0].Nodes.Add((string)signatureNames[i]);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_STATUS);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_INFORM);
-				iTextSharp.text.pdf.PdfPKCS7 pdfPKCS = acroFields.VerifySignature((string)signatureNames[i]);
+				iTextSharp.text.pdf.PdfPkcs7 pdfPKCS = acroFields.VerifySignature((string)signatureNames[i]);
 				// The signer shown is the CN field of the signing certificate's subject.
-				string text = ((iTextSharp.text.pdf.PdfPKCS7.X509Name)CertificateInfo.GetSubjectFields(pdfPKCS.SigningCertificate)).GetField("CN");
+				string text = ((iTextSharp.text.pdf.PdfPkcs7.X509Name)PdfPkcs7.GetSubjectFields(pdfPKCS.SigningCertificate)).GetField("CN");
 				// When Verify fails, the status shows the certificate-invalid label, and neither
 				// the chain nor the timestamp is checked.
 				if (pdfPKCS.Verify())
@@ -185,7 +185,7 @@ public class PdfAdvancedView : Form
 	/// exception, including a missing certificate or a failed revocation lookup, counts as an
 	/// invalid chain.
 	/// </summary>
-	private static bool IsCertificateChainValid(iTextSharp.text.pdf.PdfPKCS7 pkcs7)
+	private static bool IsCertificateChainValid(iTextSharp.text.pdf.PdfPkcs7 pkcs7)
 	{
 		try
 		{
@@ -217,7 +217,7 @@ public class PdfAdvancedView : Form
 	/// True only when the signature carries a timestamp token and its imprint matches. A missing
 	/// token gives false, so no timestamp line is added.
 	/// </summary>
-	private static bool IsTimestampValid(iTextSharp.text.pdf.PdfPKCS7 pkcs7)
+	private static bool IsTimestampValid(iTextSharp.text.pdf.PdfPkcs7 pkcs7)
 	{
 		try
 		{
@@ -301,7 +301,7 @@ public class PdfAdvancedView : Form
 				graphics.ReleaseHdc();
 			}
 		}
-		pdfPictureReview.ShowRecSignature(show: false);
+		pdfPictureReview.ShowRecSignature(cmd: false);
 		pdfPictureReview.Image = bitmap;
 		pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 	}
@@ -352,7 +352,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(show: false);
+			pdfPictureReview.ShowRecSignature(cmd: false);
 			pdfPictureReview.Image = image;
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}
@@ -383,7 +383,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(show: false);
+			pdfPictureReview.ShowRecSignature(cmd: false);
 			pdfPictureReview.Image = image;
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}

@@ -88,15 +88,15 @@ namespace PrivoRio.Common
 		public const string FORM_SCAN_UI = "FORM_SCAN_UI";
 		public const string SCAN_NOTIFY_CONTINUEOUS = "SCAN_NOTIFY_CONTINUEOUS";
 
-		public static string SIG_NOT_FOUND = "";
-		public static string SIG_LIST_LABEL = "";
-		public static string SIG_STATUS = "";
-		public static string SIG_INFORM = "";
-		public static string SIG_VALID = "";
-		public static string SIG_CERT_VALID = "";
-		public static string SIG_TIMESTAMP_VALID = "";
-		public static string SIG_CERT_INVALID = "";
-		public static string SIG_ALERT_CANT_DELETE = "";
+		public static string SIG_NOT_FOUND = "SIG_NOT_FOUND";
+		public static string SIG_LIST_LABEL = "SIG_LIST_LABEL";
+		public static string SIG_STATUS = "SIG_STATUS";
+		public static string SIG_INFORM = "SIG_INFORM";
+		public static string SIG_VALID = "SIG_VALID";
+		public static string SIG_CERT_VALID = "SIG_CERT_VALID";
+		public static string SIG_TIMESTAMP_VALID = "SIG_TIMESTAMP_VALID";
+		public static string SIG_CERT_INVALID = "SIG_CERT_INVALID";
+		public static string SIG_ALERT_CANT_DELETE = "SIG_ALERT_CANT_DELETE";
 
 		public string CURRENT_LANGUAGE = LANGUAGE_DEFAULT;
 		public Dictionary<string, string> LANGUAGE_DICT = new Dictionary<string, string>();
@@ -268,6 +268,62 @@ namespace PrivoRio.Common
 	}
 
 
+	/// <summary>
+	/// Label keys of the placement dialog under the names it reads them by; each is the LanguageOption
+	/// constant that carries the same text.
+	/// </summary>
+	public static class E
+	{
+		public const string lbAdvancedCAOption = LanguageOption.FORM_MAIN;
+		public const string lbAdvanceSignOption = LanguageOption.GROUP_SIGN_OPTION;
+		public const string lbSigVisible = LanguageOption.CHECKBOX_SIG_VISIBLE;
+		public const string lbSigEncrypt = LanguageOption.CHECKBOX_FILE_ENCRYPT;
+		public const string lbSigner = LanguageOption.CHECKBOX_SIG_SIGNER;
+		public const string lbSigTime = LanguageOption.CHECKBOX_SIG_SIGNINGTIME;
+		public const string lbSigOrg = LanguageOption.CHECKBOX_SIG_SIGNER_COMPANY;
+		public const string lbSigeMail = LanguageOption.CHECKBOX_SIG_MAIL;
+		public const string lbSigTextPosition = LanguageOption.CHECKBOX_SIG_SIGNERPOSSITION;
+		public const string lbSigTSA = LanguageOption.CHECKBOX_SIG_TIMESTAMP;
+		public const string lbSigTSAUrl = LanguageOption.CHECKBOX_SIG_TSA_URL;
+		public const string lbSigTSAUsername = LanguageOption.CHECKBOX_SIG_TSA_USERNAME;
+		public const string lbSigTSAPassword = LanguageOption.CHECKBOX_SIG_TSA_PASSWORD;
+		public const string lbSigCoordinates = LanguageOption.GROUP_SIG_COORDIANTE;
+		public const string lbCurrentSigPage = LanguageOption.COMBOX_CURRENT_PAGE;
+		public const string lbSigEveryPages = LanguageOption.CHECKBOX_SIG_VISIBLE_ALLPAGE;
+		public const string lbSigAddSignature = LanguageOption.BUTTON_ADD_NEW_SIG;
+		public const string lbSigName = LanguageOption.TABLE_PANEL_SIG_NAME;
+		public const string lbSigImgaeFormat = LanguageOption.GROUP_SIG_FORMAT;
+		public const string lbSigFormat = LanguageOption.COMBOX_SIG_TYPE;
+		public const string lbValidOnlySig = LanguageOption.COMBOX_SIG_TYPE_DESC_ONLY;
+		public const string lbVisibleAboveSig = LanguageOption.COMBOX_SIG_TYPE_IMAGE_DESC;
+		public const string lbSingDataOnly = LanguageOption.COMBOX_SIG_TYPE_IMAGE_ONLY;
+		public const string lbSigDataAndGraphic = LanguageOption.COMBOX_SIG_TYPE_IMAGE_DESC_BOTOM;
+		public const string lbSigImage = LanguageOption.LABEL_SIG_IMAGE;
+		public const string lbSigTextSize = LanguageOption.CHECKBOX_SIG_TEXT_SIZE;
+		public const string lbSigUpperCaseName = LanguageOption.CHECKBOX_SIG_TEXT_UPPCASE;
+		public const string lbSigTextBold = LanguageOption.CHECKBOX_SIG_TEXT_BOLD;
+		public const string lbDisplayLabelSig = LanguageOption.CHECKBOX_SIG_TEXT_LABEL;
+		public const string lbValidSigConfig = LanguageOption.CHECKBOX_SIG_VALID_OPTION;
+		public const string lbDocumentEdit = LanguageOption.GROUP_DOCUMENT_OPTION;
+		public const string lbTextSize = LanguageOption.COMMBOX_COMMENT_TEXT_SIZE;
+		public const string lbDocNum = LanguageOption.CHECKBOX_DOCUMENT_NUMBER;
+		public const string lbItalic = LanguageOption.CHECKBOX_DOCUMENT_NUMBER_ITALIC;
+		public const string lbDocSendDate = LanguageOption.CHECKBOX_DOCUMENT_SEND_DATE;
+		public const string lbSigItalic = LanguageOption.CHECKBOX_DOCUMENT_SEND_DATE_ITALIC;
+		public const string lbDocNote = LanguageOption.LABEL_NOTE;
+		public const string lbAddDocNote = LanguageOption.BUTTON_ADD_NEW_NOTE;
+		public const string lbNoteList = LanguageOption.PANEL_LIST_NOTE;
+		public const string lbApply = LanguageOption.FORM_PDF_ENCRYPT_BTN_APPLY;
+		public const string lbCancel = LanguageOption.FORM_PDF_ENCRYPT_BTN_CANCEL;
+		public const string lbLanguage = LanguageOption.LANGUAGE;
+		public const string lbAlertForm = LanguageOption.FORM_INFORM_NAME;
+		public const string lbAlertSigConfirm = LanguageOption.NOTIFY_SIG_COMFIRM;
+		public const string lbAlertNoteConfirm = LanguageOption.NOTIFY_NOTE_COMFIRM;
+		public const string lbAlertDocSendDateConfirm = LanguageOption.NOTIFY_DOC_SENDATE_COMFIRM;
+		public const string lbAlertDocNumberConfim = LanguageOption.NOTIFY_DOC_NUMBER_COMFIRM;
+		public static string BackgroudImage => PrivoRio.Properties.Resources.logo_cks;
+	}
+
 	public class PdfCommon
 	{
 
@@ -296,7 +352,7 @@ namespace PrivoRio.Common
 							 propName == "SigPositionVisible"
 						)
 						{
-							target.SetValue(pdfSigner, prop.GetValue(pdfSigJsOption, null), null);
+							target.SetValue(pdfSigner, Convert.ToBoolean(prop.GetValue(pdfSigJsOption, null)), null);
 						}
 						else if (prop.PropertyType != typeof(string))
 						{

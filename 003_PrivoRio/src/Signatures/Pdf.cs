@@ -134,7 +134,7 @@ namespace PrivoRio.Signatures
                 new_data = new MemoryStream(this.data);
                 // Static flag on PdfReader. It lets owner-password-protected files be opened for
                 // stamping, and setting it affects every reader in the process.
-                PdfReader.unethicalreading = true;
+                PdfReader.AllowOpenWithFullPermissions = true;
                 reader = new PdfReader(new_data);
                 if (signer != null)
                 {
@@ -231,7 +231,7 @@ namespace PrivoRio.Signatures
                 {
                     bool retrySign = false;
                     new_data = new MemoryStream(this.data);
-                    PdfReader.unethicalreading = true;
+                    PdfReader.AllowOpenWithFullPermissions = true;
                     reader = new PdfReader(new_data);
                     // Reset on every pass. If no step runs, GENERAL is returned.
                     result = (int)ERROR.GENERAL;
@@ -244,9 +244,7 @@ namespace PrivoRio.Signatures
                     if (signer.sigAllPages)
                     {
                         string signOn = signer.signedOn;
-                        // Reads the page count from signer.PdfReader. That reader is only set on
-                        // the advanced-dialog path, so this branch depends on it having been set.
-                        for (int page = 1; page <= signer.PdfReader.NumberOfPages; page++)
+                        for (int page = 1; page <= reader.NumberOfPages; page++)
                         {
                             PdfSigner sigConfig;
                             sigConfig = signer.Clone();
@@ -413,7 +411,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.BLACK);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
                             // Text height is ascent minus descent at DocNumberSize, and it is
                             // doubled for padding. For example, an ascent of 8 and a descent of -2
                             // give 10, doubled to 20.
@@ -493,7 +491,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.BLACK);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
                             h = ft.BaseFont.GetAscentPoint(signer.DocSendDateText, signer.DocNumberSize) - ft.BaseFont.GetDescentPoint(signer.DocSendDateText, signer.DocNumberSize);
                             h = h * 2;
                         }
@@ -675,7 +673,7 @@ namespace PrivoRio.Signatures
                     {
                         PdfStamper stamper = new PdfStamper(reader, ms, '5');
                         PdfWriter writer = stamper.Writer;
-                        writer.SetPdfVersion(PdfWriter.PDF_VERSION_1_5);
+                        writer.SetPdfVersion(PdfWriter.PdfVersion15);
                         writer.CompressionLevel = PdfStream.BEST_COMPRESSION;
                         // RemoveFields removes every existing form field, so the rewritten file no
                         // longer has the signatures it had before.
@@ -864,12 +862,12 @@ namespace PrivoRio.Signatures
                 IExternalSignature externalSignature = new X509Certificate2Signature(cert, HashAlgorithm);
                 chain_.Add(bouncyCert.ReadCertificate(cert.RawData));
 
-                ITSAClient tSAClient = null;
+                ITsaClient tSAClient = null;
                 // The timestamp server is used only when tsaUrl is set. Otherwise the signature
                 // has no timestamp token.
                 if (!string.IsNullOrEmpty(tsaUrl))
                 {
-                    tSAClient = new iTextSharp.text.pdf.security.TSAClientBouncyCastle(tsaUrl, tsaUsername, tsaPassword);
+                    tSAClient = new TsaClientBouncyCastle(tsaUrl, tsaUsername, tsaPassword);
                 }
                 // Detached CAdES with no CRL or OCSP and an estimated size of 0, so iText chooses
                 // the size of the signature container.
@@ -983,7 +981,7 @@ namespace PrivoRio.Signatures
             {
                 if (string.IsNullOrEmpty(signer.Signer))
                 {
-                    signer.signedBy = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+                    signer.signedBy = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
                 }
                 else
                 {
@@ -1068,7 +1066,7 @@ namespace PrivoRio.Signatures
             string description = "";
             string content = "";
             string signedBy = "";
-            signedBy = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+            signedBy = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
             DateTime signedOn = sigAppearance.SignDate;
             string labelOfDescription = "Mô tả";
             string labelOfEmail = "Email";
@@ -1273,7 +1271,7 @@ namespace PrivoRio.Signatures
                 FONT = fontTmp;
                 this.fontTmp = fontTmp;
             }
-            BaseColor color = BaseColor.BLACK;
+            BaseColor color = BaseColor.Black;
             if (File.Exists(FONT))
             {
                 Utils.LOG(Utils.KEY_CREDENTIALS, "Font exist");
@@ -1373,9 +1371,10 @@ namespace PrivoRio.Signatures
                             else
                             {
                                 sigAppearance.Layer2Text = content;
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                                sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                             }
-                            sigAppearance.TextAlign = sigConfig.commentTextAlign;
+                            // iTextSharp.LGPLv2.Core has no text alignment: the text is drawn on layer 2.
+                            DrawOnLayer2(sigAppearance, null, sigAppearance.Layer2Text, sigConfig.commentTextAlign);
                         }
                         break;
                     }
@@ -1385,13 +1384,9 @@ namespace PrivoRio.Signatures
                         sigAppearance.Layer2Text = content;
                         try
                         {
-                            if (sigConfig.SigType == PDF_SIG_TYPE.ImgAndDescBottom)
+                            if (sigConfig.SigType != PDF_SIG_TYPE.ImgAndDescBottom)
                             {
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION_AND_GRAPHIC;
-                            }
-                            else
-                            {
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC_AND_DESCRIPTION;
+                                sigAppearance.Render = PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
                             }
                             if (string.IsNullOrEmpty(sigConfig.ImageBase64))
                             {
@@ -1399,17 +1394,21 @@ namespace PrivoRio.Signatures
                             }
                             var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                             sigAppearance.SignatureGraphic = gif;
+                            if (sigConfig.SigType == PDF_SIG_TYPE.ImgAndDescBottom)
+                            {
+                                // No description-and-graphic mode in iTextSharp.LGPLv2.Core: drawn on layer 2.
+                                DrawOnLayer2(sigAppearance, gif, content, Element.ALIGN_TOP);
+                            }
                         }
                         catch (Exception e)
                         {
                             Utils.LOG(Utils.KEY_SIGNATURE, e.Message);
-                            sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                            sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                         }
                         break;
                     }
                 case PDF_SIG_TYPE.ImgOnly:
                     {
-                        sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
                         if (string.IsNullOrEmpty(sigConfig.ImageBase64))
                         {
                             sigConfig.ImageBase64 = ImageBase64Default;                            
@@ -1418,11 +1417,13 @@ namespace PrivoRio.Signatures
                         {
                             var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                             sigAppearance.SignatureGraphic = gif;
+                            // No graphic-only mode in iTextSharp.LGPLv2.Core: the image is drawn on layer 2.
+                            DrawOnLayer2(sigAppearance, gif, null, Element.ALIGN_TOP);
                         }
                         catch (Exception e)
                         {
                             Utils.LOG(Utils.KEY_SIGNATURE, e.Message);
-                            sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                            sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                         }
                         break;
                     }
@@ -1441,6 +1442,43 @@ namespace PrivoRio.Signatures
         }
 
         /// <summary>
+        /// Draws on layer 2 what iTextSharp.LGPLv2.Core has no rendering mode for: the image fitted
+        /// in the box (in its upper half when there is text), then the text in the space left, placed
+        /// at its top, middle or bottom by align (Element.ALIGN_MIDDLE, ALIGN_BOTTOM; else top).
+        /// Once layer 2 is drawn here, iText adds no text or image of its own to it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void DrawOnLayer2(PdfSignatureAppearance sap, iTextSharp.text.Image image, string text, int align)
+        {
+            var layer = sap.GetLayer(2);
+            float width = sap.Rect.Width;
+            float height = sap.Rect.Height;
+            float textTop = height;
+            if (image != null)
+            {
+                float imageHeight = string.IsNullOrEmpty(text) ? height : height / 2;
+                image.ScaleToFit(width, imageHeight);
+                image.SetAbsolutePosition((width - image.ScaledWidth) / 2, height - (imageHeight + image.ScaledHeight) / 2);
+                layer.AddImage(image);
+                textTop = height - imageHeight;
+            }
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            var font = sap.Layer2Font ?? new iTextSharp.text.Font();
+            text = text.Replace("\r", "");
+            var columnText = new ColumnText(null);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, textTop, 0, Element.ALIGN_LEFT);
+            columnText.Go(true);
+            float free = columnText.YLine;
+            float top = align == Element.ALIGN_MIDDLE ? textTop - free / 2 : align == Element.ALIGN_BOTTOM ? textTop - free : textTop;
+            columnText = new ColumnText(layer);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, top, 0, Element.ALIGN_LEFT);
+            columnText.Go();
+        }
+
+        /// <summary>
         /// Without a configured rectangle, boxes are tiled five per row, 120 wide apart and 45 high
         /// apart. For example, with 7 existing signatures x is 240 and y is 45, so the box runs
         /// from (240,45) to (390,120) on page 1.
@@ -1448,7 +1486,7 @@ namespace PrivoRio.Signatures
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetSigPosition(PdfSignatureAppearance sigAppearance, int oldSigCount, IList<Org.BouncyCastle.X509.X509Certificate> chain, PdfSigner sigConfig)
         {
-            string name = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+            string name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
             int nameLength = name.Length;
 
             float x = (120 * (oldSigCount % 5));
@@ -1491,7 +1529,7 @@ namespace PrivoRio.Signatures
             {
                 var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
                 iTextSharp.text.Font font = null;
-                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.BLUE);
+                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.Blue);
                 if (sigConfig.SigTextSize > 0)
                 {
                     font.Size = sigConfig.SigTextSize;
@@ -1546,9 +1584,9 @@ namespace PrivoRio.Signatures
                     TEXT_COLOR_B = b;
                     TEXT_COLOR_G = g;
                 }
-                sap.GetLayer(2).SetRGBColorFill(TEXT_COLOR_R, TEXT_COLOR_G, TEXT_COLOR_B);
+                sap.GetLayer(2).SetRgbColorFill(TEXT_COLOR_R, TEXT_COLOR_G, TEXT_COLOR_B);
                 sap.GetLayer(2).SetFontAndSize(font.BaseFont, font.Size);
-                string name = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+                string name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
                 var now = sap.SignDate;
                 if (sigConfig != null)
                 {
@@ -1881,7 +1919,7 @@ namespace PrivoRio.Signatures
             try
             {
                 new_data = new MemoryStream(this.data);
-                PdfReader.unethicalreading = true;
+                PdfReader.AllowOpenWithFullPermissions = true;
 
                 reader = new PdfReader(new_data);
                 if (signer == null)
