@@ -9,28 +9,53 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using iTextSharp.text.pdf;
-using iTextSharp.text.pdf.parser;
 using Newtonsoft.Json;
 using PrivoRio;
 using PrivoRio.Common;
 using PrivoRio.Signatures;
-using Security.Tests.Support;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
+using PdfSigner = PrivoRio.Common.PdfSigner;
 
 namespace Security.Tests
 {
     public class PdfTests : IDisposable
     {
-        readonly TestPki pki = new TestPki();
-        readonly X509Certificate2 cert;
+        static readonly string home = Path.Combine(Path.GetTempPath(), "pdftests-" + Guid.NewGuid().ToString("N"));
+        readonly X509Certificate2 cert = Issue("Pdf Signer");
 
-        public PdfTests()
+        static PdfTests()
         {
-            cert = pki.Issue("Pdf Signer");
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
         }
 
-        public void Dispose() => pki.Dispose();
+        public void Dispose() { }
+
+        /// <summary>A self-signed certificate with its key, through a legacy PKCS#12 that Mono reads.</summary>
+        static X509Certificate2 Issue(string cn)
+        {
+            var random = new Org.BouncyCastle.Security.SecureRandom();
+            var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
+            var key = keys.GenerateKeyPair();
+            var gen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + cn + ",O=Test");
+            gen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.Now.Ticks));
+            gen.SetIssuerDN(name);
+            gen.SetSubjectDN(name);
+            gen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            gen.SetNotAfter(DateTime.UtcNow.AddYears(1));
+            gen.SetPublicKey(key.Public);
+            var bc = gen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", key.Private));
+            var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder()
+                .SetKeyAlgorithm(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.PbeWithShaAnd3KeyTripleDesCbc)
+                .SetCertAlgorithm(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.PbewithShaAnd40BitRC2Cbc).Build();
+            store.SetKeyEntry("key", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(key.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(bc) });
+            var pfx = new MemoryStream();
+            store.Save(pfx, "test".ToCharArray(), random);
+            return new X509Certificate2(pfx.ToArray(), "test", X509KeyStorageFlags.Exportable);
+        }
 
         static byte[] MakePdf(int pages)
         {
@@ -60,33 +85,63 @@ namespace Security.Tests
             return new Pdf(pdf).Sign(out output, certificate, signer);
         }
 
-        /// <summary>The widget appearance of each signature: its page, box and the text and images drawn in it.</summary>
-        static List<(int page, iTextSharp.text.Rectangle box, string text, int images)> Appearances(byte[] pdf)
+        /// <summary>Each signature's page, box (llx, lly, urx, ury), the text bytes its appearance shows and the images it draws.</summary>
+        static List<(int page, float[] box, byte[] text, int images)> Appearances(byte[] pdf)
         {
             var reader = new PdfReader(pdf);
-            var list = new List<(int, iTextSharp.text.Rectangle, string, int)>();
+            var list = new List<(int, float[], byte[], int)>();
             foreach (var name in reader.AcroFields.GetSignatureNames())
             {
-                var item = reader.AcroFields.GetFieldItem(name);
-                var widget = item.GetWidget(0);
-                var stream = (PrStream)PdfReader.GetPdfObject(widget.GetAsDict(PdfName.Ap).Get(PdfName.N));
-                var listener = new Listener();
-                new PdfContentStreamProcessor(listener).ProcessContent(PdfReader.GetStreamBytes(stream), stream.GetAsDict(PdfName.Resources));
-                var pos = reader.AcroFields.GetFieldPositions(name)[0];
-                list.Add((pos.Page, pos.Position, listener.Text.ToString(), listener.Images));
+                var widget = reader.AcroFields.GetFieldItem(name).GetWidget(0);
+                var text = new MemoryStream();
+                int images = 0;
+                Walk((PrStream)PdfReader.GetPdfObject(widget.GetAsDict(PdfName.Ap).Get(PdfName.N)), text, ref images);
+                var pos = reader.AcroFields.GetFieldPositions(name);
+                list.Add(((int)pos[0], pos.Skip(1).Take(4).ToArray(), text.ToArray(), images));
             }
             return list;
         }
 
-        class Listener : IRenderListener
+        static void Walk(PrStream stream, MemoryStream text, ref int images)
         {
-            public readonly StringBuilder Text = new StringBuilder();
-            public int Images;
-            public void BeginTextBlock() { }
-            public void EndTextBlock() { }
-            public void RenderText(TextRenderInfo renderInfo) => Text.Append(renderInfo.GetText());
-            public void RenderImage(ImageRenderInfo renderInfo) => Images++;
+            var xobjects = stream.GetAsDict(PdfName.Resources)?.GetAsDict(PdfName.Xobject);
+            var parser = new PdfContentParser(new PrTokeniser(PdfReader.GetStreamBytes(stream)));
+            var operands = new List<PdfObject>();
+            while (parser.Parse(operands).Count > 0)
+            {
+                var op = operands[operands.Count - 1].ToString();
+                var strings = op == "Tj" ? operands.Take(1) : op == "TJ" ? ((PdfArray)operands[0]).ArrayList : Enumerable.Empty<PdfObject>();
+                foreach (var str in strings.OfType<PdfString>())
+                    text.Write(str.GetBytes(), 0, str.GetBytes().Length);
+                if (op == "Do")
+                {
+                    var x = (PrStream)PdfReader.GetPdfObject(xobjects.Get((PdfName)operands[0]));
+                    if (PdfName.Image.Equals(x.GetAsName(PdfName.Subtype))) images++;
+                    else Walk(x, text, ref images);
+                }
+            }
         }
+
+        /// <summary>Whether the shown bytes hold the text, in one-byte codes or as glyphs of the embedded font.</summary>
+        static bool Shows(byte[] shown, string text)
+        {
+            var hex = BitConverter.ToString(shown);
+            var codes = new List<byte[]> { Encoding.ASCII.GetBytes(text) };
+            if (File.Exists(SerifFont))
+            {
+                var font = BaseFont.CreateFont(SerifFont, BaseFont.IDENTITY_H, true);
+                codes.Add(text.SelectMany(c => { int g = font.GetCidCode(c); return new[] { (byte)(g >> 8), (byte)g }; }).ToArray());
+            }
+            return codes.Any(c => hex.Contains(BitConverter.ToString(c)));
+        }
+
+        static bool[] Verify(byte[] pdf)
+        {
+            var fields = new PdfReader(pdf).AcroFields;
+            return fields.GetSignatureNames().Select(n => fields.VerifySignature(n).Verify()).ToArray();
+        }
+
+        const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
 
         [Fact]
         public void SignsWithSignerBuiltFromJsonAndVerifies()
@@ -97,12 +152,8 @@ namespace Security.Tests
 
             Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, signer, out var output));
 
-            var results = new PdfValidator().Verify(output, false);
-            Assert.Single(results);
-            Assert.True(results[0].signatureStatus);
-            Assert.Equal(VERIFY_RESULT.vefSigSucess, results[0].code);
-            var box = Appearances(output)[0].box;
-            Assert.Equal(new[] { 100f, 100f, 300f, 180f }, new[] { box.Left, box.Bottom, box.Right, box.Top });
+            Assert.Equal(new[] { true }, Verify(output));
+            Assert.Equal(new[] { 100f, 100f, 300f, 180f }, Appearances(output)[0].box);
         }
 
         [Fact]
@@ -114,7 +165,7 @@ namespace Security.Tests
             Assert.Equal((int)ERROR.SUCCESS, pdf.SignMultiplePages(out var output, cert, signer));
 
             Assert.Equal(new[] { 1, 2, 3 }, Appearances(output).Select(a => a.page).OrderBy(p => p));
-            Assert.All(new PdfValidator().Verify(output, false), r => Assert.True(r.signatureStatus));
+            Assert.Equal(new[] { true, true, true }, Verify(output));
             Assert.Equal((int)ERROR.MULTILPE_PAGES_NOT_SET, new Pdf(MakePdf(1)).SignMultiplePages(out _, cert, SignerFromJson("")));
         }
 
@@ -124,7 +175,7 @@ namespace Security.Tests
             var described = SignerFromJson(",\"Description\":\"Approved by test\",\"OnlyDescription\":\"true\"");
             Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, described, out var withText));
             var text = Appearances(withText)[0];
-            Assert.Contains("Approved by test", text.text);
+            Assert.True(Shows(text.text, "Approved by test"));
             Assert.Equal(0, text.images);
 
             var png = new MemoryStream();
@@ -139,7 +190,7 @@ namespace Security.Tests
                 Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, imaged, out var withImage));
                 var appearance = Appearances(withImage)[0];
                 Assert.Equal(1, appearance.images);
-                Assert.Equal(type != PDF_SIG_TYPE.ImgOnly, appearance.text.Contains("Pdf Signer"));
+                Assert.Equal(type != PDF_SIG_TYPE.ImgOnly, Shows(appearance.text, "Pdf Signer"));
             }
         }
 

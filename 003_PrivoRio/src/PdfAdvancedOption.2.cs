@@ -14,6 +14,7 @@ using System.Linq;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
 using PrivoRio.Signatures;
+using PdfSigner = PrivoRio.Common.PdfSigner;
 
 namespace PrivoRio
 {

@@ -9,8 +9,6 @@ using System.Linq;
 using PrivoRio.Common;
 using PrivoRio.Properties;
 using Newtonsoft.Json.Linq;
-using PrivoRio.PDF;
-using PrivoRio.Token;
 using RestSharp;
 using System.Runtime.CompilerServices;
 using static PrivoRio.Common.CommentUtil;

@@ -51,8 +51,7 @@ namespace PrivoRio
             group.Text = text;
             group.AutoSize = true;
             group.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            group.Width = 370;
-            group.MinimumSize = new Size(370, 0);
+            group.MinimumSize = new Size(350, 0);
             group.Controls.Add(content);
             return group;
         }
@@ -185,7 +184,7 @@ namespace PrivoRio
             SignaturePic.Size = new Size(200, 90);
             SignaturePic.BorderStyle = BorderStyle.FixedSingle;
             lbMota.AutoSize = false;
-            lbMota.Size = new Size(340, 60);
+            lbMota.Size = new Size(320, 60);
             Table(tableLayoutPanel15, "tableLayoutPanel15", 2, labelSigTextSize, txtBoxSigSize);
             Group(groupInterface, "groupInterface", "Signature appearance",
                 Table(tableLayoutPanel16, "tableLayoutPanel16", 1, labelSigType, comboSig, tableLayoutImage, SignaturePic, lbMota,
@@ -263,7 +262,7 @@ namespace PrivoRio
             tableLayoutPanel1.Dock = DockStyle.Fill;
             tableLayoutPanel1.ColumnCount = 2;
             tableLayoutPanel1.RowCount = 2;
-            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 400f));
+            tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 390f));
             tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
             tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
             tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 40f));

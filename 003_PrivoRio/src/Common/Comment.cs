@@ -2,7 +2,6 @@ using System.Diagnostics.Eventing.Reader;
 using iTextSharp.text.pdf;
 using System.Security.Cryptography;
 using HtmlAgilityPack;
-using iTextSharp.text.pdf.parser;
 
 namespace PrivoRio.Common
 {

@@ -100,7 +100,7 @@ namespace PrivoRio.Signatures
         /// output of the step before it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int Sign(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int Sign(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
             // Input checks come first and return before any PdfReader is opened, so the finally
@@ -236,7 +236,7 @@ namespace PrivoRio.Signatures
                     // Reset on every pass. If no step runs, GENERAL is returned.
                     result = (int)ERROR.GENERAL;
 
-                    if (signer == null) signer = new PdfSigner();
+                    if (signer == null) signer = new Common.PdfSigner();
 
                     // Signs every page with a copy of the main config. Comments, doc number and
                     // send date are cleared on the copy so they are drawn once, after this loop,
@@ -246,7 +246,7 @@ namespace PrivoRio.Signatures
                         string signOn = signer.signedOn;
                         for (int page = 1; page <= reader.NumberOfPages; page++)
                         {
-                            PdfSigner sigConfig;
+                            Common.PdfSigner sigConfig;
                             sigConfig = signer.Clone();
                             sigConfig.listComment = null;
                             sigConfig.isUseDocumentNumber = false;
@@ -314,7 +314,7 @@ namespace PrivoRio.Signatures
                     }
                     else if ((signer.AdvancedCustom || signer.AdvancedWithoutDisplay) && signer.SigVisible && signer.listSignature.Count > 0)
                     {
-                        PdfSigner sigConfig;
+                        Common.PdfSigner sigConfig;
                         sigConfig = signer.Clone();
                         sigConfig.listComment = null;
                         sigConfig.isUseDocumentNumber = false;
@@ -404,7 +404,7 @@ namespace PrivoRio.Signatures
                     // anywhere on the page.
                     if (signer != null && signer.isUseDocumentNumber && !string.IsNullOrEmpty(signer.DocNumberText))
                     {
-                        PdfSigner sig;
+                        Common.PdfSigner sig;
                         // The fallback height is the configured box height. It is used if
                         // times.ttf cannot be loaded.
                         float h = signer.DocNumberRec.ury - signer.DocNumberRec.lly;
@@ -422,7 +422,7 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        sig = new PdfSigner();
+                        sig = new Common.PdfSigner();
                         sig.isDocNumberComment = true;
                         sig.page = signer.DocNumberRec.page;
                         sig.llx = (int)signer.DocNumberRec.llx;
@@ -486,7 +486,7 @@ namespace PrivoRio.Signatures
                     // DocNumberSize for its height and text size.
                     if (signer != null && signer.isUseDocSendDate && !string.IsNullOrEmpty(signer.DocSendDateText))
                     {
-                        PdfSigner sig;
+                        Common.PdfSigner sig;
                         float h = signer.DocSendDateRec.ury - signer.DocSendDateRec.lly;
                         try
                         {
@@ -499,7 +499,7 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        sig = new PdfSigner();
+                        sig = new Common.PdfSigner();
                         sig.isDateComment = true;
                         sig.page = signer.DocSendDateRec.page;
                         sig.llx = (int)signer.DocSendDateRec.llx;
@@ -572,7 +572,7 @@ namespace PrivoRio.Signatures
                             hText = (int)size.Height;
                             int hPDFTMP = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
                                                             signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
-                            PdfSigner sig = new PdfSigner();
+                            Common.PdfSigner sig = new Common.PdfSigner();
                             sig.page = signer.listComment[i].page;
                             sig.llx = signer.listComment[i].llx;
                             sig.urx = signer.listComment[i].urx;
@@ -719,7 +719,7 @@ namespace PrivoRio.Signatures
         /// returns.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int Sign(PdfReader reader, PdfSigner signer, Org.BouncyCastle.X509.X509Certificate[] chain, X509Certificate2 certificate, bool signAdvanced, out byte[] output)
+        public int Sign(PdfReader reader, Common.PdfSigner signer, Org.BouncyCastle.X509.X509Certificate[] chain, X509Certificate2 certificate, bool signAdvanced, out byte[] output)
         {
             output = null;
             try
@@ -755,11 +755,11 @@ namespace PrivoRio.Signatures
                     }
                     else
                     {
-                        if (signer == null) signer = new PdfSigner();
+                        if (signer == null) signer = new Common.PdfSigner();
                         signer.font = GetFont(signer);
                     }
 
-                    if (signer == null) signer = new PdfSigner();
+                    if (signer == null) signer = new Common.PdfSigner();
 
                     // Exceptions from signing are turned into codes here. A result other than
                     // SIG_CRYPTO_SUCCESS returns without output.
@@ -803,7 +803,7 @@ namespace PrivoRio.Signatures
         /// retries, once per page. Each call starts from the previous output.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int SignMultiplePages(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int SignMultiplePages(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
 
@@ -871,7 +871,7 @@ namespace PrivoRio.Signatures
                 }
                 // Detached CAdES with no CRL or OCSP and an estimated size of 0, so iText chooses
                 // the size of the signature container.
-                MakeSignature.SignDetached(sigAppearance, externalSignature, chain_, null, null, tSAClient, 0, CryptoStandard.CADES);
+                MakeSignature.SignDetached(sigAppearance, externalSignature, chain_, null, null, tSAClient, 0, CryptoStandard.Cades);
             }
             catch (Exception e)
             {
@@ -975,7 +975,7 @@ namespace PrivoRio.Signatures
         /// everything unchanged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetInfoFromCert(IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, PdfSigner signer)
+        private void GetInfoFromCert(IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             try
             {
@@ -1060,7 +1060,7 @@ namespace PrivoRio.Signatures
         /// Vietnamese defaults.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigTextAdvanced(PdfSignatureAppearance sigAppearance, IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, PdfSigner sigConfig)
+        private void SetSigTextAdvanced(PdfSignatureAppearance sigAppearance, IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, Common.PdfSigner sigConfig)
         {
             sigAppearance.SignDate = DateTime.Now;
             string description = "";
@@ -1484,7 +1484,7 @@ namespace PrivoRio.Signatures
         /// from (240,45) to (390,120) on page 1.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigPosition(PdfSignatureAppearance sigAppearance, int oldSigCount, IList<Org.BouncyCastle.X509.X509Certificate> chain, PdfSigner sigConfig)
+        private void SetSigPosition(PdfSignatureAppearance sigAppearance, int oldSigCount, IList<Org.BouncyCastle.X509.X509Certificate> chain, Common.PdfSigner sigConfig)
         {
             string name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
             int nameLength = name.Length;
@@ -1522,7 +1522,7 @@ namespace PrivoRio.Signatures
         /// field is then left with no appearance text.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigTextAndImageBackground(PdfSignatureAppearance sap, IList<Org.BouncyCastle.X509.X509Certificate> chain, PdfSigner sigConfig)
+        private void SetSigTextAndImageBackground(PdfSignatureAppearance sap, IList<Org.BouncyCastle.X509.X509Certificate> chain, Common.PdfSigner sigConfig)
         {
             sap.SetVisibleSignature(new iTextSharp.text.Rectangle(sigConfig.llx, sigConfig.lly, sigConfig.urx, sigConfig.ury), sigConfig.page, null);
             if (!string.IsNullOrEmpty(sigConfig.ImageBase64))
@@ -1659,7 +1659,7 @@ namespace PrivoRio.Signatures
         /// failure. It can also change SigTextSize for the instance.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private BaseFont GetFont(PdfSigner sigConfig)
+        private BaseFont GetFont(Common.PdfSigner sigConfig)
         {
             try
             {
@@ -1835,7 +1835,7 @@ namespace PrivoRio.Signatures
         /// connection retry.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int SignEnotary(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int SignEnotary(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
             if (this.data == null || this.data.Length == 0)
@@ -1924,7 +1924,7 @@ namespace PrivoRio.Signatures
                 reader = new PdfReader(new_data);
                 if (signer == null)
                 {
-                    signer = new PdfSigner();
+                    signer = new Common.PdfSigner();
                 }
                 if(reader != null && signer.page > reader.NumberOfPages)
                 {
@@ -2021,7 +2021,7 @@ namespace PrivoRio.Signatures
                 // Sign, no page clamping is done here.
                 if (signer.sigAllPages)
                 {                    
-                    PdfSigner sigConfig;
+                    Common.PdfSigner sigConfig;
                     sigConfig = signer.Clone();
                     sigConfig.listComment = null;
                     sigConfig.isUseDocumentNumber = false;
@@ -2054,7 +2054,7 @@ namespace PrivoRio.Signatures
                 {
                     for (int i = 0; i < signer.listComment.Count; i++)
                     {
-                        PdfSigner sig = new PdfSigner();
+                        Common.PdfSigner sig = new Common.PdfSigner();
                         int page = signer.listComment[i].page;
                         // A comment page of 0 means the last page of the current document.
                         if(page == 0)
