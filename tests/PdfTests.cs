@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using iTextSharp.text.pdf;
 using Newtonsoft.Json;
+using Security.Tests.Support;
 using PrivoRio;
 using PrivoRio.Common;
 using PrivoRio.Signatures;
@@ -19,42 +20,27 @@ using PdfSigner = PrivoRio.Common.PdfSigner;
 
 namespace Security.Tests
 {
-    public class PdfTests : IDisposable
+    /// <summary>One test CA and signing certificate for all the PDF tests.</summary>
+    public sealed class PdfCertificate : IDisposable
     {
-        static readonly string home = Path.Combine(Path.GetTempPath(), "pdftests-" + Guid.NewGuid().ToString("N"));
-        readonly X509Certificate2 cert = Issue("Pdf Signer");
+        public readonly TestPki Pki = new TestPki();
+        public readonly X509Certificate2 Cert;
 
-        static PdfTests()
+        public PdfCertificate()
         {
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            Cert = Pki.Issue("Pdf Signer");
         }
 
-        public void Dispose() { }
+        public void Dispose() => Pki.Dispose();
+    }
 
-        /// <summary>A self-signed certificate with its key, through a legacy PKCS#12 that Mono reads.</summary>
-        static X509Certificate2 Issue(string cn)
+    public class PdfTests : IClassFixture<PdfCertificate>
+    {
+        readonly X509Certificate2 cert;
+
+        public PdfTests(PdfCertificate certificate)
         {
-            var random = new Org.BouncyCastle.Security.SecureRandom();
-            var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
-            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048));
-            var key = keys.GenerateKeyPair();
-            var gen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
-            var name = new Org.BouncyCastle.Asn1.X509.X509Name("CN=" + cn + ",O=Test");
-            gen.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.Now.Ticks));
-            gen.SetIssuerDN(name);
-            gen.SetSubjectDN(name);
-            gen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            gen.SetNotAfter(DateTime.UtcNow.AddYears(1));
-            gen.SetPublicKey(key.Public);
-            var bc = gen.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WithRSA", key.Private));
-            var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder()
-                .SetKeyAlgorithm(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.PbeWithShaAnd3KeyTripleDesCbc)
-                .SetCertAlgorithm(Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.PbewithShaAnd40BitRC2Cbc).Build();
-            store.SetKeyEntry("key", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(key.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(bc) });
-            var pfx = new MemoryStream();
-            store.Save(pfx, "test".ToCharArray(), random);
-            return new X509Certificate2(pfx.ToArray(), "test", X509KeyStorageFlags.Exportable);
+            cert = certificate.Cert;
         }
 
         static byte[] MakePdf(int pages)
@@ -135,10 +121,11 @@ namespace Security.Tests
             return codes.Any(c => hex.Contains(BitConverter.ToString(c)));
         }
 
-        static bool[] Verify(byte[] pdf)
+        /// <summary>Each signature checked by PdfValidator: valid and its certificate the one signed with.</summary>
+        bool[] Verify(byte[] pdf)
         {
-            var fields = new PdfReader(pdf).AcroFields;
-            return fields.GetSignatureNames().Select(n => fields.VerifySignature(n).Verify()).ToArray();
+            return new PdfValidator().Verify(pdf, false)
+                .Select(r => r.signatureStatus && r.code == VERIFY_RESULT.vefSigSucess && r.thumbprint == cert.Thumbprint).ToArray();
         }
 
         const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
