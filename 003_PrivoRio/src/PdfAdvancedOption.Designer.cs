@@ -11,6 +11,12 @@ namespace PrivoRio
     /// </summary>
     public partial class PdfAdvancedOption
     {
+        /// <summary>Put the signature box in a corner of the page (handlers in PdfAdvancedOption.2.cs).</summary>
+        private RadioButton rbTopLeft;
+        private RadioButton rbTopRight;
+        private RadioButton rbBottomleft;
+        private RadioButton rbBottomRight;
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -60,7 +66,7 @@ namespace PrivoRio
         {
             control.Name = name;
             control.Text = text;
-            if (control is CheckBox || control is Label)
+            if (control is CheckBox || control is RadioButton || control is Label)
             {
                 control.AutoSize = true;
             }
@@ -97,6 +103,10 @@ namespace PrivoRio
             labelCurrentPage = Named(new Label(), "labelCurrentPage", "Page");
             numPage = Named(new NumericUpDown(), "numPage", "");
             checkBoxSigAllPages = Named(new CheckBox(), "checkBoxSigAllPages", "Sign every page");
+            rbTopLeft = Named(new RadioButton(), "rbTopLeft", "Top left");
+            rbTopRight = Named(new RadioButton(), "rbTopRight", "Top right");
+            rbBottomleft = Named(new RadioButton(), "rbBottomleft", "Bottom left");
+            rbBottomRight = Named(new RadioButton(), "rbBottomRight", "Bottom right");
             groupSignatureList = new GroupBox();
             tableLayoutPanel25 = new TableLayoutPanel();
             btAddNewSignature = Named(new Button(), "btAddNewSignature", "Add signature");
@@ -160,7 +170,7 @@ namespace PrivoRio
             cbChucVu.Width = 250;
             tableTsa.Enabled = false;
             Table(tableTsa, "tableTsa", 2, labelTsaUrl, txtTsa, labelTsaUsername, txtUser, labelTsaPass, txtPass);
-            txtTsa.Width = txtUser.Width = txtPass.Width = 250;
+            txtTsa.Width = txtUser.Width = txtPass.Width = 220;
             txtPass.UseSystemPasswordChar = true;
             Group(groupBoxSignAdvanced, "groupBoxSignAdvanced", "Signing options",
                 Table(tableLayoutPanel6, "tableLayoutPanel6", 1, ckVisibleSig, ckEncrypt, checkBoxSigner, checkBoxSigningTime,
@@ -169,7 +179,8 @@ namespace PrivoRio
             // Page and signature boxes
             numPage.Minimum = 1;
             Group(groupSigCoornidate, "groupSigCoornidate", "Signature position",
-                Table(tableLayoutPanel14, "tableLayoutPanel14", 2, labelCurrentPage, numPage, checkBoxSigAllPages));
+                Table(tableLayoutPanel14, "tableLayoutPanel14", 2, labelCurrentPage, numPage,
+                    rbTopLeft, rbTopRight, rbBottomleft, rbBottomRight, checkBoxSigAllPages));
             btAddNewSignature.AutoSize = true;
             Table(tabPanelSignature, "tabPanelSignature", 3);
             Group(groupSignatureList, "groupSignatureList", "Signatures",
@@ -281,6 +292,10 @@ namespace PrivoRio
             cbChucVu.TextChanged += new EventHandler(cbChucVu_TextChanged);
             ckTsa.CheckedChanged += new EventHandler(ckTsa_CheckedChanged);
             numPage.ValueChanged += new EventHandler(numPage_ValueChanged);
+            rbTopLeft.CheckedChanged += new EventHandler(rbTopLeft_CheckedChanged);
+            rbTopRight.CheckedChanged += new EventHandler(rbTopRight_CheckedChanged);
+            rbBottomleft.CheckedChanged += new EventHandler(rbBottomleft_CheckedChanged);
+            rbBottomRight.CheckedChanged += new EventHandler(rbBottomRight_CheckedChanged);
             checkBoxSigAllPages.CheckedChanged += new EventHandler(checkBoxSigAllPages_CheckedChanged);
             btAddNewSignature.Click += new EventHandler(btAddNewSignature_Click);
             comboSig.SelectedIndexChanged += new EventHandler(comboSig_SelectedIndexChanged);
