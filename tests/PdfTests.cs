@@ -136,6 +136,7 @@ namespace Security.Tests
             var signer = SignerFromJson("");
             Assert.True(signer.SigVisible);
             Assert.Equal(300, signer.urx);
+            Assert.False(SignerFromJson(",\"SigVisible\":\"false\"").SigVisible);
 
             Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, signer, out var output));
 
@@ -154,6 +155,10 @@ namespace Security.Tests
             Assert.Equal(new[] { 1, 2, 3 }, Appearances(output).Select(a => a.page).OrderBy(p => p));
             Assert.Equal(new[] { true, true, true }, Verify(output));
             Assert.Equal((int)ERROR.MULTILPE_PAGES_NOT_SET, new Pdf(MakePdf(1)).SignMultiplePages(out _, cert, SignerFromJson("")));
+
+            // "Sign every page" without the dialog.
+            Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(3), cert, SignerFromJson(",\"sigAllPages\":\"true\""), out var everyPage));
+            Assert.Equal(new[] { 1, 2, 3 }, Appearances(everyPage).Select(a => a.page).OrderBy(p => p));
         }
 
         [Fact]
