@@ -1266,7 +1266,7 @@ namespace PrivoRio.Signatures
             if (!File.Exists(FONT))
             {
                 byte[] fontBytes = Resources.times;
-                string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + "_ttf";
+                string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + ".ttf";
                 FileUtils.WriteFileFromByte(fontBytes, fontTmp);
                 FONT = fontTmp;
                 this.fontTmp = fontTmp;
@@ -1469,12 +1469,12 @@ namespace PrivoRio.Signatures
             var font = sap.Layer2Font ?? new iTextSharp.text.Font();
             text = text.Replace("\r", "");
             var columnText = new ColumnText(null);
-            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, textTop, 0, Element.ALIGN_LEFT);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, textTop, font.GetCalculatedLeading(1.2f), Element.ALIGN_LEFT);
             columnText.Go(true);
             float free = columnText.YLine;
             float top = align == Element.ALIGN_MIDDLE ? textTop - free / 2 : align == Element.ALIGN_BOTTOM ? textTop - free : textTop;
             columnText = new ColumnText(layer);
-            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, top, 0, Element.ALIGN_LEFT);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, top, font.GetCalculatedLeading(1.2f), Element.ALIGN_LEFT);
             columnText.Go();
         }
 
@@ -1669,7 +1669,7 @@ namespace PrivoRio.Signatures
                 if (!File.Exists(FONT))
                 {
                     byte[] fontBytes = Resources.times;
-                    string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + "_ttf";
+                    string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + ".ttf";
                     FileUtils.WriteFileFromByte(fontBytes, fontTmp);
                     FONT = fontTmp;
                     this.fontTmp = fontTmp;
