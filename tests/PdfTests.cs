@@ -115,11 +115,27 @@ namespace Security.Tests
             var codes = new List<byte[]> { Encoding.ASCII.GetBytes(text) };
             if (File.Exists(SerifFont))
             {
-                var font = BaseFont.CreateFont(SerifFont, BaseFont.IDENTITY_H, true);
-                codes.Add(text.SelectMany(c => { int g = font.GetCidCode(c); return new[] { (byte)(g >> 8), (byte)g }; }).ToArray());
+                // The glyph codes iText writes for the text in that font, read back from a page that shows it.
+                var doc = new iTextSharp.text.Document();
+                var writer = PdfWriter.GetInstance(doc, new MemoryStream());
+                doc.Open();
+                var cb = writer.DirectContent;
+                cb.BeginText();
+                cb.SetFontAndSize(BaseFont.CreateFont(SerifFont, BaseFont.IDENTITY_H, true), 10);
+                cb.ShowText(text);
+                cb.EndText();
+                var glyphs = new MemoryStream();
+                var operands = new List<PdfObject>();
+                var parser = new PdfContentParser(new PrTokeniser(cb.InternalBuffer.ToByteArray()));
+                while (parser.Parse(operands).Count > 0)
+                    foreach (var str in operands.OfType<PdfString>())
+                        glyphs.Write(str.GetBytes(), 0, str.GetBytes().Length);
+                codes.Add(glyphs.ToArray());
             }
             return codes.Any(c => hex.Contains(BitConverter.ToString(c)));
         }
+
+        const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
 
         /// <summary>Each signature checked by PdfValidator: valid and its certificate the one signed with.</summary>
         bool[] Verify(byte[] pdf)
@@ -127,8 +143,6 @@ namespace Security.Tests
             return new PdfValidator().Verify(pdf, false)
                 .Select(r => r.signatureStatus && r.code == VERIFY_RESULT.vefSigSucess && r.thumbprint == cert.Thumbprint).ToArray();
         }
-
-        const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
 
         [Fact]
         public void SignsWithSignerBuiltFromJsonAndVerifies()
