@@ -460,8 +460,8 @@ namespace PrivoRio.Signatures
                         sig.TsaUsername = signer.TsaUsername;
                         sig.TsaPassword = signer.TsaPassword;
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
-                        // Alignment code 5 is passed to TextAlign unchanged. Comment boxes use 4
-                        // when they are tall.
+                        // Alignment code 5 (Element.ALIGN_MIDDLE) centres the text vertically in the
+                        // box (DrawOnLayer2). Comment boxes use 4, the top, when they are tall.
                         sig.commentTextAlign = 5;
                         result = Sign(reader, sig, chain, certificate, false, out output);
                         if (result == (int)ERROR.CONNECTION_ERR)
