@@ -227,6 +227,7 @@ namespace Security.Tests
                 timer.Stop();
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "dialog left open");
             if (error != null) throw new Exception("in dialog thread", error);
