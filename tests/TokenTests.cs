@@ -21,8 +21,9 @@ namespace Security.Tests
             Directory.CreateDirectory(Path.Combine(dir, "tokens"));
             File.WriteAllText(Path.Combine(dir, "softhsm2.conf"), $"directories.tokendir = {dir}/tokens\nobjectstore.backend = file\n");
             Environment.SetEnvironmentVariable("SOFTHSM2_CONF", Path.Combine(dir, "softhsm2.conf"));
-            // config.cfg of Pkcs11CryptoToken lives under ApplicationData: a fresh one per test.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(dir, "config"));
+            // config.cfg of Pkcs11CryptoToken lives under ApplicationData (the tests' temp home): a fresh one per test.
+            _ = Support.TestPki.StoreHome;
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SignCoreData", "config.cfg"));
         }
 
         public void Dispose()

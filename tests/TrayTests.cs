@@ -21,7 +21,6 @@ namespace Security.Tests
         private const string RegParent = @"SOFTWARE\NORVOVAN Software";
         private const string RegPath = RegParent + @"\NORVOVAN-CA Plugin";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "tray-" + Guid.NewGuid().ToString("N"));
-        private readonly string oldXdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly string oldConfigFile = UpdaterConstant.CONFIG_FILE;
         private readonly string oldUrl = UpdaterConstant.ENPOINT_URL;
         private readonly object oldVersion;
@@ -31,7 +30,7 @@ namespace Security.Tests
         public TrayTests()
         {
             Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
+            _ = Support.TestPki.StoreHome;
             UpdaterConstant.CONFIG_FILE = Path.Combine(dir, "autoupdate.dat");
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegParent))
             {
@@ -54,7 +53,6 @@ namespace Security.Tests
             UpdaterConstant.PROXY = false;
             UpdaterConstant.CONFIG_FILE = oldConfigFile;
             UpdaterConstant.ENPOINT_URL = oldUrl;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldXdg);
             if (!keyExisted)
             {
                 Registry.CurrentUser.DeleteSubKeyTree(parentExisted ? RegPath : RegParent, false);

@@ -13,6 +13,7 @@ namespace Security.Tests
 
         static ScanHome()
         {
+            _ = Support.TestPki.StoreHome;
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
             RuntimeHelpers.RunClassConstructor(typeof(SelnoTra.LanguageOption).TypeHandle);

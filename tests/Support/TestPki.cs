@@ -30,7 +30,8 @@ namespace Security.Tests.Support
     ///       pki.Revoke(other); pki.StartServers();      // OCSP + CRL + CA cert on 127.0.0.1
     ///   }
     /// Mono keeps CurrentUser stores under $XDG_CONFIG_HOME/.mono/certs and reads that path once per
-    /// process, so StoreHome is one temp folder per test process, set before any store is opened.
+    /// process, so StoreHome is one temp folder per test process, set before any store is opened:
+    /// every test that uses ApplicationData reads TestPki.StoreHome first and leaves XDG_CONFIG_HOME as it is.
     /// </summary>
     public sealed class TestPki : IDisposable
     {
