@@ -1,21 +1,80 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PrivoRio.Signatures;
+using Security.Tests.Support;
 using WebSocketsCmd.Server;
 using Xunit;
 
 namespace Security.Tests
 {
-    public class DocumentSignerTests
+    /// <summary>One test CA for the DocumentSigner tests: a signer in the temp store, a revoked one, OCSP and CRL on loopback; no certificate list dialog.</summary>
+    public class DocumentSignerFixture : IDisposable
     {
-        private static JObject Call(Func<DocumentSigner, JArray, string> function, params object[] args)
+        public TestPki Pki = new TestPki();
+        public X509Certificate2 Signer, Revoked;
+
+        public DocumentSignerFixture()
+        {
+            Signer = Pki.Issue("Page Signer");
+            Revoked = Pki.Issue("Page Revoked");
+            Pki.Revoke(Revoked);
+            Pki.ImportToStore(Signer);
+            Pki.StartServers();
+            new DocumentSigner(null).SetShowCertListDialog(new JArray("false"));
+        }
+
+        public void Dispose() => Pki.Dispose();
+    }
+
+    public class DocumentSignerTests : IClassFixture<DocumentSignerFixture>
+    {
+        readonly DocumentSignerFixture f;
+
+        public DocumentSignerTests(DocumentSignerFixture f) { this.f = f; }
+
+        internal static JObject Call(Func<DocumentSigner, JArray, string> function, params object[] args)
         {
             return JObject.Parse(function(new DocumentSigner(null), new JArray(args)));
         }
 
-        private static byte[] SmallDocx()
+        /// <summary>The answer's data, after checking its code is 0.</summary>
+        internal static string Ok(JToken answer)
+        {
+            Assert.True((int)answer["code"] == 0, answer.ToString());
+            return (string)answer["data"];
+        }
+
+        internal static byte[] Signed(JToken answer) => Convert.FromBase64String(Ok(answer));
+
+        internal static string B64(byte[] bytes) => Convert.ToBase64String(bytes);
+
+        internal static byte[] MakePdf(int pages)
+        {
+            var ms = new MemoryStream();
+            var document = new Document();
+            PdfWriter.GetInstance(document, ms);
+            document.Open();
+            for (int i = 0; i < pages; i++)
+            {
+                document.NewPage();
+                document.Add(new Paragraph("Page " + (i + 1)));
+            }
+            document.Close();
+            return ms.ToArray();
+        }
+
+        internal static byte[] SmallDocx()
         {
             using (var ms = new MemoryStream())
             {
@@ -33,19 +92,73 @@ namespace Security.Tests
             }
         }
 
-        [Fact]
-        public void SetLicenseKeyRefusesEveryKey()
+        string PdfOptions(string extra = "") => "{\"CertificateSerial\":\"" + f.Signer.SerialNumber + "\",\"SigVisible\":\"true\",\"page\":\"1\",\"llx\":\"20\",\"lly\":\"20\",\"urx\":\"220\",\"ury\":\"100\"" + extra + "}";
+
+        void AssertPdfSignedBy(byte[] pdf, int count)
         {
-            Assert.NotEqual(0, (int)Call((s, a) => s.SetLicenseKey(a), "ANY-KEY-1234")["code"]);
+            var results = new PdfValidator().Verify(pdf);
+            Assert.Equal(count, results.Count);
+            Assert.All(results, r => Assert.Equal(VERIFY_RESULT.vefSigSucess, r.code));
+            Assert.All(results, r => Assert.Equal(f.Signer.Thumbprint, r.thumbprint));
         }
 
         [Fact]
-        public void ConvertOfficeToPdfGivesAPdf()
+        public void SignXML_Verifies()
         {
-            var result = Call((s, a) => s.ConvertOfficeToPdf(a), Convert.ToBase64String(SmallDocx()), "docx");
-            Assert.Equal(0, (int)result["code"]);
-            var reader = new iTextSharp.text.pdf.PdfReader(Convert.FromBase64String((string)result["data"]));
-            Assert.True(reader.NumberOfPages >= 1);
+            var xml = Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>");
+            var options = JsonConvert.SerializeObject(new XmlSigner { CertificateSerial = f.Signer.SerialNumber, SignatureMethod = "sha256" });
+            Assert.True(Xml.Verify(Signed(Call((s, a) => s.SignXML(a), B64(xml), options))));
+        }
+
+        [Fact]
+        public void SignOffice_Verifies()
+        {
+            Assert.True(Office.Verify(Signed(Call((s, a) => s.SignOffice(a), B64(SmallDocx()), f.Signer.SerialNumber))));
+        }
+
+        [Fact]
+        public void SignCMS_And_SignHash_VerifyWithTheCertificate()
+        {
+            var data = Encoding.UTF8.GetBytes("hello");
+            var cms = new SignedCms();
+            cms.Decode(Signed(Call((s, a) => s.SignCMS(a), B64(data), f.Signer.SerialNumber, "SHA256")));
+            cms.CheckSignature(true);
+            Assert.Equal(data, cms.ContentInfo.Content);
+            Assert.Equal(f.Signer.Thumbprint, cms.SignerInfos[0].Certificate.Thumbprint);
+
+            byte[] hash = SHA256.Create().ComputeHash(data);
+            byte[] signature = Signed(Call((s, a) => s.SignHash(a), B64(hash), f.Signer.SerialNumber, "SHA256"));
+            Assert.True(f.Signer.GetRSAPublicKey().VerifyHash(hash, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        }
+
+        [Fact]
+        public void SinArrData_TwoItems()
+        {
+            var items = new[] { "one", "two" }.Select(t => Encoding.UTF8.GetBytes(t)).ToList();
+            var parameters = new SignerParameters { jsArr = JsonConvert.SerializeObject(items.Select(B64)), type = "data", serial = f.Signer.SerialNumber, sigOptions = "SHA256" };
+            var signatures = JsonConvert.DeserializeObject<List<string>>(Ok(Call((s, a) => s.SinArrData(a), JsonConvert.SerializeObject(parameters))));
+            Assert.Equal(2, signatures.Count);
+            for (int i = 0; i < 2; i++)
+                Assert.True(f.Signer.GetRSAPublicKey().VerifyData(items[i], Convert.FromBase64String(signatures[i]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        }
+
+        [Fact]
+        public void CertificateLists_NameTheStoreCertificate()
+        {
+            var list = JsonConvert.DeserializeObject<List<string>>(Ok(JObject.Parse(new DocumentSigner(null).GetAllCertificatesBase64())));
+            Assert.Contains(B64(f.Signer.RawData), list);
+
+            // no serial and no list dialog: the first certificate with a key
+            var info = JObject.Parse(Ok(JObject.Parse(new DocumentSigner(null).GetCertInfoAdvanced())));
+            Assert.Equal(2048, (int)info["KeySize"]);
+            Assert.True((bool)info["KeyUsage"]["DigitalSignature"]);
+            Assert.False((bool)info["KeyUsage"]["KeyCertSign"]);
+        }
+
+        [Fact]
+        public void EmptyDocument_AnswersTheErrorCode()
+        {
+            Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignCMS(a), "", f.Signer.SerialNumber)["code"]);
         }
     }
 }

@@ -417,7 +417,24 @@ namespace WebSocketsCmd.Server
 
         /// <summary>CLEAR_PIN_CACHE: this program keeps no PIN (each request opens the store afresh), so there is nothing to clear.</summary>
         public string ClearPinCache(JArray args) => ERR_NONE;
-        public string VerifyPdfAdvanced(JArray args) => NotDone();
+        /// <summary>VERIFY_PDF_DETAIL: [Base64 PDF, "true" to check OCSP]; PdfValidatorResponse JSON.</summary>
+        public string VerifyPdfAdvanced(JArray args)
+        {
+            try
+            {
+                return JsonConvert.SerializeObject(new PdfValidatorResponse(0, null, VerifyRequest(args)));
+            }
+            catch (Exception ex)
+            {
+                return JsonConvert.SerializeObject(new PdfValidatorResponse(-1, ex.Message, null));
+            }
+        }
+
+        private static List<VerifyResult> VerifyRequest(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            return new PdfValidator().Verify(FromBase64(Arg(list, 0)), IsTrue(Arg(list, 1)));
+        }
         public string SignArrDataSmartCA(JArray args) => NotDone();
         public string GetCertsSmartCA(JArray args) => NotDone();
         /// <summary>The certificate of Args[0]: a serial of CurrentUser\My, or (base64) the DER itself.</summary>
@@ -519,6 +536,17 @@ namespace WebSocketsCmd.Server
         }
 
         public int CheckToken() => -1;
-        public bool VerifyPdf(JArray args) => false;
+        /// <summary>VERIFY_PDF: as VerifyPdfAdvanced; true when every signature verifies.</summary>
+        public bool VerifyPdf(JArray args)
+        {
+            try
+            {
+                return VerifyRequest(args).All(r => r.code == VERIFY_RESULT.vefSigSucess);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }
