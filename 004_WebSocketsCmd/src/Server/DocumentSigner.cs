@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using PrivoRio.Signatures;
+using PrivoRio.SmartCA;
 using WebSockets.Common;
 
 namespace WebSocketsCmd.Server
@@ -435,8 +436,34 @@ namespace WebSocketsCmd.Server
             List<string> list = JArrayToArray(args);
             return new PdfValidator().Verify(FromBase64(Arg(list, 0)), IsTrue(Arg(list, 1)));
         }
-        public string SignArrDataSmartCA(JArray args) => NotDone();
-        public string GetCertsSmartCA(JArray args) => NotDone();
+        /// <summary>SIGNATURE_RAW_DATA_SMARTCA: [user id, serial, JSON list of SignFile]; the remote service signs the hashes.</summary>
+        public string SignArrDataSmartCA(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            if (Arg(list, 0) == null || Arg(list, 2) == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            try
+            {
+                string message;
+                var signed = SmartCAAPI.SignHash(out message, JsonConvert.DeserializeObject<List<SmartCAModel.SignFile>>(Arg(list, 2)), Arg(list, 0), Arg(list, 1));
+                return signed == null ? CreateJsonResult(-1, "", message) : CreateJsonResult(0, JsonConvert.SerializeObject(signed), null);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+        }
+
+        /// <summary>GET_CERT_SMARTCA: [user id, serial]; the user's certificates at the remote service.</summary>
+        public string GetCertsSmartCA(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            if (Arg(list, 0) == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            var handle = new SmartCAHandle();
+            string certs = Arg(list, 1) == null ? handle.GetCertSmartCAByUid(Arg(list, 0)) : handle.GetCertSmartCAByUid(Arg(list, 0), Arg(list, 1));
+            return certs == null ? CreateJsonResult(-1, "", "No answer from the service") : CreateJsonResult(0, certs, null);
+        }
         /// <summary>The certificate of Args[0]: a serial of CurrentUser\My, or (base64) the DER itself.</summary>
         private static X509Certificate2 CheckedCertificate(List<string> list, bool base64)
         {
