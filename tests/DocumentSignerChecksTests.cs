@@ -1,8 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json.Linq;
 using PrivoRio.Signatures;
+using Security.Tests.Support;
 using WebSocketsCmd.Server;
 using Xunit;
 using static Security.Tests.DocumentSignerTests;
@@ -37,6 +42,46 @@ namespace Security.Tests
             Assert.Equal((int)ValidateStatus.EXPIRED, Code((s, a) => s.CheckValidTimeBase64(a), expired));
             Assert.Equal((int)ValidateStatus.SUCCESS, Code((s, a) => s.CheckValidTimeBase64(a), expired, DateTime.Now.AddYears(-1).AddMonths(-6).ToString("dd/MM/yyyy HH:mm:ss")));
             Assert.Equal((int)ValidateStatus.EXPIRED, Code((s, a) => s.ValidateCertificateBase64(a), expired));
+        }
+
+        [Fact]
+        public void CheckToken_WithoutAndWithASoftHsmToken()
+        {
+            string dir = Path.Combine(f.Pki.Dir, "token");
+            Directory.CreateDirectory(Path.Combine(dir, "tokens"));
+            File.WriteAllText(Path.Combine(dir, "softhsm2.conf"), "directories.tokendir = " + dir + "/tokens\nobjectstore.backend = file\n");
+            Environment.SetEnvironmentVariable("SOFTHSM2_CONF", Path.Combine(dir, "softhsm2.conf"));
+            Process.Start(new ProcessStartInfo("softhsm2-util", "--init-token --free --label signer --pin 1234 --so-pin 5678") { UseShellExecute = false, RedirectStandardOutput = true }).WaitForExit();
+            // the token code loads name + ".dll": each library is copied in under such a name
+            string Library(string path, string name)
+            {
+                File.Copy(path, Path.Combine(dir, name + ".dll"));
+                return Path.Combine(dir, name);
+            }
+            string opensc = Directory.GetDirectories("/usr/lib").Select(d => Path.Combine(d, "opensc-pkcs11.so")).First(File.Exists);
+
+            var signer = new DocumentSigner(null);
+            Assert.Equal(DocumentSigner.ERR_NONE, signer.SetGetCertByPkcs11(new JArray(Library(opensc, "opensc"))));
+            Assert.NotEqual(1, signer.CheckToken());
+            signer.SetGetCertByPkcs11(new JArray(Library("/usr/lib/softhsm/libsofthsm2.so", "softhsm")));
+            Assert.Equal(1, signer.CheckToken());
+        }
+
+        [Fact]
+        public void SmartCA_CertificatesAndSignature()
+        {
+            SmartCAStandIn.Start();
+            var certs = JArray.Parse(Ok(Call((s, a) => s.GetCertsSmartCA(a), SmartCAStandIn.User)));
+            string serial = (string)certs[0]["serial_number"];
+            var cert = new X509Certificate2(Convert.FromBase64String((string)certs[0]["cert_data"]));
+
+            byte[] hash = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("document"));
+            string files = new JArray(new JObject { ["data_to_be_signed"] = B64(hash), ["doc_id"] = "1" }).ToString();
+            var signed = JObject.Parse(Ok(Call((s, a) => s.SignArrDataSmartCA(a), SmartCAStandIn.User, serial, files)));
+            byte[] signature = Convert.FromBase64String((string)signed["signatures"][0]);
+            Assert.True(cert.GetRSAPublicKey().VerifyHash(hash, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+            Assert.Equal(-1, (int)Call((s, a) => s.GetCertsSmartCA(a), SmartCAStandIn.User, "01")["code"]);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using PrivoRio.Signatures;
+using PrivoRio.Token;
 using PrivoRio.SmartCA;
 using WebSockets.Common;
 
@@ -129,8 +130,16 @@ namespace WebSocketsCmd.Server
             return result;
         }
 
+        /// <summary>The certificates listed: those of the USB token when SET_GET_CERT_FROM_USBTOKEN asked so, else those of CurrentUser\My.</summary>
         private static List<X509Certificate2> StoreCertificates()
         {
+            if (getCertFromUsbToken)
+            {
+                var token = new Pkcs11CryptoToken(pkcs11Drivers);
+                if (token.CheckToken() != 1)
+                    return new List<X509Certificate2>();
+                return token.GetObjectCerts(Path.Combine(Environment.SystemDirectory, token.curDllName + ".dll"), token.curSlotID);
+            }
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
             try { return store.Certificates.Cast<X509Certificate2>().ToList(); }
@@ -562,7 +571,11 @@ namespace WebSocketsCmd.Server
             }
         }
 
-        public int CheckToken() => -1;
+        /// <summary>SET_CHECK_TOKEN: 1 when a USB token answers through one of the PKCS#11 libraries, 0 none, -1 failure.</summary>
+        public int CheckToken()
+        {
+            return new Pkcs11CryptoToken(pkcs11Drivers).CheckToken();
+        }
         /// <summary>VERIFY_PDF: as VerifyPdfAdvanced; true when every signature verifies.</summary>
         public bool VerifyPdf(JArray args)
         {
