@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json.Linq;
+using PrivoRio.Common;
 using PrivoRio.Signatures;
 using Security.Tests.Support;
 using WebSocketsCmd.Server;
@@ -42,6 +43,30 @@ namespace Security.Tests
             Assert.Equal((int)ValidateStatus.EXPIRED, Code((s, a) => s.CheckValidTimeBase64(a), expired));
             Assert.Equal((int)ValidateStatus.SUCCESS, Code((s, a) => s.CheckValidTimeBase64(a), expired, DateTime.Now.AddYears(-1).AddMonths(-6).ToString("dd/MM/yyyy HH:mm:ss")));
             Assert.Equal((int)ValidateStatus.EXPIRED, Code((s, a) => s.ValidateCertificateBase64(a), expired));
+        }
+
+        [Fact]
+        public void VerifyPdf_SignedAndChanged()
+        {
+            byte[] signed = Signed(Call((s, a) => s.SignPDF(a), B64(MakePdf(1)), "{\"CertificateSerial\":\"" + f.Signer.SerialNumber + "\"}"));
+            Assert.True(new DocumentSigner(null).VerifyPdf(new JArray(B64(signed))));
+            var detail = JObject.Parse(new DocumentSigner(null).VerifyPdfAdvanced(new JArray(B64(signed), "true")));
+            Assert.Equal(0, (int)detail["code"]);
+            Assert.Equal(f.Signer.Thumbprint, (string)detail["data"][0]["thumbprint"]);
+            Assert.Equal((int)ValidateStatus.GOOD, (int)detail["data"][0]["certStatus"]);
+
+            signed[11] ^= 0x01; // inside the header's binary comment, covered by the signature
+            Assert.False(new DocumentSigner(null).VerifyPdf(new JArray(B64(signed))));
+        }
+
+        [Fact]
+        public void SetLanguage_ChangesTheSetting()
+        {
+            Directory.CreateDirectory(LanguageOption.PATH_LANGUAGE_FOLDER); // made by the installation with the language files
+            Assert.Equal(DocumentSigner.ERR_NONE, new DocumentSigner(null).SetLanguage(new JArray("la_lao")));
+            Assert.Equal("lao", LanguageOption.GetCurrentLanguageSetting());
+            new DocumentSigner(null).SetLanguage(new JArray("en"));
+            Assert.Equal("en", LanguageOption.GetCurrentLanguageSetting());
         }
 
         [Fact]

@@ -103,6 +103,23 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SignPDF_VerifiedByPdfValidator()
+        {
+            var answer = Call((s, a) => s.SignPDF(a), B64(MakePdf(1)), PdfOptions());
+            AssertPdfSignedBy(Signed(answer), 1);
+            Assert.Equal(f.Signer.SerialNumber, (string)answer["serial"]);
+            Assert.Equal(1, (int)answer["signature"]["page"]);
+            Assert.Equal(220, (int)answer["signature"]["urx"]);
+        }
+
+        [Fact]
+        public void SignPDFMutilplePages_OneSignaturePerPage()
+        {
+            var answer = Call((s, a) => s.SignPDFMutilplePages(a), B64(MakePdf(2)), PdfOptions(",\"PagesArray\":[1,2]"));
+            AssertPdfSignedBy(Signed(answer), 2);
+        }
+
+        [Fact]
         public void SignXML_Verifies()
         {
             var xml = Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>");
@@ -143,6 +160,19 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SinArrDataAdvanced_PdfAndXml()
+        {
+            var items = new[]
+            {
+                new ObjData { data = B64(MakePdf(1)), type = "pdf", sigOptions = PdfOptions() },
+                new ObjData { data = B64(Encoding.UTF8.GetBytes("<Doc><A>1</A></Doc>")), type = "xml" }
+            };
+            var answers = JArray.Parse(new DocumentSigner(null).SinArrDataAdvanced(new JArray(JsonConvert.SerializeObject(items), f.Signer.SerialNumber)));
+            AssertPdfSignedBy(Signed(answers[0]), 1);
+            Assert.True(Xml.Verify(Signed(answers[1])));
+        }
+
+        [Fact]
         public void CertificateLists_NameTheStoreCertificate()
         {
             var list = JsonConvert.DeserializeObject<List<string>>(Ok(JObject.Parse(new DocumentSigner(null).GetAllCertificatesBase64())));
@@ -158,6 +188,7 @@ namespace Security.Tests
         [Fact]
         public void EmptyDocument_AnswersTheErrorCode()
         {
+            Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignPDF(a), "", PdfOptions())["code"]);
             Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignCMS(a), "", f.Signer.SerialNumber)["code"]);
         }
     }

@@ -8,7 +8,9 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
+using PrivoRio.Common;
 using PrivoRio.Signatures;
+using PdfSigner = PrivoRio.Common.PdfSigner;
 using PrivoRio.Token;
 using PrivoRio.SmartCA;
 using WebSockets.Common;
@@ -98,6 +100,8 @@ namespace WebSocketsCmd.Server
                 case "xml":
                     code = new Xml(data).Sign(out output, cert, options == null ? null : JsonConvert.DeserializeObject<XmlSigner>(options));
                     break;
+                case "pdf":
+                    return SignPdf(data, options == null ? new PdfSigJSOption() : JsonConvert.DeserializeObject<PdfSigJSOption>(options), cert, false);
                 case "office":
                     code = new Office(data).Sign(out output, cert);
                     break;
@@ -273,7 +277,37 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "xml", Arg(list, 1), cert));
             });
         }
-        public string SignPDF(JArray args) => NotDone();
+        /// <summary>SIGNATURE_DOCUMENT_PDF: [Base64 PDF, PdfSigJSOption JSON]; the option's CertificateSerial picks the certificate, NotaryStep > 0 signs as notary.</summary>
+        public string SignPDF(JArray args) => SignPdfRequest(args, false);
+
+        /// <summary>SIGNATURE_DOCUMENT_PDF_MUTILPLE_PAGES: as SignPDF, on every page of PagesArray.</summary>
+        public string SignPDFMutilplePages(JArray args) => SignPdfRequest(args, true);
+
+        private string SignPdfRequest(JArray args, bool multiplePages)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                PdfSigJSOption options = Arg(list, 1) == null ? new PdfSigJSOption() : JsonConvert.DeserializeObject<PdfSigJSOption>(Arg(list, 1));
+                int code;
+                X509Certificate2 cert = FindCertificate(options.CertificateSerial, out code);
+                return JsonConvert.SerializeObject(SignPdf(FromBase64(Arg(list, 0)), options, cert, multiplePages));
+            });
+        }
+
+        private static PdfDataResponse SignPdf(byte[] data, PdfSigJSOption options, X509Certificate2 cert, bool multiplePages)
+        {
+            PdfSigner signer = PdfCommon.BuildPdfSigOption(options, options.AdvancedCustom);
+            var pdf = new Pdf(data);
+            byte[] output;
+            int code = multiplePages ? pdf.SignMultiplePages(out output, cert, signer)
+                : options.NotaryStep > 0 ? pdf.SignEnotary(out output, cert, signer)
+                : pdf.Sign(out output, cert, signer);
+            DataResponse answer = Answer(code, output, "pdf", cert);
+            var placement = new PdfSignature(signer.page, signer.llx, signer.lly, signer.urx, signer.ury, signer.llx_SoVB, signer.lly_SoVB, signer.urx_SoVB, signer.ury_SoVB,
+                signer.llx_NgayVB, signer.lly_NgayVB, signer.urx_NgayVB, signer.ury_NgayVB);
+            return new PdfDataResponse(answer.code, answer.data, answer.type, answer.error, answer.serial, placement);
+        }
         /// <summary>SIGNATURE_DOCUMENT_OFFICE: [Base64 package, serial].</summary>
         public string SignOffice(JArray args)
         {
@@ -352,8 +386,11 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(items.Select(item => SignOne(FromBase64(item.data), item.type, item.sigOptions, cert)).ToList());
             });
         }
-        public string SignPDFMutilplePages(JArray args) => NotDone();
-        public string ViewValidFile(JArray args) => NotDone();
+        /// <summary>CERT_INFO_AS_BASE64 with two items: [Base64 PDF, ...]; the signature viewer on its own STA thread.</summary>
+        public string ViewValidFile(JArray args)
+        {
+            return OnSta(() => new Pdf().ViewValidFile(Arg(JArrayToArray(args), 0)));
+        }
 
         /// <summary>SET_LICENSE_KEY: the key material to check a licence is not in the program, so every key is refused.</summary>
         public string SetLicenseKey(JArray args)
@@ -361,7 +398,14 @@ namespace WebSocketsCmd.Server
             return CreateJsonResult(-1, "", "License key refused");
         }
 
-        public string SetLanguage(JArray args) => NotDone();
+        /// <summary>SET_LANGUAGE: [language], kept as the default language of the dialogs.</summary>
+        public string SetLanguage(JArray args)
+        {
+            string language = Arg(JArrayToArray(args), 0);
+            if (language == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            return LanguageOption.SetDefault(language) ? ERR_NONE : CreateJsonResult(-1, "", "Language not saved");
+        }
 
         /// <summary>SET_GET_CERT_FROM_USBTOKEN: ["true"|"false"], certificate lists come from the USB token.</summary>
         public string SetGetCertFromUsbToken(JArray args)
