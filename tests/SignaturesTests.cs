@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Packaging;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -49,6 +50,25 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Cms_SignWithStoreCertificate_ListDialogOff()
+        {
+            CertificateHandle.ShowCertListDialog = false;
+            try
+            {
+                var cert = new CertificateHandle().LoadCertificateFromWindowsStore(out int code, false);
+                Assert.Equal((int)ERROR.SUCCESS, code);
+                Assert.True(cert.HasPrivateKey);
+                var cms = new Cms(Encoding.UTF8.GetBytes("hello"));
+                Assert.Equal(0, cms.Sign(out byte[] signed));
+                Assert.True(cms.Verify(signed, DateTime.Now));
+            }
+            finally
+            {
+                CertificateHandle.ShowCertListDialog = true;
+            }
+        }
+
+        [Fact]
         public void Xml_SignThenVerify_TamperedFails()
         {
             var xml = new Xml(Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>"));
@@ -60,6 +80,25 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Office_SignThenVerify()
+        {
+            var docx = new MemoryStream();
+            using (var package = Package.Open(docx, FileMode.Create))
+            {
+                var part = package.CreatePart(new Uri("/word/document.xml", UriKind.Relative), "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
+                using (var w = new StreamWriter(part.GetStream()))
+                    w.Write("<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body/></w:document>");
+                package.CreateRelationship(part.Uri, TargetMode.Internal, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument");
+            }
+            Assert.False(Office.Verify(docx.ToArray()));
+            Assert.Equal(0, new Office(docx.ToArray()).Sign(out byte[] signed, f.Good));
+            Assert.True(Office.Verify(signed));
+            // signing again also signs the first signature, through the origin's relationships
+            Assert.Equal(0, new Office(signed) { DigestAlgrothim = "SHA1" }.Sign(out byte[] twice, f.Good));
+            Assert.True(Office.Verify(twice));
+        }
+
+        [Fact]
         public void PdfValidator_GoodChangedAndRevokedSigner()
         {
             var good = new PdfValidator().Verify(SignPdf(f.Good), true).Single();
@@ -67,6 +106,10 @@ namespace Security.Tests
             Assert.Equal(ValidateStatus.GOOD, good.certStatus);
             Assert.Equal(VERIFY_RESULT.vefSigSucess, good.code);
             Assert.Equal(f.Good.Thumbprint, good.thumbprint);
+            // the signing time is written as yyyyMMddHHmmss+0700
+            var signedAt = DateTime.ParseExact(good.signingTime.Substring(0, 14), "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange((signedAt - DateTime.UtcNow.AddHours(7)).TotalMinutes, -5, 5);
+            Assert.EndsWith("+0700", good.signingTime);
 
             var changed = SignPdf(f.Good);
             changed[11] ^= 0x01; // inside the binary comment of the header, covered by the signature
