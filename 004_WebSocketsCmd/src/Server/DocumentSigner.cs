@@ -31,7 +31,7 @@ namespace WebSocketsCmd.Server
 
         public static List<string> IgnoreListFiles { get; set; }
 
-        /// <summary>Settings of SET_SHOW_CERT_DIALOG, SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program.</summary>
+        /// <summary>Settings of SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program (SET_SHOW_CERT_DIALOG's is CertificateHandle.ShowCertListDialog).</summary>
         private static bool getCertFromUsbToken = false;
         private static string pkcs11Drivers = null;
         private static X509Certificate2 issuerCert = null;
@@ -57,8 +57,6 @@ namespace WebSocketsCmd.Server
         {
             return JsonConvert.SerializeObject(new DataResponse(code, data, null, error, null));
         }
-
-        private static string NotDone() => CreateJsonResult(-1, "", ERR_WRONG_ARGS);
 
         private static string Base64(byte[] bytes) => bytes == null ? "" : Convert.ToBase64String(bytes);
 
@@ -242,13 +240,13 @@ namespace WebSocketsCmd.Server
         /// <summary>CHOOSE_FILE: an open-file dialog; answers a PluginFileInfo (error 0 read, 1 cancelled, 2 unreadable).</summary>
         public string ChooseFile()
         {
-            var info = RunSta(delegate ()
+            return OnSta(delegate ()
             {
                 var result = new PluginFileInfo { error = 1 };
                 using (var dialog = new OpenFileDialog())
                 {
                     if (dialog.ShowDialog() != DialogResult.OK)
-                        return result;
+                        return JsonConvert.SerializeObject(result);
                     result.path = dialog.FileName;
                     try
                     {
@@ -260,9 +258,8 @@ namespace WebSocketsCmd.Server
                         result.error = 2;
                     }
                 }
-                return result;
+                return JsonConvert.SerializeObject(result);
             });
-            return JsonConvert.SerializeObject(info);
         }
 
         /// <summary>SIGNATURE_XML: [Base64 XML, XmlSigner JSON]; XmlSigner.CertificateSerial picks the certificate.</summary>
@@ -277,6 +274,7 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "xml", Arg(list, 1), cert));
             });
         }
+
         /// <summary>SIGNATURE_DOCUMENT_PDF: [Base64 PDF, PdfSigJSOption JSON]; the option's CertificateSerial picks the certificate, NotaryStep > 0 signs as notary.</summary>
         public string SignPDF(JArray args) => SignPdfRequest(args, false);
 
@@ -308,6 +306,7 @@ namespace WebSocketsCmd.Server
                 signer.llx_NgayVB, signer.lly_NgayVB, signer.urx_NgayVB, signer.ury_NgayVB);
             return new PdfDataResponse(answer.code, answer.data, answer.type, answer.error, answer.serial, placement);
         }
+
         /// <summary>SIGNATURE_DOCUMENT_OFFICE: [Base64 package, serial].</summary>
         public string SignOffice(JArray args)
         {
@@ -386,6 +385,7 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(items.Select(item => SignOne(FromBase64(item.data), item.type, item.sigOptions, cert)).ToList());
             });
         }
+
         /// <summary>CERT_INFO_AS_BASE64 with two items: [Base64 PDF, ...]; the signature viewer on its own STA thread.</summary>
         public string ViewValidFile(JArray args)
         {
@@ -471,6 +471,7 @@ namespace WebSocketsCmd.Server
 
         /// <summary>CLEAR_PIN_CACHE: this program keeps no PIN (each request opens the store afresh), so there is nothing to clear.</summary>
         public string ClearPinCache(JArray args) => ERR_NONE;
+
         /// <summary>VERIFY_PDF_DETAIL: [Base64 PDF, "true" to check OCSP]; PdfValidatorResponse JSON.</summary>
         public string VerifyPdfAdvanced(JArray args)
         {
@@ -489,6 +490,7 @@ namespace WebSocketsCmd.Server
             List<string> list = JArrayToArray(args);
             return new PdfValidator().Verify(FromBase64(Arg(list, 0)), IsTrue(Arg(list, 1)));
         }
+
         /// <summary>SIGNATURE_RAW_DATA_SMARTCA: [user id, serial, JSON list of SignFile]; the remote service signs the hashes.</summary>
         public string SignArrDataSmartCA(JArray args)
         {
@@ -517,6 +519,7 @@ namespace WebSocketsCmd.Server
             string certs = Arg(list, 1) == null ? handle.GetCertSmartCAByUid(Arg(list, 0)) : handle.GetCertSmartCAByUid(Arg(list, 0), Arg(list, 1));
             return certs == null ? CreateJsonResult(-1, "", "No answer from the service") : CreateJsonResult(0, certs, null);
         }
+
         /// <summary>The certificate of Args[0]: a serial of CurrentUser\My, or (base64) the DER itself.</summary>
         private static X509Certificate2 CheckedCertificate(List<string> list, bool base64)
         {
@@ -620,6 +623,7 @@ namespace WebSocketsCmd.Server
         {
             return new Pkcs11CryptoToken(pkcs11Drivers).CheckToken();
         }
+
         /// <summary>VERIFY_PDF: as VerifyPdfAdvanced; true when every signature verifies.</summary>
         public bool VerifyPdf(JArray args)
         {
