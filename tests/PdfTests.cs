@@ -115,11 +115,27 @@ namespace Security.Tests
             var codes = new List<byte[]> { Encoding.ASCII.GetBytes(text) };
             if (File.Exists(SerifFont))
             {
-                var font = BaseFont.CreateFont(SerifFont, BaseFont.IDENTITY_H, true);
-                codes.Add(text.SelectMany(c => { int g = font.GetCidCode(c); return new[] { (byte)(g >> 8), (byte)g }; }).ToArray());
+                // The glyph codes iText writes for the text in that font, read back from a page that shows it.
+                var doc = new iTextSharp.text.Document();
+                var writer = PdfWriter.GetInstance(doc, new MemoryStream());
+                doc.Open();
+                var cb = writer.DirectContent;
+                cb.BeginText();
+                cb.SetFontAndSize(BaseFont.CreateFont(SerifFont, BaseFont.IDENTITY_H, true), 10);
+                cb.ShowText(text);
+                cb.EndText();
+                var glyphs = new MemoryStream();
+                var operands = new List<PdfObject>();
+                var parser = new PdfContentParser(new PrTokeniser(cb.InternalBuffer.ToByteArray()));
+                while (parser.Parse(operands).Count > 0)
+                    foreach (var str in operands.OfType<PdfString>())
+                        glyphs.Write(str.GetBytes(), 0, str.GetBytes().Length);
+                codes.Add(glyphs.ToArray());
             }
             return codes.Any(c => hex.Contains(BitConverter.ToString(c)));
         }
+
+        const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
 
         /// <summary>Each signature checked by PdfValidator: valid and its certificate the one signed with.</summary>
         bool[] Verify(byte[] pdf)
@@ -128,14 +144,13 @@ namespace Security.Tests
                 .Select(r => r.signatureStatus && r.code == VERIFY_RESULT.vefSigSucess && r.thumbprint == cert.Thumbprint).ToArray();
         }
 
-        const string SerifFont = "/usr/share/fonts/truetype/dejavu/DejaVuSerif.ttf";
-
         [Fact]
         public void SignsWithSignerBuiltFromJsonAndVerifies()
         {
             var signer = SignerFromJson("");
             Assert.True(signer.SigVisible);
             Assert.Equal(300, signer.urx);
+            Assert.False(SignerFromJson(",\"SigVisible\":\"false\"").SigVisible);
 
             Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, signer, out var output));
 
@@ -154,6 +169,10 @@ namespace Security.Tests
             Assert.Equal(new[] { 1, 2, 3 }, Appearances(output).Select(a => a.page).OrderBy(p => p));
             Assert.Equal(new[] { true, true, true }, Verify(output));
             Assert.Equal((int)ERROR.MULTILPE_PAGES_NOT_SET, new Pdf(MakePdf(1)).SignMultiplePages(out _, cert, SignerFromJson("")));
+
+            // "Sign every page" without the dialog.
+            Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(3), cert, SignerFromJson(",\"sigAllPages\":\"true\""), out var everyPage));
+            Assert.Equal(new[] { 1, 2, 3 }, Appearances(everyPage).Select(a => a.page).OrderBy(p => p));
         }
 
         [Fact]
@@ -208,6 +227,7 @@ namespace Security.Tests
                 timer.Stop();
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "dialog left open");
             if (error != null) throw new Exception("in dialog thread", error);
