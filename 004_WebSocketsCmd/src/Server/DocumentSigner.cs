@@ -8,7 +8,11 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
+using PrivoRio.Common;
 using PrivoRio.Signatures;
+using PdfSigner = PrivoRio.Common.PdfSigner;
+using PrivoRio.Token;
+using PrivoRio.SmartCA;
 using WebSockets.Common;
 
 namespace WebSocketsCmd.Server
@@ -27,7 +31,7 @@ namespace WebSocketsCmd.Server
 
         public static List<string> IgnoreListFiles { get; set; }
 
-        /// <summary>Settings of SET_SHOW_CERT_DIALOG, SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program.</summary>
+        /// <summary>Settings of SET_GET_CERT_FROM_USBTOKEN, SET_GET_CERT_BY_PKCS11 and SET_ISSUER_CERT, kept for the life of the program (SET_SHOW_CERT_DIALOG's is CertificateHandle.ShowCertListDialog).</summary>
         private static bool getCertFromUsbToken = false;
         private static string pkcs11Drivers = null;
         private static X509Certificate2 issuerCert = null;
@@ -53,8 +57,6 @@ namespace WebSocketsCmd.Server
         {
             return JsonConvert.SerializeObject(new DataResponse(code, data, null, error, null));
         }
-
-        private static string NotDone() => CreateJsonResult(-1, "", ERR_WRONG_ARGS);
 
         private static string Base64(byte[] bytes) => bytes == null ? "" : Convert.ToBase64String(bytes);
 
@@ -96,6 +98,8 @@ namespace WebSocketsCmd.Server
                 case "xml":
                     code = new Xml(data).Sign(out output, cert, options == null ? null : JsonConvert.DeserializeObject<XmlSigner>(options));
                     break;
+                case "pdf":
+                    return SignPdf(data, options == null ? new PdfSigJSOption() : JsonConvert.DeserializeObject<PdfSigJSOption>(options), cert, false);
                 case "office":
                     code = new Office(data).Sign(out output, cert);
                     break;
@@ -128,8 +132,16 @@ namespace WebSocketsCmd.Server
             return result;
         }
 
+        /// <summary>The certificates listed: those of the USB token when SET_GET_CERT_FROM_USBTOKEN asked so, else those of CurrentUser\My.</summary>
         private static List<X509Certificate2> StoreCertificates()
         {
+            if (getCertFromUsbToken)
+            {
+                var token = new Pkcs11CryptoToken(pkcs11Drivers);
+                if (token.CheckToken() != 1)
+                    return new List<X509Certificate2>();
+                return token.GetObjectCerts(Path.Combine(Environment.SystemDirectory, token.curDllName + ".dll"), token.curSlotID);
+            }
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
             try { return store.Certificates.Cast<X509Certificate2>().ToList(); }
@@ -228,13 +240,13 @@ namespace WebSocketsCmd.Server
         /// <summary>CHOOSE_FILE: an open-file dialog; answers a PluginFileInfo (error 0 read, 1 cancelled, 2 unreadable).</summary>
         public string ChooseFile()
         {
-            var info = RunSta(delegate ()
+            return OnSta(delegate ()
             {
                 var result = new PluginFileInfo { error = 1 };
                 using (var dialog = new OpenFileDialog())
                 {
                     if (dialog.ShowDialog() != DialogResult.OK)
-                        return result;
+                        return JsonConvert.SerializeObject(result);
                     result.path = dialog.FileName;
                     try
                     {
@@ -246,9 +258,8 @@ namespace WebSocketsCmd.Server
                         result.error = 2;
                     }
                 }
-                return result;
+                return JsonConvert.SerializeObject(result);
             });
-            return JsonConvert.SerializeObject(info);
         }
 
         /// <summary>SIGNATURE_XML: [Base64 XML, XmlSigner JSON]; XmlSigner.CertificateSerial picks the certificate.</summary>
@@ -263,7 +274,39 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(SignOne(FromBase64(Arg(list, 0)), "xml", Arg(list, 1), cert));
             });
         }
-        public string SignPDF(JArray args) => NotDone();
+
+        /// <summary>SIGNATURE_DOCUMENT_PDF: [Base64 PDF, PdfSigJSOption JSON]; the option's CertificateSerial picks the certificate, NotaryStep > 0 signs as notary.</summary>
+        public string SignPDF(JArray args) => SignPdfRequest(args, false);
+
+        /// <summary>SIGNATURE_DOCUMENT_PDF_MUTILPLE_PAGES: as SignPDF, on every page of PagesArray.</summary>
+        public string SignPDFMutilplePages(JArray args) => SignPdfRequest(args, true);
+
+        private string SignPdfRequest(JArray args, bool multiplePages)
+        {
+            return OnSta(delegate ()
+            {
+                List<string> list = JArrayToArray(args);
+                PdfSigJSOption options = Arg(list, 1) == null ? new PdfSigJSOption() : JsonConvert.DeserializeObject<PdfSigJSOption>(Arg(list, 1));
+                int code;
+                X509Certificate2 cert = FindCertificate(options.CertificateSerial, out code);
+                return JsonConvert.SerializeObject(SignPdf(FromBase64(Arg(list, 0)), options, cert, multiplePages));
+            });
+        }
+
+        private static PdfDataResponse SignPdf(byte[] data, PdfSigJSOption options, X509Certificate2 cert, bool multiplePages)
+        {
+            PdfSigner signer = PdfCommon.BuildPdfSigOption(options, options.AdvancedCustom);
+            var pdf = new Pdf(data);
+            byte[] output;
+            int code = multiplePages ? pdf.SignMultiplePages(out output, cert, signer)
+                : options.NotaryStep > 0 ? pdf.SignEnotary(out output, cert, signer)
+                : pdf.Sign(out output, cert, signer);
+            DataResponse answer = Answer(code, output, "pdf", cert);
+            var placement = new PdfSignature(signer.page, signer.llx, signer.lly, signer.urx, signer.ury, signer.llx_SoVB, signer.lly_SoVB, signer.urx_SoVB, signer.ury_SoVB,
+                signer.llx_NgayVB, signer.lly_NgayVB, signer.urx_NgayVB, signer.ury_NgayVB);
+            return new PdfDataResponse(answer.code, answer.data, answer.type, answer.error, answer.serial, placement);
+        }
+
         /// <summary>SIGNATURE_DOCUMENT_OFFICE: [Base64 package, serial].</summary>
         public string SignOffice(JArray args)
         {
@@ -342,8 +385,12 @@ namespace WebSocketsCmd.Server
                 return JsonConvert.SerializeObject(items.Select(item => SignOne(FromBase64(item.data), item.type, item.sigOptions, cert)).ToList());
             });
         }
-        public string SignPDFMutilplePages(JArray args) => NotDone();
-        public string ViewValidFile(JArray args) => NotDone();
+
+        /// <summary>CERT_INFO_AS_BASE64 with two items: [Base64 PDF, ...]; the signature viewer on its own STA thread.</summary>
+        public string ViewValidFile(JArray args)
+        {
+            return OnSta(() => new Pdf().ViewValidFile(Arg(JArrayToArray(args), 0)));
+        }
 
         /// <summary>SET_LICENSE_KEY: the key material to check a licence is not in the program, so every key is refused.</summary>
         public string SetLicenseKey(JArray args)
@@ -351,7 +398,14 @@ namespace WebSocketsCmd.Server
             return CreateJsonResult(-1, "", "License key refused");
         }
 
-        public string SetLanguage(JArray args) => NotDone();
+        /// <summary>SET_LANGUAGE: [language], kept as the default language of the dialogs.</summary>
+        public string SetLanguage(JArray args)
+        {
+            string language = Arg(JArrayToArray(args), 0);
+            if (language == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            return LanguageOption.SetDefault(language) ? ERR_NONE : CreateJsonResult(-1, "", "Language not saved");
+        }
 
         /// <summary>SET_GET_CERT_FROM_USBTOKEN: ["true"|"false"], certificate lists come from the USB token.</summary>
         public string SetGetCertFromUsbToken(JArray args)
@@ -417,9 +471,55 @@ namespace WebSocketsCmd.Server
 
         /// <summary>CLEAR_PIN_CACHE: this program keeps no PIN (each request opens the store afresh), so there is nothing to clear.</summary>
         public string ClearPinCache(JArray args) => ERR_NONE;
-        public string VerifyPdfAdvanced(JArray args) => NotDone();
-        public string SignArrDataSmartCA(JArray args) => NotDone();
-        public string GetCertsSmartCA(JArray args) => NotDone();
+
+        /// <summary>VERIFY_PDF_DETAIL: [Base64 PDF, "true" to check OCSP]; PdfValidatorResponse JSON.</summary>
+        public string VerifyPdfAdvanced(JArray args)
+        {
+            try
+            {
+                return JsonConvert.SerializeObject(new PdfValidatorResponse(0, null, VerifyRequest(args)));
+            }
+            catch (Exception ex)
+            {
+                return JsonConvert.SerializeObject(new PdfValidatorResponse(-1, ex.Message, null));
+            }
+        }
+
+        private static List<VerifyResult> VerifyRequest(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            return new PdfValidator().Verify(FromBase64(Arg(list, 0)), IsTrue(Arg(list, 1)));
+        }
+
+        /// <summary>SIGNATURE_RAW_DATA_SMARTCA: [user id, serial, JSON list of SignFile]; the remote service signs the hashes.</summary>
+        public string SignArrDataSmartCA(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            if (Arg(list, 0) == null || Arg(list, 2) == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            try
+            {
+                string message;
+                var signed = SmartCAAPI.SignHash(out message, JsonConvert.DeserializeObject<List<SmartCAModel.SignFile>>(Arg(list, 2)), Arg(list, 0), Arg(list, 1));
+                return signed == null ? CreateJsonResult(-1, "", message) : CreateJsonResult(0, JsonConvert.SerializeObject(signed), null);
+            }
+            catch (Exception ex)
+            {
+                return CreateJsonResult(-1, "", ex.Message);
+            }
+        }
+
+        /// <summary>GET_CERT_SMARTCA: [user id, serial]; the user's certificates at the remote service.</summary>
+        public string GetCertsSmartCA(JArray args)
+        {
+            List<string> list = JArrayToArray(args);
+            if (Arg(list, 0) == null)
+                return CreateJsonResult(-1, "", ERR_WRONG_ARGS);
+            var handle = new SmartCAHandle();
+            string certs = Arg(list, 1) == null ? handle.GetCertSmartCAByUid(Arg(list, 0)) : handle.GetCertSmartCAByUid(Arg(list, 0), Arg(list, 1));
+            return certs == null ? CreateJsonResult(-1, "", "No answer from the service") : CreateJsonResult(0, certs, null);
+        }
+
         /// <summary>The certificate of Args[0]: a serial of CurrentUser\My, or (base64) the DER itself.</summary>
         private static X509Certificate2 CheckedCertificate(List<string> list, bool base64)
         {
@@ -518,7 +618,23 @@ namespace WebSocketsCmd.Server
             }
         }
 
-        public int CheckToken() => -1;
-        public bool VerifyPdf(JArray args) => false;
+        /// <summary>SET_CHECK_TOKEN: 1 when a USB token answers through one of the PKCS#11 libraries, 0 none, -1 failure.</summary>
+        public int CheckToken()
+        {
+            return new Pkcs11CryptoToken(pkcs11Drivers).CheckToken();
+        }
+
+        /// <summary>VERIFY_PDF: as VerifyPdfAdvanced; true when every signature verifies.</summary>
+        public bool VerifyPdf(JArray args)
+        {
+            try
+            {
+                return VerifyRequest(args).All(r => r.code == VERIFY_RESULT.vefSigSucess);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }
