@@ -9,6 +9,7 @@ using System.Linq;
 using PrivoRio.Common;
 using PrivoRio.Properties;
 using Newtonsoft.Json.Linq;
+using PrivoRio.Token;
 using RestSharp;
 using System.Runtime.CompilerServices;
 using static PrivoRio.Common.CommentUtil;
