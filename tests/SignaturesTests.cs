@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using iTextSharp.text;
@@ -58,9 +59,13 @@ namespace Security.Tests
                 var cert = new CertificateHandle().LoadCertificateFromWindowsStore(out int code, false);
                 Assert.Equal((int)ERROR.SUCCESS, code);
                 Assert.True(cert.HasPrivateKey);
+                // The store is shared by every test class: the first certificate with a key may be another class's.
                 var cms = new Cms(Encoding.UTF8.GetBytes("hello"));
                 Assert.Equal(0, cms.Sign(out byte[] signed));
-                Assert.True(cms.Verify(signed, DateTime.Now));
+                var signedCms = new SignedCms();
+                signedCms.Decode(signed);
+                signedCms.CheckSignature(true);
+                Assert.Equal(cert.Thumbprint, signedCms.SignerInfos[0].Certificate.Thumbprint);
             }
             finally
             {

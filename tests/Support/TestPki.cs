@@ -112,8 +112,9 @@ namespace Security.Tests.Support
         {
             var cer = Path.Combine(Dir, cert.SerialNumber + ".cer");
             File.WriteAllBytes(cer, cert.RawData);
-            Run("certmgr", "-add -c My \"" + cer + "\"");
+            // The key first: a store read between the two steps then never finds the certificate without its key.
             Run("certmgr", "-importKey -c -p " + Password + " My \"" + PfxPath(cert) + "\"");
+            Run("certmgr", "-add -c My \"" + cer + "\"");
         }
 
         /// <summary>
