@@ -100,7 +100,7 @@ namespace PrivoRio.Signatures
         /// output of the step before it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int Sign(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int Sign(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
             // Input checks come first and return before any PdfReader is opened, so the finally
@@ -134,7 +134,7 @@ namespace PrivoRio.Signatures
                 new_data = new MemoryStream(this.data);
                 // Static flag on PdfReader. It lets owner-password-protected files be opened for
                 // stamping, and setting it affects every reader in the process.
-                PdfReader.unethicalreading = true;
+                PdfReader.AllowOpenWithFullPermissions = true;
                 reader = new PdfReader(new_data);
                 if (signer != null)
                 {
@@ -231,12 +231,12 @@ namespace PrivoRio.Signatures
                 {
                     bool retrySign = false;
                     new_data = new MemoryStream(this.data);
-                    PdfReader.unethicalreading = true;
+                    PdfReader.AllowOpenWithFullPermissions = true;
                     reader = new PdfReader(new_data);
                     // Reset on every pass. If no step runs, GENERAL is returned.
                     result = (int)ERROR.GENERAL;
 
-                    if (signer == null) signer = new PdfSigner();
+                    if (signer == null) signer = new Common.PdfSigner();
 
                     // Signs every page with a copy of the main config. Comments, doc number and
                     // send date are cleared on the copy so they are drawn once, after this loop,
@@ -244,11 +244,9 @@ namespace PrivoRio.Signatures
                     if (signer.sigAllPages)
                     {
                         string signOn = signer.signedOn;
-                        // Reads the page count from signer.PdfReader. That reader is only set on
-                        // the advanced-dialog path, so this branch depends on it having been set.
-                        for (int page = 1; page <= signer.PdfReader.NumberOfPages; page++)
+                        for (int page = 1; page <= reader.NumberOfPages; page++)
                         {
-                            PdfSigner sigConfig;
+                            Common.PdfSigner sigConfig;
                             sigConfig = signer.Clone();
                             sigConfig.listComment = null;
                             sigConfig.isUseDocumentNumber = false;
@@ -316,7 +314,7 @@ namespace PrivoRio.Signatures
                     }
                     else if ((signer.AdvancedCustom || signer.AdvancedWithoutDisplay) && signer.SigVisible && signer.listSignature.Count > 0)
                     {
-                        PdfSigner sigConfig;
+                        Common.PdfSigner sigConfig;
                         sigConfig = signer.Clone();
                         sigConfig.listComment = null;
                         sigConfig.isUseDocumentNumber = false;
@@ -406,14 +404,14 @@ namespace PrivoRio.Signatures
                     // anywhere on the page.
                     if (signer != null && signer.isUseDocumentNumber && !string.IsNullOrEmpty(signer.DocNumberText))
                     {
-                        PdfSigner sig;
+                        Common.PdfSigner sig;
                         // The fallback height is the configured box height. It is used if
                         // times.ttf cannot be loaded.
                         float h = signer.DocNumberRec.ury - signer.DocNumberRec.lly;
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.BLACK);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
                             // Text height is ascent minus descent at DocNumberSize, and it is
                             // doubled for padding. For example, an ascent of 8 and a descent of -2
                             // give 10, doubled to 20.
@@ -424,7 +422,7 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        sig = new PdfSigner();
+                        sig = new Common.PdfSigner();
                         sig.isDocNumberComment = true;
                         sig.page = signer.DocNumberRec.page;
                         sig.llx = (int)signer.DocNumberRec.llx;
@@ -462,8 +460,8 @@ namespace PrivoRio.Signatures
                         sig.TsaUsername = signer.TsaUsername;
                         sig.TsaPassword = signer.TsaPassword;
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
-                        // Alignment code 5 is passed to TextAlign unchanged. Comment boxes use 4
-                        // when they are tall.
+                        // Alignment code 5 (Element.ALIGN_MIDDLE) centres the text vertically in the
+                        // box (DrawOnLayer2). Comment boxes use 4, the top, when they are tall.
                         sig.commentTextAlign = 5;
                         result = Sign(reader, sig, chain, certificate, false, out output);
                         if (result == (int)ERROR.CONNECTION_ERR)
@@ -488,12 +486,12 @@ namespace PrivoRio.Signatures
                     // DocNumberSize for its height and text size.
                     if (signer != null && signer.isUseDocSendDate && !string.IsNullOrEmpty(signer.DocSendDateText))
                     {
-                        PdfSigner sig;
+                        Common.PdfSigner sig;
                         float h = signer.DocSendDateRec.ury - signer.DocSendDateRec.lly;
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.BLACK);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
                             h = ft.BaseFont.GetAscentPoint(signer.DocSendDateText, signer.DocNumberSize) - ft.BaseFont.GetDescentPoint(signer.DocSendDateText, signer.DocNumberSize);
                             h = h * 2;
                         }
@@ -501,7 +499,7 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        sig = new PdfSigner();
+                        sig = new Common.PdfSigner();
                         sig.isDateComment = true;
                         sig.page = signer.DocSendDateRec.page;
                         sig.llx = (int)signer.DocSendDateRec.llx;
@@ -574,7 +572,7 @@ namespace PrivoRio.Signatures
                             hText = (int)size.Height;
                             int hPDFTMP = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
                                                             signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
-                            PdfSigner sig = new PdfSigner();
+                            Common.PdfSigner sig = new Common.PdfSigner();
                             sig.page = signer.listComment[i].page;
                             sig.llx = signer.listComment[i].llx;
                             sig.urx = signer.listComment[i].urx;
@@ -675,7 +673,7 @@ namespace PrivoRio.Signatures
                     {
                         PdfStamper stamper = new PdfStamper(reader, ms, '5');
                         PdfWriter writer = stamper.Writer;
-                        writer.SetPdfVersion(PdfWriter.PDF_VERSION_1_5);
+                        writer.SetPdfVersion(PdfWriter.PdfVersion15);
                         writer.CompressionLevel = PdfStream.BEST_COMPRESSION;
                         // RemoveFields removes every existing form field, so the rewritten file no
                         // longer has the signatures it had before.
@@ -721,7 +719,7 @@ namespace PrivoRio.Signatures
         /// returns.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int Sign(PdfReader reader, PdfSigner signer, Org.BouncyCastle.X509.X509Certificate[] chain, X509Certificate2 certificate, bool signAdvanced, out byte[] output)
+        public int Sign(PdfReader reader, Common.PdfSigner signer, Org.BouncyCastle.X509.X509Certificate[] chain, X509Certificate2 certificate, bool signAdvanced, out byte[] output)
         {
             output = null;
             try
@@ -757,11 +755,11 @@ namespace PrivoRio.Signatures
                     }
                     else
                     {
-                        if (signer == null) signer = new PdfSigner();
+                        if (signer == null) signer = new Common.PdfSigner();
                         signer.font = GetFont(signer);
                     }
 
-                    if (signer == null) signer = new PdfSigner();
+                    if (signer == null) signer = new Common.PdfSigner();
 
                     // Exceptions from signing are turned into codes here. A result other than
                     // SIG_CRYPTO_SUCCESS returns without output.
@@ -805,7 +803,7 @@ namespace PrivoRio.Signatures
         /// retries, once per page. Each call starts from the previous output.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int SignMultiplePages(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int SignMultiplePages(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
 
@@ -864,16 +862,16 @@ namespace PrivoRio.Signatures
                 IExternalSignature externalSignature = new X509Certificate2Signature(cert, HashAlgorithm);
                 chain_.Add(bouncyCert.ReadCertificate(cert.RawData));
 
-                ITSAClient tSAClient = null;
+                ITsaClient tSAClient = null;
                 // The timestamp server is used only when tsaUrl is set. Otherwise the signature
                 // has no timestamp token.
                 if (!string.IsNullOrEmpty(tsaUrl))
                 {
-                    tSAClient = new iTextSharp.text.pdf.security.TSAClientBouncyCastle(tsaUrl, tsaUsername, tsaPassword);
+                    tSAClient = new TsaClientBouncyCastle(tsaUrl, tsaUsername, tsaPassword);
                 }
                 // Detached CAdES with no CRL or OCSP and an estimated size of 0, so iText chooses
                 // the size of the signature container.
-                MakeSignature.SignDetached(sigAppearance, externalSignature, chain_, null, null, tSAClient, 0, CryptoStandard.CADES);
+                MakeSignature.SignDetached(sigAppearance, externalSignature, chain_, null, null, tSAClient, 0, CryptoStandard.Cades);
             }
             catch (Exception e)
             {
@@ -977,13 +975,13 @@ namespace PrivoRio.Signatures
         /// everything unchanged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetInfoFromCert(IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, PdfSigner signer)
+        private void GetInfoFromCert(IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             try
             {
                 if (string.IsNullOrEmpty(signer.Signer))
                 {
-                    signer.signedBy = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+                    signer.signedBy = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
                 }
                 else
                 {
@@ -1062,13 +1060,13 @@ namespace PrivoRio.Signatures
         /// Vietnamese defaults.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigTextAdvanced(PdfSignatureAppearance sigAppearance, IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, PdfSigner sigConfig)
+        private void SetSigTextAdvanced(PdfSignatureAppearance sigAppearance, IList<Org.BouncyCastle.X509.X509Certificate> chain, X509Certificate2 certificate, Common.PdfSigner sigConfig)
         {
             sigAppearance.SignDate = DateTime.Now;
             string description = "";
             string content = "";
             string signedBy = "";
-            signedBy = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+            signedBy = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
             DateTime signedOn = sigAppearance.SignDate;
             string labelOfDescription = "Mô tả";
             string labelOfEmail = "Email";
@@ -1268,12 +1266,12 @@ namespace PrivoRio.Signatures
             if (!File.Exists(FONT))
             {
                 byte[] fontBytes = Resources.times;
-                string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + "_ttf";
+                string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + ".ttf";
                 FileUtils.WriteFileFromByte(fontBytes, fontTmp);
                 FONT = fontTmp;
                 this.fontTmp = fontTmp;
             }
-            BaseColor color = BaseColor.BLACK;
+            BaseColor color = BaseColor.Black;
             if (File.Exists(FONT))
             {
                 Utils.LOG(Utils.KEY_CREDENTIALS, "Font exist");
@@ -1373,9 +1371,10 @@ namespace PrivoRio.Signatures
                             else
                             {
                                 sigAppearance.Layer2Text = content;
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                                sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                             }
-                            sigAppearance.TextAlign = sigConfig.commentTextAlign;
+                            // iTextSharp.LGPLv2.Core has no text alignment: the text is drawn on layer 2.
+                            DrawOnLayer2(sigAppearance, null, sigAppearance.Layer2Text, sigConfig.commentTextAlign);
                         }
                         break;
                     }
@@ -1385,13 +1384,9 @@ namespace PrivoRio.Signatures
                         sigAppearance.Layer2Text = content;
                         try
                         {
-                            if (sigConfig.SigType == PDF_SIG_TYPE.ImgAndDescBottom)
+                            if (sigConfig.SigType != PDF_SIG_TYPE.ImgAndDescBottom)
                             {
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION_AND_GRAPHIC;
-                            }
-                            else
-                            {
-                                sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC_AND_DESCRIPTION;
+                                sigAppearance.Render = PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
                             }
                             if (string.IsNullOrEmpty(sigConfig.ImageBase64))
                             {
@@ -1399,17 +1394,21 @@ namespace PrivoRio.Signatures
                             }
                             var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                             sigAppearance.SignatureGraphic = gif;
+                            if (sigConfig.SigType == PDF_SIG_TYPE.ImgAndDescBottom)
+                            {
+                                // No description-and-graphic mode in iTextSharp.LGPLv2.Core: drawn on layer 2.
+                                DrawOnLayer2(sigAppearance, gif, content, Element.ALIGN_TOP);
+                            }
                         }
                         catch (Exception e)
                         {
                             Utils.LOG(Utils.KEY_SIGNATURE, e.Message);
-                            sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                            sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                         }
                         break;
                     }
                 case PDF_SIG_TYPE.ImgOnly:
                     {
-                        sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
                         if (string.IsNullOrEmpty(sigConfig.ImageBase64))
                         {
                             sigConfig.ImageBase64 = ImageBase64Default;                            
@@ -1418,11 +1417,13 @@ namespace PrivoRio.Signatures
                         {
                             var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                             sigAppearance.SignatureGraphic = gif;
+                            // No graphic-only mode in iTextSharp.LGPLv2.Core: the image is drawn on layer 2.
+                            DrawOnLayer2(sigAppearance, gif, null, Element.ALIGN_TOP);
                         }
                         catch (Exception e)
                         {
                             Utils.LOG(Utils.KEY_SIGNATURE, e.Message);
-                            sigAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                            sigAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
                         }
                         break;
                     }
@@ -1441,14 +1442,51 @@ namespace PrivoRio.Signatures
         }
 
         /// <summary>
+        /// Draws on layer 2 what iTextSharp.LGPLv2.Core has no rendering mode for: the image fitted
+        /// in the box (in its upper half when there is text), then the text in the space left, placed
+        /// at its top, middle or bottom by align (Element.ALIGN_MIDDLE, ALIGN_BOTTOM; else top).
+        /// Once layer 2 is drawn here, iText adds no text or image of its own to it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void DrawOnLayer2(PdfSignatureAppearance sap, iTextSharp.text.Image image, string text, int align)
+        {
+            var layer = sap.GetLayer(2);
+            float width = sap.Rect.Width;
+            float height = sap.Rect.Height;
+            float textTop = height;
+            if (image != null)
+            {
+                float imageHeight = string.IsNullOrEmpty(text) ? height : height / 2;
+                image.ScaleToFit(width, imageHeight);
+                image.SetAbsolutePosition((width - image.ScaledWidth) / 2, height - (imageHeight + image.ScaledHeight) / 2);
+                layer.AddImage(image);
+                textTop = height - imageHeight;
+            }
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            var font = sap.Layer2Font ?? new iTextSharp.text.Font();
+            text = text.Replace("\r", "");
+            var columnText = new ColumnText(null);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, textTop, font.GetCalculatedLeading(1.2f), Element.ALIGN_LEFT);
+            columnText.Go(true);
+            float free = columnText.YLine;
+            float top = align == Element.ALIGN_MIDDLE ? textTop - free / 2 : align == Element.ALIGN_BOTTOM ? textTop - free : textTop;
+            columnText = new ColumnText(layer);
+            columnText.SetSimpleColumn(new Phrase(text, font), 2, 0, width - 2, top, font.GetCalculatedLeading(1.2f), Element.ALIGN_LEFT);
+            columnText.Go();
+        }
+
+        /// <summary>
         /// Without a configured rectangle, boxes are tiled five per row, 120 wide apart and 45 high
         /// apart. For example, with 7 existing signatures x is 240 and y is 45, so the box runs
         /// from (240,45) to (390,120) on page 1.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigPosition(PdfSignatureAppearance sigAppearance, int oldSigCount, IList<Org.BouncyCastle.X509.X509Certificate> chain, PdfSigner sigConfig)
+        private void SetSigPosition(PdfSignatureAppearance sigAppearance, int oldSigCount, IList<Org.BouncyCastle.X509.X509Certificate> chain, Common.PdfSigner sigConfig)
         {
-            string name = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+            string name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
             int nameLength = name.Length;
 
             float x = (120 * (oldSigCount % 5));
@@ -1484,14 +1522,14 @@ namespace PrivoRio.Signatures
         /// field is then left with no appearance text.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetSigTextAndImageBackground(PdfSignatureAppearance sap, IList<Org.BouncyCastle.X509.X509Certificate> chain, PdfSigner sigConfig)
+        private void SetSigTextAndImageBackground(PdfSignatureAppearance sap, IList<Org.BouncyCastle.X509.X509Certificate> chain, Common.PdfSigner sigConfig)
         {
             sap.SetVisibleSignature(new iTextSharp.text.Rectangle(sigConfig.llx, sigConfig.lly, sigConfig.urx, sigConfig.ury), sigConfig.page, null);
             if (!string.IsNullOrEmpty(sigConfig.ImageBase64))
             {
                 var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
                 iTextSharp.text.Font font = null;
-                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.BLUE);
+                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.Blue);
                 if (sigConfig.SigTextSize > 0)
                 {
                     font.Size = sigConfig.SigTextSize;
@@ -1546,9 +1584,9 @@ namespace PrivoRio.Signatures
                     TEXT_COLOR_B = b;
                     TEXT_COLOR_G = g;
                 }
-                sap.GetLayer(2).SetRGBColorFill(TEXT_COLOR_R, TEXT_COLOR_G, TEXT_COLOR_B);
+                sap.GetLayer(2).SetRgbColorFill(TEXT_COLOR_R, TEXT_COLOR_G, TEXT_COLOR_B);
                 sap.GetLayer(2).SetFontAndSize(font.BaseFont, font.Size);
-                string name = CertificateInfo.GetSubjectFields(chain[0]).GetField("CN");
+                string name = PdfPkcs7.GetSubjectFields(chain[0]).GetField("CN");
                 var now = sap.SignDate;
                 if (sigConfig != null)
                 {
@@ -1621,7 +1659,7 @@ namespace PrivoRio.Signatures
         /// failure. It can also change SigTextSize for the instance.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private BaseFont GetFont(PdfSigner sigConfig)
+        private BaseFont GetFont(Common.PdfSigner sigConfig)
         {
             try
             {
@@ -1631,7 +1669,7 @@ namespace PrivoRio.Signatures
                 if (!File.Exists(FONT))
                 {
                     byte[] fontBytes = Resources.times;
-                    string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + "_ttf";
+                    string fontTmp = Path.GetTempPath() + Guid.NewGuid().ToString() + ".ttf";
                     FileUtils.WriteFileFromByte(fontBytes, fontTmp);
                     FONT = fontTmp;
                     this.fontTmp = fontTmp;
@@ -1797,7 +1835,7 @@ namespace PrivoRio.Signatures
         /// connection retry.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int SignEnotary(out byte[] output, X509Certificate2 certificate, PdfSigner signer)
+        public int SignEnotary(out byte[] output, X509Certificate2 certificate, Common.PdfSigner signer)
         {
             output = null;
             if (this.data == null || this.data.Length == 0)
@@ -1881,12 +1919,12 @@ namespace PrivoRio.Signatures
             try
             {
                 new_data = new MemoryStream(this.data);
-                PdfReader.unethicalreading = true;
+                PdfReader.AllowOpenWithFullPermissions = true;
 
                 reader = new PdfReader(new_data);
                 if (signer == null)
                 {
-                    signer = new PdfSigner();
+                    signer = new Common.PdfSigner();
                 }
                 if(reader != null && signer.page > reader.NumberOfPages)
                 {
@@ -1983,7 +2021,7 @@ namespace PrivoRio.Signatures
                 // Sign, no page clamping is done here.
                 if (signer.sigAllPages)
                 {                    
-                    PdfSigner sigConfig;
+                    Common.PdfSigner sigConfig;
                     sigConfig = signer.Clone();
                     sigConfig.listComment = null;
                     sigConfig.isUseDocumentNumber = false;
@@ -2016,7 +2054,7 @@ namespace PrivoRio.Signatures
                 {
                     for (int i = 0; i < signer.listComment.Count; i++)
                     {
-                        PdfSigner sig = new PdfSigner();
+                        Common.PdfSigner sig = new Common.PdfSigner();
                         int page = signer.listComment[i].page;
                         // A comment page of 0 means the last page of the current document.
                         if(page == 0)
