@@ -14,13 +14,13 @@ namespace Security.Tests
         [Fact]
         public void LanguageFilesAreListedLoadedAndMadeDefault()
         {
-            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "en.props"), new[] { "# scanner texts", "LANGUAGE_DESC=English", "", "# dialog", "FORM_SCAN_NAME=Scan documents", "", "FORM_SCAN_ADF=Feeder" });
-            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "vi.lang"), new[] { "", "LANGUAGE.NAME=Tieng Viet", "FORM_SCAN_ADF=Khay nap giay" });
+            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "en.props"), new[] { "# scanner texts", "LANGUAGE_DESC=English", "FORM_SCAN_NAME=Scan documents", "FORM_SCAN_ADF=Feeder" });
+            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "vi.props"), new[] { "LANGUAGE_DESC=Tieng Viet", "FORM_SCAN_ADF=Khay nap giay" });
             try
             {
                 LanguageOption language = new LanguageOption();
                 Assert.EndsWith("en.props", language.LANGUAGE_LIST["English"]);
-                Assert.EndsWith("vi.lang", language.LANGUAGE_LIST["Tieng Viet"]);
+                Assert.EndsWith("vi.props", language.LANGUAGE_LIST["Tieng Viet"]);
 
                 Assert.True(language.SetDefault("en"));
                 language = new LanguageOption();
@@ -35,7 +35,7 @@ namespace Security.Tests
             {
                 File.Delete(Path.Combine(ScanHome.LanguageFolder, "idx.ini"));
                 File.Delete(Path.Combine(ScanHome.LanguageFolder, "en.props"));
-                File.Delete(Path.Combine(ScanHome.LanguageFolder, "vi.lang"));
+                File.Delete(Path.Combine(ScanHome.LanguageFolder, "vi.props"));
             }
         }
     }
