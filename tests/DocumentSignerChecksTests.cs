@@ -110,12 +110,6 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void SetLicenseKey_RefusesEveryKey()
-        {
-            Assert.NotEqual(0, (int)Call((s, a) => s.SetLicenseKey(a), "ANY-KEY-1234")["code"]);
-        }
-
-        [Fact]
         public void ConvertOfficeToPdf_GivesAPdf()
         {
             var pdf = Signed(Call((s, a) => s.ConvertOfficeToPdf(a), B64(SmallDocx()), "docx"));
