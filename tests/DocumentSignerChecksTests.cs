@@ -27,8 +27,8 @@ namespace Security.Tests
         [Fact]
         public void OcspAndCrl_GoodAndRevoked()
         {
-            string good = B64(f.Signer.RawData), revoked = B64(f.Revoked.RawData);
-            Assert.Equal((int)ValidateStatus.GOOD, Code((s, a) => s.CheckOCSP(a), f.Signer.SerialNumber));
+            string good = B64(f.Good.RawData), revoked = B64(f.Revoked.RawData);
+            Assert.Equal((int)ValidateStatus.GOOD, Code((s, a) => s.CheckOCSP(a), f.Good.SerialNumber));
             Assert.Equal((int)ValidateStatus.REVOKED, Code((s, a) => s.CheckOCSPBase64(a), revoked));
             Assert.Equal((int)ValidateStatus.GOOD, Code((s, a) => s.CheckCRLBase64(a), good));
             Assert.Equal((int)ValidateStatus.REVOKED, Code((s, a) => s.CheckCRLBase64(a), revoked, "", f.Pki.CrlUrl));
@@ -48,11 +48,11 @@ namespace Security.Tests
         [Fact]
         public void VerifyPdf_SignedAndChanged()
         {
-            byte[] signed = Signed(Call((s, a) => s.SignPDF(a), B64(MakePdf(1)), "{\"CertificateSerial\":\"" + f.Signer.SerialNumber + "\"}"));
+            byte[] signed = Signed(Call((s, a) => s.SignPDF(a), B64(MakePdf(1)), "{\"CertificateSerial\":\"" + f.Good.SerialNumber + "\"}"));
             Assert.True(new DocumentSigner(null).VerifyPdf(new JArray(B64(signed))));
             var detail = JObject.Parse(new DocumentSigner(null).VerifyPdfAdvanced(new JArray(B64(signed), "true")));
             Assert.Equal(0, (int)detail["code"]);
-            Assert.Equal(f.Signer.Thumbprint, (string)detail["data"][0]["thumbprint"]);
+            Assert.Equal(f.Good.Thumbprint, (string)detail["data"][0]["thumbprint"]);
             Assert.Equal((int)ValidateStatus.GOOD, (int)detail["data"][0]["certStatus"]);
 
             signed[11] ^= 0x01; // inside the header's binary comment, covered by the signature

@@ -18,23 +18,13 @@ using Xunit;
 
 namespace Security.Tests
 {
-    /// <summary>One test CA for the DocumentSigner tests: a signer in the temp store, a revoked one, OCSP and CRL on loopback; no certificate list dialog.</summary>
-    public class DocumentSignerFixture : IDisposable
+    /// <summary>SignaturesFixture's CA (signer Good in the temp store, a revoked one, OCSP and CRL on loopback), with no certificate list dialog.</summary>
+    public class DocumentSignerFixture : SignaturesFixture
     {
-        public TestPki Pki = new TestPki();
-        public X509Certificate2 Signer, Revoked;
-
         public DocumentSignerFixture()
         {
-            Signer = Pki.Issue("Page Signer");
-            Revoked = Pki.Issue("Page Revoked");
-            Pki.Revoke(Revoked);
-            Pki.ImportToStore(Signer);
-            Pki.StartServers();
             new DocumentSigner(null).SetShowCertListDialog(new JArray("false"));
         }
-
-        public void Dispose() => Pki.Dispose();
     }
 
     public class DocumentSignerTests : IClassFixture<DocumentSignerFixture>
@@ -92,14 +82,14 @@ namespace Security.Tests
             }
         }
 
-        string PdfOptions(string extra = "") => "{\"CertificateSerial\":\"" + f.Signer.SerialNumber + "\",\"SigVisible\":\"true\",\"page\":\"1\",\"llx\":\"20\",\"lly\":\"20\",\"urx\":\"220\",\"ury\":\"100\"" + extra + "}";
+        string PdfOptions(string extra = "") => "{\"CertificateSerial\":\"" + f.Good.SerialNumber + "\",\"SigVisible\":\"true\",\"page\":\"1\",\"llx\":\"20\",\"lly\":\"20\",\"urx\":\"220\",\"ury\":\"100\"" + extra + "}";
 
         void AssertPdfSignedBy(byte[] pdf, int count)
         {
             var results = new PdfValidator().Verify(pdf);
             Assert.Equal(count, results.Count);
             Assert.All(results, r => Assert.Equal(VERIFY_RESULT.vefSigSucess, r.code));
-            Assert.All(results, r => Assert.Equal(f.Signer.Thumbprint, r.thumbprint));
+            Assert.All(results, r => Assert.Equal(f.Good.Thumbprint, r.thumbprint));
         }
 
         [Fact]
@@ -107,7 +97,7 @@ namespace Security.Tests
         {
             var answer = Call((s, a) => s.SignPDF(a), B64(MakePdf(1)), PdfOptions());
             AssertPdfSignedBy(Signed(answer), 1);
-            Assert.Equal(f.Signer.SerialNumber, (string)answer["serial"]);
+            Assert.Equal(f.Good.SerialNumber, (string)answer["serial"]);
             Assert.Equal(1, (int)answer["signature"]["page"]);
             Assert.Equal(220, (int)answer["signature"]["urx"]);
         }
@@ -123,14 +113,14 @@ namespace Security.Tests
         public void SignXML_Verifies()
         {
             var xml = Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>");
-            var options = JsonConvert.SerializeObject(new XmlSigner { CertificateSerial = f.Signer.SerialNumber, SignatureMethod = "sha256" });
+            var options = JsonConvert.SerializeObject(new XmlSigner { CertificateSerial = f.Good.SerialNumber, SignatureMethod = "sha256" });
             Assert.True(Xml.Verify(Signed(Call((s, a) => s.SignXML(a), B64(xml), options))));
         }
 
         [Fact]
         public void SignOffice_Verifies()
         {
-            Assert.True(Office.Verify(Signed(Call((s, a) => s.SignOffice(a), B64(SmallDocx()), f.Signer.SerialNumber))));
+            Assert.True(Office.Verify(Signed(Call((s, a) => s.SignOffice(a), B64(SmallDocx()), f.Good.SerialNumber))));
         }
 
         [Fact]
@@ -138,25 +128,25 @@ namespace Security.Tests
         {
             var data = Encoding.UTF8.GetBytes("hello");
             var cms = new SignedCms();
-            cms.Decode(Signed(Call((s, a) => s.SignCMS(a), B64(data), f.Signer.SerialNumber, "SHA256")));
+            cms.Decode(Signed(Call((s, a) => s.SignCMS(a), B64(data), f.Good.SerialNumber, "SHA256")));
             cms.CheckSignature(true);
             Assert.Equal(data, cms.ContentInfo.Content);
-            Assert.Equal(f.Signer.Thumbprint, cms.SignerInfos[0].Certificate.Thumbprint);
+            Assert.Equal(f.Good.Thumbprint, cms.SignerInfos[0].Certificate.Thumbprint);
 
             byte[] hash = SHA256.Create().ComputeHash(data);
-            byte[] signature = Signed(Call((s, a) => s.SignHash(a), B64(hash), f.Signer.SerialNumber, "SHA256"));
-            Assert.True(f.Signer.GetRSAPublicKey().VerifyHash(hash, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+            byte[] signature = Signed(Call((s, a) => s.SignHash(a), B64(hash), f.Good.SerialNumber, "SHA256"));
+            Assert.True(f.Good.GetRSAPublicKey().VerifyHash(hash, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         }
 
         [Fact]
         public void SinArrData_TwoItems()
         {
             var items = new[] { "one", "two" }.Select(t => Encoding.UTF8.GetBytes(t)).ToList();
-            var parameters = new SignerParameters { jsArr = JsonConvert.SerializeObject(items.Select(B64)), type = "data", serial = f.Signer.SerialNumber, sigOptions = "SHA256" };
+            var parameters = new SignerParameters { jsArr = JsonConvert.SerializeObject(items.Select(B64)), type = "data", serial = f.Good.SerialNumber, sigOptions = "SHA256" };
             var signatures = JsonConvert.DeserializeObject<List<string>>(Ok(Call((s, a) => s.SinArrData(a), JsonConvert.SerializeObject(parameters))));
             Assert.Equal(2, signatures.Count);
             for (int i = 0; i < 2; i++)
-                Assert.True(f.Signer.GetRSAPublicKey().VerifyData(items[i], Convert.FromBase64String(signatures[i]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+                Assert.True(f.Good.GetRSAPublicKey().VerifyData(items[i], Convert.FromBase64String(signatures[i]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         }
 
         [Fact]
@@ -167,7 +157,7 @@ namespace Security.Tests
                 new ObjData { data = B64(MakePdf(1)), type = "pdf", sigOptions = PdfOptions() },
                 new ObjData { data = B64(Encoding.UTF8.GetBytes("<Doc><A>1</A></Doc>")), type = "xml" }
             };
-            var answers = JArray.Parse(new DocumentSigner(null).SinArrDataAdvanced(new JArray(JsonConvert.SerializeObject(items), f.Signer.SerialNumber)));
+            var answers = JArray.Parse(new DocumentSigner(null).SinArrDataAdvanced(new JArray(JsonConvert.SerializeObject(items), f.Good.SerialNumber)));
             AssertPdfSignedBy(Signed(answers[0]), 1);
             Assert.True(Xml.Verify(Signed(answers[1])));
         }
@@ -176,7 +166,7 @@ namespace Security.Tests
         public void CertificateLists_NameTheStoreCertificate()
         {
             var list = JsonConvert.DeserializeObject<List<string>>(Ok(JObject.Parse(new DocumentSigner(null).GetAllCertificatesBase64())));
-            Assert.Contains(B64(f.Signer.RawData), list);
+            Assert.Contains(B64(f.Good.RawData), list);
 
             // no serial and no list dialog: the first certificate with a key
             var info = JObject.Parse(Ok(JObject.Parse(new DocumentSigner(null).GetCertInfoAdvanced())));
@@ -189,7 +179,7 @@ namespace Security.Tests
         public void EmptyDocument_AnswersTheErrorCode()
         {
             Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignPDF(a), "", PdfOptions())["code"]);
-            Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignCMS(a), "", f.Signer.SerialNumber)["code"]);
+            Assert.Equal((int)ERROR.NULL_OR_EMPTY_FILE, (int)Call((s, a) => s.SignCMS(a), "", f.Good.SerialNumber)["code"]);
         }
     }
 }
