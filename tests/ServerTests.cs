@@ -31,6 +31,7 @@ namespace Security.Tests
 
         public ServerTests()
         {
+            _ = Support.TestPki.StoreHome; // the logs go to the temp home
             Assembly program = typeof(WebSocketsCmd.Program).Assembly;
             _logger = (IWebSocketLogger)Activator.CreateInstance(program.GetType("WebSocketsCmd.WebSocketLogger"), true);
             _factory = (IServiceFactory)Activator.CreateInstance(program.GetType("WebSocketsCmd.Server.ServiceFactory"),
