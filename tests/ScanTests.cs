@@ -40,7 +40,6 @@ namespace Security.Tests
         [Fact]
         public void MainFormScansTheFeederIntoOnePdf()
         {
-            Environment.SetEnvironmentVariable("TWAIN_FEEDER_PAGES", "2");
             MainForm form = RunDialog(delegate (MainForm f)
             {
                 ((CheckBox)f.Controls["checkBoxADF"]).Checked = true;

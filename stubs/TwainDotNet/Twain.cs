@@ -2,7 +2,7 @@
 // document feeder, holding only the members SelnoTra's MainForm calls. StartScanning hands over
 // blank white A4 pages (100 dpi) through TransferImage, one per side, then raises
 // ScanningComplete, as a TWAIN source does through the window's message loop.
-// The feeder holds TWAIN_FEEDER_PAGES sheets (default 2); without the feeder one sheet is scanned.
+// The feeder holds two sheets; without the feeder one sheet is scanned.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -58,11 +58,7 @@ namespace TwainDotNet
 
         public void StartScanning(ScanSettings settings)
         {
-            int sheets = 1;
-            if (settings.UseDocumentFeeder && !int.TryParse(Environment.GetEnvironmentVariable("TWAIN_FEEDER_PAGES"), out sheets))
-            {
-                sheets = 2;
-            }
+            int sheets = settings.UseDocumentFeeder ? 2 : 1;
             int sides = settings.UseDuplex ? 2 : 1;
             messageHook.Window.BeginInvoke(new MethodInvoker(delegate
             {
