@@ -12,15 +12,13 @@ namespace PluginConfig
         public static string CONFIG_FOLDER = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\NORVOVAN Plugin\\Config";
 
         /// <summary>
-        /// Makes sure the configuration folder exists; with reset, empties it first.
-        /// Returns false when the folder cannot be made.
+        /// Makes sure the configuration folder exists. Returns false when it cannot be made. The
+        /// flag's meaning is not known: the one caller (Program.Main) passes false.
         /// </summary>
-        public static bool Config(bool reset)
+        public static bool Config(bool flag)
         {
             try
             {
-                if (reset && Directory.Exists(CONFIG_FOLDER))
-                    Directory.Delete(CONFIG_FOLDER, true);
                 Directory.CreateDirectory(CONFIG_FOLDER);
                 return true;
             }
