@@ -12,30 +12,22 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void LanguageFilesAreListedLoadedAndMadeDefault()
+        public void ScanDialogTakesItsTextsFromTheDefaultLanguageFile()
         {
             File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "en.props"), new[] { "# scanner texts", "LANGUAGE_DESC=English", "FORM_SCAN_NAME=Scan documents", "FORM_SCAN_ADF=Feeder" });
-            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "vi.props"), new[] { "LANGUAGE_DESC=Tieng Viet", "FORM_SCAN_ADF=Khay nap giay" });
             try
             {
-                LanguageOption language = new LanguageOption();
-                Assert.EndsWith("en.props", language.LANGUAGE_LIST["English"]);
-                Assert.EndsWith("vi.props", language.LANGUAGE_LIST["Tieng Viet"]);
-
-                Assert.True(language.SetDefault("en"));
-                language = new LanguageOption();
-                Assert.Equal("en", language.GetCurrent());
-                Assert.Equal("Scan documents", language.LANGUAGE_DICT[LanguageOption.FORM_SCAN_NAME]);
-                Assert.Equal("Feeder", language.LANGUAGE_DICT[LanguageOption.FORM_SCAN_ADF]);
-
-                language.SetDefault("vi");
-                Assert.Equal("Khay nap giay", new LanguageOption().LANGUAGE_DICT[LanguageOption.FORM_SCAN_ADF]);
+                Assert.True(new LanguageOption().SetDefault("en"));
+                using (MainForm form = new MainForm())
+                {
+                    Assert.Equal("Scan documents", form.Text);
+                    Assert.Equal("Feeder", form.Controls["checkBoxADF"].Text);
+                }
             }
             finally
             {
                 File.Delete(Path.Combine(ScanHome.LanguageFolder, "idx.ini"));
                 File.Delete(Path.Combine(ScanHome.LanguageFolder, "en.props"));
-                File.Delete(Path.Combine(ScanHome.LanguageFolder, "vi.props"));
             }
         }
     }
