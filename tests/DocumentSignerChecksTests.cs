@@ -65,7 +65,7 @@ namespace Security.Tests
             Directory.CreateDirectory(LanguageOption.PATH_LANGUAGE_FOLDER); // made by the installation with the language files
             Assert.Equal(DocumentSigner.ERR_NONE, new DocumentSigner(null).SetLanguage(new JArray("la_lao")));
             Assert.Equal("lao", LanguageOption.GetCurrentLanguageSetting());
-            new DocumentSigner(null).SetLanguage(new JArray("en")); // back to the default for the other tests
+            File.Delete(Path.Combine(LanguageOption.PATH_LANGUAGE_FOLDER, LanguageOption.LANGUAGE_DEFAULT_FILE)); // back to the default
         }
 
         [Fact]
