@@ -743,8 +743,7 @@ namespace PrivoRio
                     Directory.CreateDirectory(folderDNTN_Local);
                 }
 
-                // There is one file per certificate serial, overwritten on each Apply, where
-                // PdfCommon.GetConfigFromFile reads it.
+                // There is one file per certificate serial, overwritten on each Apply.
                 Common.FileUtils.WriteFileFromByte(Encoding.UTF8.GetBytes(json), folderDNTN_Local + "\\pdf-sig-param-" + _serial + ".config");
               
             }
