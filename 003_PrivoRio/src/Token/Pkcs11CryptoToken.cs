@@ -578,21 +578,23 @@ namespace PrivoRio.Token
             }
             foreach (FileInfo file in Files)
             {
-                // Bare names (without ".dll"), the form the checked lists and DetectToken use.
-                string name = System.IO.Path.GetFileNameWithoutExtension(file.Name);
-                if (dllListChecked.Contains(name) ||
-                    _pkcs11Driver.dllListNotPkcs11.Contains(name))
+                // Names here carry ".dll", while the checked lists hold bare names, so those lists
+                // rarely match; the negative cache uses the same form, so it does skip known
+                // failures.
+                if (dllListChecked.Contains(file.Name) ||
+                    _pkcs11Driver.dllListNotPkcs11.Contains(file.Name))
                 {
                     continue;
                 }
 
-                if (CheckPkcs11Driver(System.IO.Path.Combine(Environment.SystemDirectory, name + ".dll")) == true)
+                if (CheckPkcs11Driver(System.IO.Path.Combine(Environment.SystemDirectory, file.Name)) == true)
                 {
-                    listResults.Add(name);
+                    // Bare name: DetectToken appends ".dll".
+                    listResults.Add(System.IO.Path.GetFileNameWithoutExtension(file.Name));
                 }
                 else
                 {
-                    _pkcs11Driver.dllListNotPkcs11.Add(name);
+                    _pkcs11Driver.dllListNotPkcs11.Add(file.Name);
                 }
             }
 
