@@ -10,10 +10,6 @@ namespace PrivoRio.Signatures
         /// </summary>
         protected static string Name = "Signatures";
 
-        public Data()
-        {
-        }
-
         /// <summary>
         /// Signs the held data with the certificate chosen from the store; null when nothing was signed.
         /// </summary>
