@@ -107,12 +107,12 @@ namespace PrivoRio.Signatures
         }
 
         /// <summary>
-        /// Reads the dates the page sends: "dd/MM/yyyy HH:mm:ss", "HH:mm:ss dd/MM/yyyy" or "dd/MM/yyyy",
+        /// Reads the dates the page sends: "dd/MM/yyyy HH:mm:ss" or "HH:mm:ss dd/MM/yyyy",
         /// local time, given back in UTC as the revocation times it is compared with.
         /// </summary>
         public static DateTime ConverStringToDate(string date)
         {
-            return DateTime.ParseExact(date.Trim(), new[] { "dd/MM/yyyy HH:mm:ss", "HH:mm:ss dd/MM/yyyy", "dd/MM/yyyy" },
+            return DateTime.ParseExact(date.Trim(), new[] { "dd/MM/yyyy HH:mm:ss", "HH:mm:ss dd/MM/yyyy" },
                 CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal);
         }
 
