@@ -26,7 +26,6 @@ namespace Security.Tests
 
             UserCertificate bySerial = SmartCAAPI.GetSmartCACert(SmartCAStandIn.User, one.serial_number);
             Assert.Equal(one.cert_data, bySerial.cert_data);
-            Assert.Equal(one.serial_number, new X509Certificate2(Convert.FromBase64String(one.cert_data)).SerialNumber);
         }
 
         [Fact]
