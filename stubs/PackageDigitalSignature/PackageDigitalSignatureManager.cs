@@ -60,8 +60,8 @@ namespace PrivoRio.Signatures
 
         public CertificateEmbeddingOption CertificateOption { get; set; } = CertificateEmbeddingOption.InCertificatePart;
 
-        /// <summary>Digest method URI of every reference.</summary>
-        public string HashAlgorithm { get; set; } = SignedXml.XmlDsigSHA1Url;
+        /// <summary>Digest method URI of every reference; SHA-256 unless set, as in .NET Framework 4.7.1 and later.</summary>
+        public string HashAlgorithm { get; set; } = "http://www.w3.org/2001/04/xmlenc#sha256";
 
         /// <summary>Format of the signing time written in the package object.</summary>
         public string TimeFormat { get; set; } = "yyyy-MM-ddTHH:mm:ss.fffzzz";
@@ -83,13 +83,13 @@ namespace PrivoRio.Signatures
             foreach (Uri uri in parts ?? Enumerable.Empty<Uri>())
             {
                 PackagePart part = package.GetPart(uri);
-                manifest.AppendChild(ManifestReference(doc, uri.OriginalString + "?ContentType=" + part.ContentType, PartDigest(part), null));
+                manifest.AppendChild(ManifestReference(doc, uri.OriginalString + "?ContentType=" + part.ContentType, PartDigest(part, HashAlgorithm), null));
             }
             foreach (var bySource in (relationshipSelectors ?? Enumerable.Empty<PackageRelationshipSelector>()).GroupBy(s => s.SourceUri))
             {
                 var ids = bySource.Select(s => s.SelectionCriteria).ToList();
                 Uri rels = PackUriHelper.GetRelationshipPartUri(bySource.Key);
-                manifest.AppendChild(ManifestReference(doc, rels.OriginalString, RelationshipsDigest(bySource.Key, ids), ids));
+                manifest.AppendChild(ManifestReference(doc, rels.OriginalString, RelationshipsDigest(bySource.Key, ids, HashAlgorithm), ids));
             }
             XmlElement time = doc.CreateElement("SignatureProperties", SignedXml.XmlDsigNamespaceUrl);
             XmlElement property = (XmlElement)time.AppendChild(doc.CreateElement("SignatureProperty", SignedXml.XmlDsigNamespaceUrl));
@@ -158,15 +158,16 @@ namespace PrivoRio.Signatures
             {
                 string uri = reference.GetAttribute("URI");
                 string digest = reference.SelectSingleNode("ds:DigestValue", ns).InnerText;
+                string method = ((XmlElement)reference.SelectSingleNode("ds:DigestMethod", ns)).GetAttribute("Algorithm");
                 var ids = reference.SelectNodes(".//opc:RelationshipReference", ns).Cast<XmlElement>().Select(e => e.GetAttribute("SourceId")).ToList();
                 string path = uri.Split('?')[0];
                 Uri partUri = new Uri(path, UriKind.Relative);
                 string actual;
                 int rels = path.LastIndexOf("/_rels/");
                 if (ids.Count > 0)
-                    actual = RelationshipsDigest(new Uri(path.Substring(0, rels) + "/" + path.Substring(rels + 7, path.Length - rels - 12), UriKind.Relative), ids);
+                    actual = RelationshipsDigest(new Uri(path.Substring(0, rels) + "/" + path.Substring(rels + 7, path.Length - rels - 12), UriKind.Relative), ids, method);
                 else if (package.PartExists(partUri))
-                    actual = PartDigest(package.GetPart(partUri));
+                    actual = PartDigest(package.GetPart(partUri), method);
                 else
                     return System.IO.Packaging.VerifyResult.ReferenceNotFound;
                 if (actual != digest) return System.IO.Packaging.VerifyResult.InvalidSignature;
@@ -192,15 +193,15 @@ namespace PrivoRio.Signatures
             return reference;
         }
 
-        string PartDigest(PackagePart part)
+        string PartDigest(PackagePart part, string algorithm)
         {
             using (var stream = part.GetStream(FileMode.Open, FileAccess.Read))
-            using (var hash = NewHash())
+            using (var hash = (HashAlgorithm)CryptoConfig.CreateFromName(algorithm))
                 return Convert.ToBase64String(hash.ComputeHash(stream));
         }
 
         /// <summary>Digest of the selected relationships of a source, sorted by Id (what the RelationshipTransform keeps).</summary>
-        string RelationshipsDigest(Uri source, List<string> ids)
+        string RelationshipsDigest(Uri source, List<string> ids, string algorithm)
         {
             var text = new StringBuilder("<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">");
             foreach (string id in ids.OrderBy(i => i, StringComparer.Ordinal))
@@ -209,13 +210,8 @@ namespace PrivoRio.Signatures
                 text.Append("<Relationship Id=\"" + r.Id + "\" Target=\"" + r.TargetUri.OriginalString + "\" TargetMode=\"" + r.TargetMode + "\" Type=\"" + r.RelationshipType + "\"></Relationship>");
             }
             text.Append("</Relationships>");
-            using (var hash = NewHash())
+            using (var hash = (HashAlgorithm)CryptoConfig.CreateFromName(algorithm))
                 return Convert.ToBase64String(hash.ComputeHash(Encoding.UTF8.GetBytes(text.ToString())));
-        }
-
-        HashAlgorithm NewHash()
-        {
-            return (HashAlgorithm)CryptoConfig.CreateFromName(HashAlgorithm);
         }
 
         PackagePart OriginPart()
