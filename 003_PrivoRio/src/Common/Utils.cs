@@ -21,12 +21,12 @@ namespace PrivoRio.Common
         // Log categories (first argument of LOG)
         public const string KEY_CREDENTIALS = "CREDENTIALS";
         public const string KEY_SIGNATURE = "SIGNATURE";
-        // Keys of the signature labels in LanguageOption.LANGUAGE_DICT
-        public const string KEY_DESCRPTION = "LABEL_SIG_SIGNER";
-        public const string KEY_EMAIL = "LABEL_SIG_MAIL";
-        public const string KEY_COMPANY = "LABEL_SIG_ORGANIZATION";
-        public const string KEY_POSITION = "LABEL_SIG_POSITION";
-        public const string KEY_SIGNED_TIME = "LABEL_SIG_SIGNING_TIME";
+        // Keys of the signature labels in LanguageOption.LANGUAGE_DICT (the LanguageOption constants)
+        public const string KEY_DESCRPTION = LanguageOption.LABEL_SIG_SIGNER;
+        public const string KEY_EMAIL = LanguageOption.LABEL_SIG_MAIL;
+        public const string KEY_COMPANY = LanguageOption.LABEL_SIG_ORGANIZATION;
+        public const string KEY_POSITION = LanguageOption.LABEL_SIG_POSITION;
+        public const string KEY_SIGNED_TIME = LanguageOption.LABEL_SIG_SIGNING_TIME;
         public const string KEY_ENCRYPT_PDF = "ENCRYPT_PDF";
         public const string KEY_CONNECTION = "CONNECTION";
         public const string KEY_OTP = "OTP";
