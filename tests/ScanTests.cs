@@ -68,6 +68,20 @@ namespace Security.Tests
             Assert.Null(form.scanFileSave);
         }
 
+        [Fact]
+        public void GetResultGivesThePageItsFields()
+        {
+            JObject done = JObject.Parse(SelnoTraCommon.GetResult(SCAN_RESULT.scScanComplete, null, "ALL_OK", "/tmp/a.pdf"));
+            Assert.Equal(1, (int)done["code"]);
+            Assert.Equal("/tmp/a.pdf", (string)done["path"]);
+            Assert.Equal("ALL_OK", (string)done["type"]);
+            Assert.StartsWith("H000", (string)done["error"]);
+
+            JObject failed = JObject.Parse(SelnoTraCommon.GetResult(SCAN_RESULT.scScanFailed, null, "ALL_OK", null));
+            Assert.Equal(3, (int)failed["code"]);
+            Assert.StartsWith("H003", (string)failed["error"]);
+        }
+    
         private static string Data(string result)
         {
             return (string)JObject.Parse(result)["data"];

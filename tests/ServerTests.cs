@@ -115,5 +115,12 @@ namespace Security.Tests
                 Assert.Equal("HTTP/1.1 400 Bad Request", answer);
             }
         }
+
+        [Fact]
+        public void TakenPortMakesListenThrow()
+        {
+            using (WebServer second = new WebServer(_factory, _logger))
+                Assert.ThrowsAny<SocketException>(() => second.Listen(_port, null));
+        }
     }
 }

@@ -112,6 +112,16 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SameVersionOnTheServerGivesItsMessage()
+        {
+            StartServer("2.0.0.0");
+
+            Assert.False(Updater.CheckForUpdate());
+            Assert.Equal("Version 2.0.0.0 is the newest version.", Updater.GetErrorMsg());
+            Assert.Equal(MessageDialog.INFO_MESSAGE, Updater.GetMsgType());
+        }
+
+        [Fact]
         public void TrayMenuHoldsAboutCheckForUpdateAndConfig()
         {
             using (var pi = new ProcessIcon())

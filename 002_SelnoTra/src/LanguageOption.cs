@@ -8,14 +8,15 @@ namespace SelnoTra
 {
     /// <summary>
     /// Loads one language file into LANGUAGE_DICT and lists the language files found in
-    /// PATH_LANGUAGE_FOLDER. Read failures end quietly, so loading never stops the form from
-    /// opening.
+    /// PATH_LANGUAGE_FOLDER, both kinds: *.props (first entry LANGUAGE_DESC=name) and *.lang
+    /// (first entry ending in .NAME). Read failures end quietly, so loading never stops the form
+    /// from opening.
     /// </summary>
     public class LanguageOption
     {
         /// <summary>
-        /// This is the per-user roaming application data folder. idx.ini and every *.props language
-        /// file must sit directly in it.
+        /// This is the per-user roaming application data folder. idx.ini and every *.props or *.lang
+        /// language file must sit directly in it.
         /// </summary>
         static String PATH_LANGUAGE_FOLDER = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\NORVOVAN\Scanner\language\";
         public String CURRENT_LANGUAGE;
@@ -130,13 +131,12 @@ namespace SelnoTra
                 while ((buffer = sr.ReadLine()) != null)
                 {
                     buffer = buffer.Trim();
-                    if (buffer.StartsWith("#"))
+                    if (buffer.StartsWith("#") || buffer.Length == 0)
                     {
                         continue;
                     }
                     // Only the text between the first and second '=' becomes the value, so "A=b=c"
-                    // gives "b". A blank line or a line without '=' has no split[1], and the
-                    // exception ends the read.
+                    // gives "b". A line without '=' has no split[1], and the exception ends the read.
                     String[] split = buffer.Split(new char[] { '=' });
                     OPTION_BUFFER.Add(split[0].Trim(), split[1].Trim());
                 }
@@ -148,14 +148,18 @@ namespace SelnoTra
             return OPTION_BUFFER;
         }
         /// <summary>
-        /// The name is the file's base name, with ".props" added here, not a LANGUAGE_LIST
-        /// description.
+        /// The name is the file's base name, with ".props" added here (".lang" when no .props file
+        /// has that name), not a LANGUAGE_LIST description.
         /// </summary>
         public Dictionary<string, string> GetLanguageDetail(String name)
         {
             try
             {
                 String pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".props");
+                if (!File.Exists(pathToIdxFile))
+                {
+                    pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".lang");
+                }
                 try
                 {
                     StreamReader sr = new StreamReader(pathToIdxFile);
@@ -163,7 +167,7 @@ namespace SelnoTra
                     while ((buffer = sr.ReadLine()) != null)
                     {
                         buffer = buffer.Trim();
-                        if (buffer.StartsWith("#"))
+                        if (buffer.StartsWith("#") || buffer.Length == 0)
                         {
                             continue;
                         }
@@ -188,10 +192,11 @@ namespace SelnoTra
         }
         public Dictionary<String, String> GetLanguage()
         {
-            // get by list *.props in PATH_LANGUAGE_FOLDER
+            // get by list *.props and *.lang in PATH_LANGUAGE_FOLDER
             try
             {
-                String[] files = Directory.GetFiles(PATH_LANGUAGE_FOLDER, "*.props");
+                List<String> files = new List<String>(Directory.GetFiles(PATH_LANGUAGE_FOLDER, "*.props"));
+                files.AddRange(Directory.GetFiles(PATH_LANGUAGE_FOLDER, "*.lang"));
                 foreach (String file in files)
                 {
                     try
@@ -201,15 +206,16 @@ namespace SelnoTra
                         while ((buffer = sr.ReadLine()) != null)
                         {
                             buffer = buffer.Trim();
-                            if (buffer.StartsWith("#"))
+                            if (buffer.StartsWith("#") || buffer.Length == 0)
                             {
                                 continue;
                             }
                             String[] split = buffer.Split(new char[] { '=' });
-                            // The first non-comment line must be a key ending in LANGUAGE_DESC,
-                            // matched case-insensitively, with a non-empty value. For example,
-                            // "LANGUAGE_DESC=English" lists "English".
-                            if(!string.IsNullOrEmpty(split[0].Trim()) && split[0].Trim().ToUpper().EndsWith("LANGUAGE_DESC") && !string.IsNullOrEmpty(split[1].Trim()))
+                            // The first non-comment line must be a key ending in LANGUAGE_DESC
+                            // (.props) or .NAME (.lang), matched case-insensitively, with a
+                            // non-empty value. For example, "LANGUAGE_DESC=English" lists "English".
+                            String key = file.EndsWith(".lang") ? ".NAME" : "LANGUAGE_DESC";
+                            if(!string.IsNullOrEmpty(split[0].Trim()) && split[0].Trim().ToUpper().EndsWith(key) && !string.IsNullOrEmpty(split[1].Trim()))
                             {
                                 // Maps the description to the full file path. A second file with
                                 // the same description throws, and that file is skipped.

@@ -1,7 +1,7 @@
 // Stand-in for the tray updater's update server (001_SydeDex, PluginUpdater.common.Updater and
-// its installer download), which can't be had. A small HTTP server on 127.0.0.1 that answers the
-// version check from the version it is sent and the one it is started with, and serves the installer
-// file it is given.
+// PluginConfig.UpdateLicenseInfo), which can't be had. A small HTTP server on 127.0.0.1 that answers
+// the version check and the installer-info upload from what it is sent and the version it is started
+// with, and serves the installer file it is given.
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
@@ -71,11 +71,12 @@ namespace Stubs
                     body = File.ReadAllBytes(installer);
                     context.Response.ContentType = "application/octet-stream";
                 }
-                else if (path == "/plugin/check-update")
+                else if (path == "/plugin/check-update" || path == "/plugin/installer-info")
                 {
                     string request = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                     JObject json = JObject.Parse(request);
-                    body = Encoding.UTF8.GetBytes(CheckUpdate((string)json["version"]).ToString());
+                    JObject answer = path == "/plugin/check-update" ? CheckUpdate((string)json["version"]) : InstallerInfo(json);
+                    body = Encoding.UTF8.GetBytes(answer.ToString());
                     context.Response.ContentType = "application/json";
                 }
                 else
@@ -118,6 +119,20 @@ namespace Stubs
                 ["size"] = file.Length,
                 ["url"] = baseUrl + "download/" + file.Name
             };
+        }
+
+        /// <summary>
+        /// Takes the installation's info (PluginCustomerInfo): 200 when it names its computer, and
+        /// prints it.
+        /// </summary>
+        private JObject InstallerInfo(JObject info)
+        {
+            if (String.IsNullOrEmpty((string)info["ComputerName"]))
+            {
+                return new JObject { ["code"] = 400, ["message"] = "ComputerName missing" };
+            }
+            Console.WriteLine(info.ToString());
+            return new JObject { ["code"] = 200 };
         }
 
         public void Dispose()
