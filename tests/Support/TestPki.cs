@@ -12,6 +12,7 @@ using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Ocsp;
 using Org.BouncyCastle.Pkcs;
@@ -81,7 +82,11 @@ namespace Security.Tests.Support
         /// </summary>
         public X509Certificate2 Issue(string commonName, DateTime? notBefore = null, DateTime? notAfter = null)
         {
-            var key = NewKey();
+            // Mono's store hands the key to BoringSSL as DER with D padded to the modulus length and DP, DQ,
+            // InverseQ to half of it; a value that then starts 00 0x..7F is refused and the store's certificate
+            // has no private key. So a leaf key keeps those values at full byte length.
+            AsymmetricCipherKeyPair key;
+            do key = NewKey(); while (!FullLength((RsaPrivateCrtKeyParameters)key.Private));
             var gen = Generator(caBc.SubjectDN, new X509Name("CN=" + commonName + ",O=Test,E=" + commonName.Replace(" ", "") + "@test.local"), key.Public,
                 notBefore ?? DateTime.UtcNow.AddDays(-1), notAfter ?? DateTime.UtcNow.AddYears(1));
             gen.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(false));
@@ -221,6 +226,9 @@ namespace Security.Tests.Support
             g.Init(new KeyGenerationParameters(random, 2048));
             return g.GenerateKeyPair();
         }
+
+        static bool FullLength(RsaPrivateCrtKeyParameters k) =>
+            k.Exponent.BitLength > 2040 && k.DP.BitLength > 1016 && k.DQ.BitLength > 1016 && k.QInv.BitLength > 1016;
 
         Org.BouncyCastle.X509.X509V3CertificateGenerator Generator(X509Name issuer, X509Name subject, AsymmetricKeyParameter key, DateTime from, DateTime to)
         {
