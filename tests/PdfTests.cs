@@ -43,20 +43,7 @@ namespace Security.Tests
             cert = certificate.Cert;
         }
 
-        static byte[] MakePdf(int pages)
-        {
-            var ms = new MemoryStream();
-            var doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4);
-            PdfWriter.GetInstance(doc, ms);
-            doc.Open();
-            for (int i = 1; i <= pages; i++)
-            {
-                if (i > 1) doc.NewPage();
-                doc.Add(new iTextSharp.text.Paragraph("Page " + i));
-            }
-            doc.Close();
-            return ms.ToArray();
-        }
+        static byte[] MakePdf(int pages) => DocumentSignerTests.MakePdf(pages);
 
         /// <summary>The signer the page hands over: PdfSigJSOption JSON through PdfCommon.BuildPdfSigOption.</summary>
         static PdfSigner SignerFromJson(string extra)

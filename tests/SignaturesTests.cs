@@ -166,15 +166,8 @@ namespace Security.Tests
         /// <summary>A one-page PDF signed with iTextSharp's MakeSignature (Pdf.cs is tested elsewhere).</summary>
         static byte[] SignPdf(X509Certificate2 cert)
         {
-            var doc = new MemoryStream();
-            var document = new Document();
-            PdfWriter.GetInstance(document, doc);
-            document.Open();
-            document.Add(new Paragraph("Contract"));
-            document.Close();
-
             var output = new MemoryStream();
-            var reader = new PdfReader(doc.ToArray());
+            var reader = new PdfReader(DocumentSignerTests.MakePdf(1));
             var stamper = PdfStamper.CreateSignature(reader, output, '\0');
             var appearance = stamper.SignatureAppearance;
             var chain = new[] { new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(cert.RawData) };
