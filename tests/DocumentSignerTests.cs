@@ -118,9 +118,21 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void SignOffice_Verifies()
+        public void SignOffice_Verifies_UntilAPartChanges()
         {
-            Assert.True(Office.Verify(Signed(Call((s, a) => s.SignOffice(a), B64(SmallDocx()), f.Good.SerialNumber))));
+            var signed = Signed(Call((s, a) => s.SignOffice(a), B64(SmallDocx()), f.Good.SerialNumber));
+            Assert.True(Office.Verify(signed));
+            var changed = new MemoryStream();
+            changed.Write(signed, 0, signed.Length);
+            using (var zip = new ZipArchive(changed, ZipArchiveMode.Update, true))
+            {
+                var entry = zip.GetEntry("word/document.xml");
+                string text;
+                using (var r = new StreamReader(entry.Open())) text = r.ReadToEnd();
+                entry.Delete();
+                using (var w = new StreamWriter(zip.CreateEntry("word/document.xml").Open(), new UTF8Encoding(false))) w.Write(text.Replace("Hello", "Hullo"));
+            }
+            Assert.False(Office.Verify(changed.ToArray()));
         }
 
         [Fact]

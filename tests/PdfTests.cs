@@ -250,6 +250,34 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SignatureViewerShowsTheTextsOfTheShippedLanguageFile()
+        {
+            Assert.Equal((int)ERROR.SUCCESS, Sign(MakePdf(1), cert, SignerFromJson(""), out var signed));
+            Directory.CreateDirectory(LanguageOption.PATH_LANGUAGE_FOLDER); // the README's install step
+            var installed = Path.Combine(LanguageOption.PATH_LANGUAGE_FOLDER, "en.txt");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language", "en.txt"), installed, true);
+            string[] texts = null;
+            try
+            {
+                RunWithDialogs(() =>
+                {
+                    using (var view = new PdfAdvancedView(Convert.ToBase64String(signed)))
+                    {
+                        var root = ((TreeView)view.Controls.Find("tvSignatures", true)[0]).Nodes[0];
+                        var status = root.Nodes[0].Nodes[0];
+                        texts = new[] { root.Text, status.Text, status.Nodes[0].Text };
+                    }
+                }, form => { });
+            }
+            finally
+            {
+                File.Delete(installed);
+            }
+
+            Assert.Equal(new[] { "Signatures in this document", "Status", "The signature is valid" }, texts);
+        }
+
+        [Fact]
         public void PlacementDialogAppliesTheBoxInPdfUnitsAndSavesItForTheCertificate()
         {
             var pdf = MakePdf(2);

@@ -38,7 +38,7 @@ namespace PrivoRio.Signatures
             var parts2BeSigned = new List<Uri>();
             var relationships2BeSigned = new List<PackageRelationshipSelector>();
 
-            foreach (var packageRelationship in package.GetRelationshipsByType(PackageRelationshipTypes.DigitalSignatureOrigin))
+            foreach (var packageRelationship in package.GetRelationships())
             {
                 AddSignableItems(packageRelationship, parts2BeSigned, relationships2BeSigned);
             }
