@@ -28,12 +28,4 @@ namespace PrivoRio.Signatures
     public class XmlDsigC14NTransformCustom : XmlDsigC14NTransform
     {
     }
-
-    /// <summary>
-    /// OPC relationship types that System.IO.Packaging does not name.
-    /// </summary>
-    public static class PackageRelationshipTypes
-    {
-        public const string DigitalSignatureOrigin = "http://schemas.openxmlformats.org/package/2006/relationships/digital-signature/origin";
-    }
 }
