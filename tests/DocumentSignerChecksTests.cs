@@ -69,6 +69,24 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void LanguageFile_LinesAfterABlankLineOrALineWithoutEqualsAreRead()
+        {
+            Directory.CreateDirectory(LanguageOption.PATH_LANGUAGE_FOLDER);
+            var file = Path.Combine(LanguageOption.PATH_LANGUAGE_FOLDER, "en.txt");
+            File.WriteAllText(file, "LANGUAGE_NAME=English\n\nFORM_MAIN=Signature placement\nLabels\nLABEL_NOTE=Note\n");
+            try
+            {
+                var dict = new LanguageOption().LANGUAGE_DICT;
+                Assert.Equal("Signature placement", dict[LanguageOption.FORM_MAIN]);
+                Assert.Equal("Note", dict[LanguageOption.LABEL_NOTE]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void CheckToken_WithoutAndWithASoftHsmToken()
         {
             string dir = Path.Combine(f.Pki.Dir, "token");

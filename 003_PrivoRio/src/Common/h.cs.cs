@@ -143,10 +143,10 @@ namespace PrivoRio.Common
 					while ((line = sr.ReadLine()) != null)
 					{
 						line = line.Trim();
-						if (line.StartsWith("#"))
+						if (line.StartsWith("#") || !line.Contains("="))
 							continue;
 						var l = line.Split('=');
-						LANGUAGE_DICT.Add(l[0].Trim(), l[1].Trim());
+						LANGUAGE_DICT[l[0].Trim()] = l[1].Trim();
 					}
 				}
 				catch
