@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using Microsoft.Win32;
 using PrivoRio.Token;
 using Xunit;
 
@@ -71,6 +72,26 @@ namespace Security.Tests
             var token = new Pkcs11CryptoToken(CopyLibrary(module, "opensc"));
             Assert.NotEqual(1, token.CheckToken());
             Assert.Null(token.curDllName);
+        }
+
+        [Fact]
+        public void ListsTheCspProviderThatHasOnlyAnImagePath()
+        {
+            // Mono's LocalMachine hive: the outermost key made here is deleted again.
+            const string key = @"SOFTWARE\Microsoft\Cryptography\Defaults\Provider\Token Test CSP";
+            string first = key;
+            while (first.IndexOf('\\') > 0 && Registry.LocalMachine.OpenSubKey(first.Remove(first.LastIndexOf('\\'))) == null)
+                first = first.Remove(first.LastIndexOf('\\'));
+            using (var csp = Registry.LocalMachine.CreateSubKey(key))
+                csp.SetValue("Image Path", @"C:\Windows\system32\vendorp11.dll");
+            try
+            {
+                Assert.Contains("vendorp11", Pkcs11CryptoToken.GetCspDriverList(null));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(first);
+            }
         }
     }
 }
