@@ -114,7 +114,7 @@ namespace PrivoRio.Common
 			var op = new Dictionary<string, string>();
 			try
 			{
-				var sr = new StreamReader(filename);
+				using var sr = new StreamReader(filename);
 				string line;
 				while ((line = sr.ReadLine()) != null)
 				{
@@ -138,7 +138,7 @@ namespace PrivoRio.Common
 				var filepath = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".txt");
 				try
 				{
-					var sr = new StreamReader(filepath);
+					using var sr = new StreamReader(filepath);
 					string line;
 					while ((line = sr.ReadLine()) != null)
 					{
@@ -172,7 +172,7 @@ namespace PrivoRio.Common
 				{
 					try
 					{
-						var sr = new StreamReader(files);
+						using var sr = new StreamReader(files);
 						string line;
 						while ((line = sr.ReadLine()) != null)
 						{
