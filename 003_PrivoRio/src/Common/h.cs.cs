@@ -119,10 +119,10 @@ namespace PrivoRio.Common
 				while ((line = sr.ReadLine()) != null)
 				{
 					line = line.Trim();
-					if (line.StartsWith("#"))
+					if (line.StartsWith("#") || !line.Contains("="))
 						continue;
 					var l = line.Split('=');
-					op.Add(l[0].Trim(), l[1].Trim());
+					op[l[0].Trim()] = l[1].Trim();
 				}
 			}
 			catch (Exception e)
