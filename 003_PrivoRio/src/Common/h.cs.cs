@@ -352,7 +352,12 @@ namespace PrivoRio.Common
 							 propName == "SigPositionVisible"
 						)
 						{
-							target.SetValue(pdfSigner, Convert.ToBoolean(prop.GetValue(pdfSigJsOption, null)), null);
+							try
+							{
+								target.SetValue(pdfSigner, Convert.ToBoolean(prop.GetValue(pdfSigJsOption, null)), null);
+							}
+							catch
+							{ }
 						}
 						else if (prop.PropertyType != typeof(string))
 						{
@@ -410,8 +415,13 @@ namespace PrivoRio.Common
 								}
 								else if (target.PropertyType == typeof(bool))
 								{
-									var valueBool = Convert.ToBoolean(value);
-									target.SetValue(pdfSigner, valueBool, null);
+									try
+									{
+										var valueBool = Convert.ToBoolean(value);
+										target.SetValue(pdfSigner, valueBool, null);
+									}
+									catch
+									{ }
 								}
 							}
 							else
@@ -698,8 +708,13 @@ namespace PrivoRio.Common
 							}
 							else if (target.PropertyType == typeof(bool))
 							{
-								var valueBool = Convert.ToBoolean(value);
-								target.SetValue(pdfSigner, valueBool, null);
+								try
+								{
+									var valueBool = Convert.ToBoolean(value);
+									target.SetValue(pdfSigner, valueBool, null);
+								}
+								catch
+								{ }
 							}
 						}
 					}
