@@ -34,7 +34,10 @@ namespace PrivoRio.Common
 
                 return File.ReadAllBytes(filePath);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Utils.LOG("Không thể đọc file", ex.Message);
+            }
 
             return null;
         }
