@@ -493,7 +493,7 @@ namespace PrivoRio.Token
                         foreach (var subKey in lSubKeyNames)
                         {
                             Microsoft.Win32.RegistryKey serviceAccount = Microsoft.Win32.Registry.LocalMachine;
-                            var keyCsp = serviceAccount.OpenSubKey(baseRegistryKey + "\\" + subKey);
+                            using var keyCsp = serviceAccount.OpenSubKey(baseRegistryKey + "\\" + subKey);
                             if (keyCsp != null)
                             {
                                 try
