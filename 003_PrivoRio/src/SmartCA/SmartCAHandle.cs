@@ -70,7 +70,7 @@ namespace PrivoRio.SmartCA
                 else
                     info = new FileType
                     {
-                        Extension = ".xml",
+                        Extension = ".bin",
                         MimeType = "application/octet-stream"
                     };
             }
