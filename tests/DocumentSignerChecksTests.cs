@@ -73,12 +73,13 @@ namespace Security.Tests
         {
             Directory.CreateDirectory(LanguageOption.PATH_LANGUAGE_FOLDER);
             var file = Path.Combine(LanguageOption.PATH_LANGUAGE_FOLDER, "en.txt");
-            File.WriteAllText(file, "LANGUAGE_NAME=English\n\nFORM_MAIN=Signature placement\nLabels\nLABEL_NOTE=Note\n");
+            File.WriteAllText(file, "\nLANGUAGE_NAME=English\nFORM_MAIN=Signature placement\nLabels\nLABEL_NOTE=Note\n");
             try
             {
-                var dict = new LanguageOption().LANGUAGE_DICT;
-                Assert.Equal("Signature placement", dict[LanguageOption.FORM_MAIN]);
-                Assert.Equal("Note", dict[LanguageOption.LABEL_NOTE]);
+                var language = new LanguageOption();
+                Assert.Equal("en", language.LANGUAGE_LIST["English"]);
+                Assert.Equal("Signature placement", language.LANGUAGE_DICT[LanguageOption.FORM_MAIN]);
+                Assert.Equal("Note", language.LANGUAGE_DICT[LanguageOption.LABEL_NOTE]);
             }
             finally
             {

@@ -177,7 +177,7 @@ namespace PrivoRio.Common
 						while ((line = sr.ReadLine()) != null)
 						{
 							line = line.Trim();
-							if (line.StartsWith("#"))
+							if (line.StartsWith("#") || !line.Contains("="))
 								continue;
 							var l = line.Split('=');
 							if (!String.IsNullOrEmpty(l[0].Trim()) && l[0].Trim().ToUpper().EndsWith("NAME") && !String.IsNullOrEmpty(l[1].Trim()))
