@@ -224,12 +224,14 @@ namespace PrivoRio.Signatures
                 int TimeRetrySig = 0;
                 int result;
 
-                // Each pass of this loop re-reads data from scratch. A `continue` or `retrySign`
-                // restarts the whole sequence, but boxes that already succeeded stay in data
-                // because data is overwritten after each success.
+                // Each pass of this loop starts again from the bytes this call was given. A
+                // `continue` or `retrySign` restarts the whole sequence on those bytes, so a box
+                // that succeeded before the retry is not signed a second time.
+                byte[] startData = this.data;
                 while (true)
                 {
                     bool retrySign = false;
+                    this.data = startData;
                     new_data = new MemoryStream(this.data);
                     PdfReader.AllowOpenWithFullPermissions = true;
                     reader = new PdfReader(new_data);
@@ -643,8 +645,8 @@ namespace PrivoRio.Signatures
                         }
                     }
 
-                    // A connection error in a comment box restarts the outer loop. Comments that
-                    // were already signed are still in data, so they are not lost.
+                    // A connection error in a comment box restarts the outer loop from the bytes
+                    // this call was given, so the boxes signed before it are not signed twice.
                     if (retrySign)
                     {
                         continue;
