@@ -881,13 +881,17 @@ namespace PrivoRio.Signatures
                 Utils.LogException(Utils.KEY_CREDENTIALS, e);
                 // Errors are sorted by their message text, not their type. Some token failures
                 // count as "token not found", and some count as CONNECTION_ERR, which is what
-                // makes Sign retry.
+                // makes Sign retry. A cancelled PIN prompt stops as CANCEL_SIGN, and an
+                // unsupported operation as GENERAL.
                 if (e.Message.Contains("A23") || e.Message.Contains("Cannot find any hash Algorithm correspond with OID:"))
                 {
                     return (int)ERROR.USB_TOKEN_NOT_FOUND;
                 }
-                else if (e.Message.Contains("NotFoundException") || e.Message.Contains("83886180") 
-                    || e.Message.Contains("NOT_SUPPORTED") || e.Message.Contains("CANCELLED_BY_USER"))
+                else if (e.Message.Contains("CANCELLED_BY_USER"))
+                {
+                    return (int)ERROR.CANCEL_SIGN;
+                }
+                else if (e.Message.Contains("NotFoundException") || e.Message.Contains("83886180"))
                 {
                     return (int)ERROR.CONNECTION_ERR;
                 }
