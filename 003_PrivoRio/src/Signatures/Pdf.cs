@@ -307,6 +307,10 @@ namespace PrivoRio.Signatures
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
                             }
+                            else if (result != (int)ERROR.SUCCESS)
+                            {
+                                return result;
+                            }
                             // The signed output becomes the input for the next page. The reader is
                             // reopened because Sign closed the previous one.
                             this.data = output;
@@ -359,7 +363,7 @@ namespace PrivoRio.Signatures
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
                             }
-                            else if (result == (int)ERROR.INVALID_CERT)
+                            else if (result != (int)ERROR.SUCCESS)
                             {
                                 return result;
                             }
@@ -386,7 +390,7 @@ namespace PrivoRio.Signatures
                             }
                             return (int)ERROR.CONNECTION_ERR;
                         }
-                        else if (result == (int)ERROR.INVALID_CERT)
+                        else if (result != (int)ERROR.SUCCESS)
                         {
                             return result;
                         }
@@ -479,6 +483,10 @@ namespace PrivoRio.Signatures
                             }
                             return (int)ERROR.CONNECTION_ERR;
                         }
+                        else if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -548,6 +556,10 @@ namespace PrivoRio.Signatures
                                 continue;
                             }
                             return (int)ERROR.CONNECTION_ERR;
+                        }
+                        else if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
                         }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
@@ -638,6 +650,10 @@ namespace PrivoRio.Signatures
                                     break;
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
+                            }
+                            else if (result != (int)ERROR.SUCCESS)
+                            {
+                                return result;
                             }
                             this.data = output;
                             new_data = new MemoryStream(this.data);
