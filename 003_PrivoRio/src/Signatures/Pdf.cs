@@ -1983,6 +1983,10 @@ namespace PrivoRio.Signatures
                         }
                         Utils.LOG(Utils.KEY_CREDENTIALS, "Nội dung hiển thị chữ ký, llx:" + signer.llx.ToString() + ", lly:" + signer.lly.ToString() + ", urx:" + signer.urx.ToString() + ", ury:" + signer.ury.ToString());
                         result = Sign(reader, signer, chain, certificate, signer.AdvancedCustom, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -2033,6 +2037,10 @@ namespace PrivoRio.Signatures
 
                     Utils.LOG(Utils.KEY_CREDENTIALS, "Nội dung hiển thị chữ ký, llx:" + signer.llx.ToString() + ", lly:" + signer.lly.ToString() + ", urx:" + signer.urx.ToString() + ", ury:" + signer.ury.ToString());
                     result = Sign(reader, signer, chain, certificate, true, out output);
+                    if (result != (int)ERROR.SUCCESS)
+                    {
+                        return result;
+                    }
                     this.data = output;
                     new_data = new MemoryStream(this.data);
                     reader = new PdfReader(new_data);
@@ -2066,6 +2074,10 @@ namespace PrivoRio.Signatures
                     {
                         sigConfig.page = page;
                         result = Sign(reader, sigConfig, chain, certificate, signer.AdvancedCustom, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -2127,9 +2139,12 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        // Results are not checked between steps. The value returned is the result
-                        // of the last step.
+                        // A step that fails returns its code at once, before data is overwritten.
                         result = Sign(reader, sig, chain, certificate, false, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
