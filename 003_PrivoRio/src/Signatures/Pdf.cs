@@ -1824,17 +1824,21 @@ namespace PrivoRio.Signatures
                 font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
                 if (isIatalic & !isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);
                 }
                 else if (!isIatalic & isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel);
                 }
                 else if (isIatalic & isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);                    
                 }
 
+                using (font)
                 using (Bitmap b = new Bitmap(1, 1))
                 {
                     using (Graphics g = Graphics.FromImage(b))
