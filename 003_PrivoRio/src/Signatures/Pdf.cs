@@ -1019,8 +1019,8 @@ namespace PrivoRio.Signatures
                 {
                     if (string.IsNullOrEmpty(signer.SignerCompany))
                     {
-                        // "OU=" also contains "O=", so an OU element can set the company too. The
-                        // last match in subject order wins.
+                        // Only an O element matches: "OU=" does not contain "O=". The last match
+                        // in subject order wins.
                         if (s.Contains("O="))
                         {
                             string[] arrO = s.Trim().Split('=');
