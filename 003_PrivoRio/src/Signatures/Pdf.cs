@@ -224,12 +224,14 @@ namespace PrivoRio.Signatures
                 int TimeRetrySig = 0;
                 int result;
 
-                // Each pass of this loop re-reads data from scratch. A `continue` or `retrySign`
-                // restarts the whole sequence, but boxes that already succeeded stay in data
-                // because data is overwritten after each success.
+                // Each pass of this loop starts again from the bytes this call was given. A
+                // `continue` or `retrySign` restarts the whole sequence on those bytes, so a box
+                // that succeeded before the retry is not signed a second time.
+                byte[] startData = this.data;
                 while (true)
                 {
                     bool retrySign = false;
+                    this.data = startData;
                     new_data = new MemoryStream(this.data);
                     PdfReader.AllowOpenWithFullPermissions = true;
                     reader = new PdfReader(new_data);
@@ -305,6 +307,10 @@ namespace PrivoRio.Signatures
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
                             }
+                            else if (result != (int)ERROR.SUCCESS)
+                            {
+                                return result;
+                            }
                             // The signed output becomes the input for the next page. The reader is
                             // reopened because Sign closed the previous one.
                             this.data = output;
@@ -357,7 +363,7 @@ namespace PrivoRio.Signatures
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
                             }
-                            else if (result == (int)ERROR.INVALID_CERT)
+                            else if (result != (int)ERROR.SUCCESS)
                             {
                                 return result;
                             }
@@ -384,7 +390,7 @@ namespace PrivoRio.Signatures
                             }
                             return (int)ERROR.CONNECTION_ERR;
                         }
-                        else if (result == (int)ERROR.INVALID_CERT)
+                        else if (result != (int)ERROR.SUCCESS)
                         {
                             return result;
                         }
@@ -477,6 +483,10 @@ namespace PrivoRio.Signatures
                             }
                             return (int)ERROR.CONNECTION_ERR;
                         }
+                        else if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -546,6 +556,10 @@ namespace PrivoRio.Signatures
                                 continue;
                             }
                             return (int)ERROR.CONNECTION_ERR;
+                        }
+                        else if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
                         }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
@@ -637,14 +651,18 @@ namespace PrivoRio.Signatures
                                 }
                                 return (int)ERROR.CONNECTION_ERR;
                             }
+                            else if (result != (int)ERROR.SUCCESS)
+                            {
+                                return result;
+                            }
                             this.data = output;
                             new_data = new MemoryStream(this.data);
                             reader = new PdfReader(new_data);
                         }
                     }
 
-                    // A connection error in a comment box restarts the outer loop. Comments that
-                    // were already signed are still in data, so they are not lost.
+                    // A connection error in a comment box restarts the outer loop from the bytes
+                    // this call was given, so the boxes signed before it are not signed twice.
                     if (retrySign)
                     {
                         continue;
@@ -879,13 +897,17 @@ namespace PrivoRio.Signatures
                 Utils.LogException(Utils.KEY_CREDENTIALS, e);
                 // Errors are sorted by their message text, not their type. Some token failures
                 // count as "token not found", and some count as CONNECTION_ERR, which is what
-                // makes Sign retry.
+                // makes Sign retry. A cancelled PIN prompt stops as CANCEL_SIGN, and an
+                // unsupported operation as GENERAL.
                 if (e.Message.Contains("A23") || e.Message.Contains("Cannot find any hash Algorithm correspond with OID:"))
                 {
                     return (int)ERROR.USB_TOKEN_NOT_FOUND;
                 }
-                else if (e.Message.Contains("NotFoundException") || e.Message.Contains("83886180") 
-                    || e.Message.Contains("NOT_SUPPORTED") || e.Message.Contains("CANCELLED_BY_USER"))
+                else if (e.Message.Contains("CANCELLED_BY_USER"))
+                {
+                    return (int)ERROR.CANCEL_SIGN;
+                }
+                else if (e.Message.Contains("NotFoundException") || e.Message.Contains("83886180"))
                 {
                     return (int)ERROR.CONNECTION_ERR;
                 }
@@ -997,8 +1019,8 @@ namespace PrivoRio.Signatures
                 {
                     if (string.IsNullOrEmpty(signer.SignerCompany))
                     {
-                        // "OU=" also contains "O=", so an OU element can set the company too. The
-                        // last match in subject order wins.
+                        // Only an O element matches: "OU=" does not contain "O=". The last match
+                        // in subject order wins.
                         if (s.Contains("O="))
                         {
                             string[] arrO = s.Trim().Split('=');
@@ -1802,17 +1824,21 @@ namespace PrivoRio.Signatures
                 font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
                 if (isIatalic & !isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);
                 }
                 else if (!isIatalic & isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel);
                 }
                 else if (isIatalic & isBold)
                 {
+                    font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);                    
                 }
 
+                using (font)
                 using (Bitmap b = new Bitmap(1, 1))
                 {
                     using (Graphics g = Graphics.FromImage(b))
@@ -1961,6 +1987,10 @@ namespace PrivoRio.Signatures
                         }
                         Utils.LOG(Utils.KEY_CREDENTIALS, "Nội dung hiển thị chữ ký, llx:" + signer.llx.ToString() + ", lly:" + signer.lly.ToString() + ", urx:" + signer.urx.ToString() + ", ury:" + signer.ury.ToString());
                         result = Sign(reader, signer, chain, certificate, signer.AdvancedCustom, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -2011,6 +2041,10 @@ namespace PrivoRio.Signatures
 
                     Utils.LOG(Utils.KEY_CREDENTIALS, "Nội dung hiển thị chữ ký, llx:" + signer.llx.ToString() + ", lly:" + signer.lly.ToString() + ", urx:" + signer.urx.ToString() + ", ury:" + signer.ury.ToString());
                     result = Sign(reader, signer, chain, certificate, true, out output);
+                    if (result != (int)ERROR.SUCCESS)
+                    {
+                        return result;
+                    }
                     this.data = output;
                     new_data = new MemoryStream(this.data);
                     reader = new PdfReader(new_data);
@@ -2044,6 +2078,10 @@ namespace PrivoRio.Signatures
                     {
                         sigConfig.page = page;
                         result = Sign(reader, sigConfig, chain, certificate, signer.AdvancedCustom, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
@@ -2105,9 +2143,12 @@ namespace PrivoRio.Signatures
                         {
 
                         }
-                        // Results are not checked between steps. The value returned is the result
-                        // of the last step.
+                        // A step that fails returns its code at once, before data is overwritten.
                         result = Sign(reader, sig, chain, certificate, false, out output);
+                        if (result != (int)ERROR.SUCCESS)
+                        {
+                            return result;
+                        }
                         this.data = output;
                         new_data = new MemoryStream(this.data);
                         reader = new PdfReader(new_data);
