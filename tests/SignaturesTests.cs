@@ -8,6 +8,11 @@ using System.Text;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.security;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Ocsp;
+using Org.BouncyCastle.Security;
 using PrivoRio.Signatures;
 using Security.Tests.Support;
 using Xunit;
@@ -138,6 +143,22 @@ namespace Security.Tests
             Assert.Equal(f.Pki.CaCert.Thumbprint, issuer.Thumbprint);
             Assert.Equal(OcspCertStatus.SUCCESS, CertificateHandle.OcspVerifyCert(f.Good, issuer));
             Assert.Equal(OcspCertStatus.REVOKED, CertificateHandle.OcspVerifyCert(f.Revoked, issuer));
+        }
+
+        [Fact]
+        public void Ocsp_AnswerNotSignedForTheIssuer_Refused()
+        {
+            var parser = new Org.BouncyCastle.X509.X509CertificateParser();
+            var ee = parser.ReadCertificate(f.Good.RawData);
+            var ca = parser.ReadCertificate(f.Pki.CaCert.RawData);
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            var key = keys.GenerateKeyPair();
+            var basic = new BasicOcspRespGenerator(key.Public);
+            basic.AddResponse(new CertificateID(OcspClient.HashSha256, ca, ee.SerialNumber), CertificateStatus.Good);
+            var answer = new OCSPRespGenerator().Generate(OCSPRespGenerator.Successful,
+                basic.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private), null, DateTime.UtcNow)).GetEncoded();
+            Assert.Throws<Exception>(() => OcspClient.ProcessOcspResponse(ee, ca, answer, null));
         }
 
         [Fact]

@@ -60,6 +60,10 @@ namespace PrivoRio.Signatures
             if (respStatus == (int)OcspRespStatus.Successful)
             {
                 var basicResp = (BasicOcspResp)ocspResp.GetResponseObject();
+                if (!IsSignedForIssuer(basicResp, issuerCert))
+                {
+                    throw new Exception("Ocsp response is not signed by the issuer or its responder");
+                }
                 if (basicResp.Responses.Length == 1)
                 {
                     var resp = basicResp.Responses[0];
@@ -100,6 +104,35 @@ namespace PrivoRio.Signatures
                 return certStatus;
             }
             else throw new Exception("Ocsp returned non-successful response: " + ocspResp.Status + ")");
+        }
+
+        /// <summary>
+        /// True when the answer is signed by the issuer itself, or by a responder certificate the issuer
+        /// signed for OCSP signing (RFC 6960, 4.2.2.2) that the answer carries.
+        /// </summary>
+        private static bool IsSignedForIssuer(BasicOcspResp basicResp, Org.BouncyCastle.X509.X509Certificate issuerCert)
+        {
+            if (basicResp.Verify(issuerCert.GetPublicKey()))
+            {
+                return true;
+            }
+            foreach (var responder in basicResp.GetCerts())
+            {
+                try
+                {
+                    responder.Verify(issuerCert.GetPublicKey());
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                var usages = responder.GetExtendedKeyUsage();
+                if (responder.IsValidNow && usages != null && usages.Contains(KeyPurposeID.id_kp_OCSPSigning) && basicResp.Verify(responder.GetPublicKey()))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public static void ValidateCertificateId(Org.BouncyCastle.X509.X509Certificate issuerCert, Org.BouncyCastle.X509.X509Certificate eeCert, CertificateID certificateId)
