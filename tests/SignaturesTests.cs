@@ -90,6 +90,18 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Xml_SignedByUntrustedCertificate_DoesNotVerify()
+        {
+            using (var other = new TestPki())
+            {
+                var xml = new Xml(Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>"));
+                Assert.Equal(0, xml.Sign(out byte[] signed, other.Issue("Stranger"), new XmlSigner { SignatureMethod = "sha256", DigestMethod = "sha256" }));
+                Assert.False(Xml.Verify(signed));
+                Assert.Equal(1, Xml.VerifySignature(signed));
+            }
+        }
+
+        [Fact]
         public void Office_SignThenVerify()
         {
             var docx = new MemoryStream();

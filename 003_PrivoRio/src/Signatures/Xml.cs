@@ -754,7 +754,18 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            bool result = signedXml.CheckSignature();
+            // checked with the key of a certificate the signature carries; that certificate must chain to a trusted root
+            bool result = false;
+            foreach (KeyInfoClause clause in signedXml.KeyInfo)
+            {
+                if (clause is KeyInfoX509Data x509Data && x509Data.Certificates != null)
+                {
+                    foreach (X509Certificate2 certificate in x509Data.Certificates)
+                    {
+                        result = result || signedXml.CheckSignature(certificate, false);
+                    }
+                }
+            }
 
             return result;
         }
@@ -775,7 +786,18 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            bool result = signedXml.CheckSignature();
+            // checked with the key of a certificate the signature carries; that certificate must chain to a trusted root
+            bool result = false;
+            foreach (KeyInfoClause clause in signedXml.KeyInfo)
+            {
+                if (clause is KeyInfoX509Data x509Data && x509Data.Certificates != null)
+                {
+                    foreach (X509Certificate2 certificate in x509Data.Certificates)
+                    {
+                        result = result || signedXml.CheckSignature(certificate, false);
+                    }
+                }
+            }
 
             if (result)
             {
