@@ -143,6 +143,15 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void PdfValidator_SignerCertificateMarkedAsCa()
+        {
+            var signer = f.Pki.Issue("CA Marked Signer", ca: true);
+            var result = new PdfValidator().Verify(SignPdf(signer)).Single();
+            Assert.Equal(signer.Thumbprint, result.thumbprint);
+            Assert.Equal(VERIFY_RESULT.vefSigSucess, result.code);
+        }
+
+        [Fact]
         public void Ocsp_GoodAndRevoked()
         {
             var handle = new CertificateHandle();

@@ -78,9 +78,9 @@ namespace Security.Tests.Support
 
         /// <summary>
         /// A leaf certificate with its private key (loaded from the legacy .pfx written to PfxPath(cert)),
-        /// naming OcspUrl, CaCertUrl and CrlUrl. Validity defaults to yesterday .. one year on.
+        /// naming OcspUrl, CaCertUrl and CrlUrl. Validity defaults to yesterday .. one year on; ca marks it as a CA.
         /// </summary>
-        public X509Certificate2 Issue(string commonName, DateTime? notBefore = null, DateTime? notAfter = null)
+        public X509Certificate2 Issue(string commonName, DateTime? notBefore = null, DateTime? notAfter = null, bool ca = false)
         {
             // Mono's store hands the key to BoringSSL as DER with D padded to the modulus length and DP, DQ,
             // InverseQ to half of it; a value that then starts 00 0x..7F is refused and the store's certificate
@@ -89,7 +89,7 @@ namespace Security.Tests.Support
             do key = NewKey(); while (!FullLength((RsaPrivateCrtKeyParameters)key.Private));
             var gen = Generator(caBc.SubjectDN, new X509Name("CN=" + commonName + ",O=Test,E=" + commonName.Replace(" ", "") + "@test.local"), key.Public,
                 notBefore ?? DateTime.UtcNow.AddDays(-1), notAfter ?? DateTime.UtcNow.AddYears(1));
-            gen.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(false));
+            gen.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(ca));
             gen.AddExtension(X509Extensions.KeyUsage, true, new KeyUsage(KeyUsage.DigitalSignature | KeyUsage.NonRepudiation));
             gen.AddExtension(X509Extensions.AuthorityInfoAccess, false, new AuthorityInformationAccess(new[] {
                 new AccessDescription(AccessDescription.IdADOcsp, new GeneralName(GeneralName.UniformResourceIdentifier, OcspUrl)),

@@ -73,7 +73,7 @@ namespace PrivoRio.Signatures
                     Org.BouncyCastle.X509.X509Certificate[] pkc = sig.Certificates;
                     foreach (Org.BouncyCastle.X509.X509Certificate pk in pkc)
                     {
-                        if (pk.GetBasicConstraints() == -1)
+                        if (pk.Equals(sig.SigningCertificate))
                         {
                             msore.certificate = Convert.ToBase64String(pk.GetEncoded());
                         }
