@@ -20,7 +20,7 @@ using PdfSigner = PrivoRio.Common.PdfSigner;
 
 namespace Security.Tests
 {
-    /// <summary>One test CA and signing certificate for all the PDF tests.</summary>
+    /// <summary>One trusted test CA and signing certificate for all the PDF tests.</summary>
     public sealed class PdfCertificate : IDisposable
     {
         public readonly TestPki Pki = new TestPki();
@@ -29,6 +29,7 @@ namespace Security.Tests
         public PdfCertificate()
         {
             Cert = Pki.Issue("Pdf Signer");
+            Pki.TrustCa();
         }
 
         public void Dispose() => Pki.Dispose();

@@ -143,6 +143,17 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void PdfValidator_UntrustedSigner_CertNotGood()
+        {
+            using (var other = new TestPki())
+            {
+                var result = new PdfValidator().Verify(SignPdf(other.Issue("Stranger"))).Single();
+                Assert.True(result.signatureStatus);
+                Assert.Equal(VERIFY_RESULT.vefCertNotGood, result.code);
+            }
+        }
+
+        [Fact]
         public void PdfValidator_SignerCertificateMarkedAsCa()
         {
             var signer = f.Pki.Issue("CA Marked Signer", ca: true);

@@ -71,8 +71,13 @@ namespace PrivoRio.Signatures
                 if (msore.signatureStatus)
                 {
                     Org.BouncyCastle.X509.X509Certificate[] pkc = sig.Certificates;
+                    // the signer's certificate must chain to a trusted root at the signing time (revocation is iCheckOcsp's)
+                    X509Chain chain = new X509Chain();
+                    chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                    chain.ChainPolicy.VerificationTime = cal;
                     foreach (Org.BouncyCastle.X509.X509Certificate pk in pkc)
                     {
+                        chain.ChainPolicy.ExtraStore.Add(new X509Certificate2(pk.GetEncoded()));
                         if (pk.Equals(sig.SigningCertificate))
                         {
                             msore.certificate = Convert.ToBase64String(pk.GetEncoded());
@@ -109,6 +114,10 @@ namespace PrivoRio.Signatures
                     } else
                     {
                         msore.code = VERIFY_RESULT.vefSigSucess;
+                    }
+                    if (!chain.Build(cert2))
+                    {
+                        msore.code = VERIFY_RESULT.vefCertNotGood;
                     }
 
                 }
