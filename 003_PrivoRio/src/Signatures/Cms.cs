@@ -156,9 +156,9 @@ namespace PrivoRio.Signatures
         {
             if (input == null) throw new ArgumentNullException("signature");
             SignedCms signedCms = new SignedCms();
-            signedCms.Decode(input);
             try
             {
+                signedCms.Decode(input);
                 signedCms.CheckSignature(new X509Certificate2Collection(signedCms.Certificates), false);
                 return true;
             }
@@ -173,9 +173,9 @@ namespace PrivoRio.Signatures
             if (signature == null) throw new ArgumentNullException("signature");
             if (certificate == null) throw new ArgumentNullException("certificate");
             SignedCms signedCms = new SignedCms();
-            signedCms.Decode(signature);
             try
             {
+                signedCms.Decode(signature);
                 signedCms.CheckSignature(new X509Certificate2Collection(certificate), false);
                 return true;
             }
