@@ -8,6 +8,11 @@ using System.Text;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.security;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Ocsp;
+using Org.BouncyCastle.Security;
 using PrivoRio.Signatures;
 using Security.Tests.Support;
 using Xunit;
@@ -85,6 +90,18 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Xml_SignedByUntrustedCertificate_DoesNotVerify()
+        {
+            using (var other = new TestPki())
+            {
+                var xml = new Xml(Encoding.UTF8.GetBytes("<Invoice><Amount>100</Amount></Invoice>"));
+                Assert.Equal(0, xml.Sign(out byte[] signed, other.Issue("Stranger"), new XmlSigner { SignatureMethod = "sha256", DigestMethod = "sha256" }));
+                Assert.False(Xml.Verify(signed));
+                Assert.Equal(1, Xml.VerifySignature(signed));
+            }
+        }
+
+        [Fact]
         public void Office_SignThenVerify()
         {
             var docx = new MemoryStream();
@@ -126,6 +143,26 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void PdfValidator_UntrustedSigner_CertNotGood()
+        {
+            using (var other = new TestPki())
+            {
+                var result = new PdfValidator().Verify(SignPdf(other.Issue("Stranger"))).Single();
+                Assert.True(result.signatureStatus);
+                Assert.Equal(VERIFY_RESULT.vefCertNotGood, result.code);
+            }
+        }
+
+        [Fact]
+        public void PdfValidator_SignerCertificateMarkedAsCa()
+        {
+            var signer = f.Pki.Issue("CA Marked Signer", ca: true);
+            var result = new PdfValidator().Verify(SignPdf(signer)).Single();
+            Assert.Equal(signer.Thumbprint, result.thumbprint);
+            Assert.Equal(VERIFY_RESULT.vefSigSucess, result.code);
+        }
+
+        [Fact]
         public void Ocsp_GoodAndRevoked()
         {
             var handle = new CertificateHandle();
@@ -138,6 +175,22 @@ namespace Security.Tests
             Assert.Equal(f.Pki.CaCert.Thumbprint, issuer.Thumbprint);
             Assert.Equal(OcspCertStatus.SUCCESS, CertificateHandle.OcspVerifyCert(f.Good, issuer));
             Assert.Equal(OcspCertStatus.REVOKED, CertificateHandle.OcspVerifyCert(f.Revoked, issuer));
+        }
+
+        [Fact]
+        public void Ocsp_AnswerNotSignedForTheIssuer_Refused()
+        {
+            var parser = new Org.BouncyCastle.X509.X509CertificateParser();
+            var ee = parser.ReadCertificate(f.Good.RawData);
+            var ca = parser.ReadCertificate(f.Pki.CaCert.RawData);
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            var key = keys.GenerateKeyPair();
+            var basic = new BasicOcspRespGenerator(key.Public);
+            basic.AddResponse(new CertificateID(OcspClient.HashSha256, ca, ee.SerialNumber), CertificateStatus.Good);
+            var answer = new OCSPRespGenerator().Generate(OCSPRespGenerator.Successful,
+                basic.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private), null, DateTime.UtcNow)).GetEncoded();
+            Assert.Throws<Exception>(() => OcspClient.ProcessOcspResponse(ee, ca, answer, null));
         }
 
         [Fact]
