@@ -754,18 +754,7 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            // checked with the key of a certificate the signature carries; that certificate must chain to a trusted root
-            bool result = false;
-            foreach (KeyInfoClause clause in signedXml.KeyInfo)
-            {
-                if (clause is KeyInfoX509Data x509Data && x509Data.Certificates != null)
-                {
-                    foreach (X509Certificate2 certificate in x509Data.Certificates)
-                    {
-                        result = result || signedXml.CheckSignature(certificate, false);
-                    }
-                }
-            }
+            bool result = CheckSignatureWithItsCertificate(signedXml);
 
             return result;
         }
@@ -786,18 +775,7 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            // checked with the key of a certificate the signature carries; that certificate must chain to a trusted root
-            bool result = false;
-            foreach (KeyInfoClause clause in signedXml.KeyInfo)
-            {
-                if (clause is KeyInfoX509Data x509Data && x509Data.Certificates != null)
-                {
-                    foreach (X509Certificate2 certificate in x509Data.Certificates)
-                    {
-                        result = result || signedXml.CheckSignature(certificate, false);
-                    }
-                }
-            }
+            bool result = CheckSignatureWithItsCertificate(signedXml);
 
             if (result)
             {
@@ -806,6 +784,27 @@ namespace PrivoRio.Signatures
             return 1;
         }
 
+        /// <summary>
+        /// Checks the signature with the key of a certificate the signature carries; that certificate
+        /// must chain to a trusted root. Any other key in the document is not trusted.
+        /// </summary>
+        private static bool CheckSignatureWithItsCertificate(SignedXml signedXml)
+        {
+            foreach (KeyInfoClause clause in signedXml.KeyInfo)
+            {
+                if (clause is KeyInfoX509Data x509Data && x509Data.Certificates != null)
+                {
+                    foreach (X509Certificate2 certificate in x509Data.Certificates)
+                    {
+                        if (signedXml.CheckSignature(certificate, false))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
         public static X509Certificate2 GetCertificate(byte[] data)
         {
             if (data == null)
