@@ -301,5 +301,37 @@ namespace Security.Tests
             Assert.True(box.urx > box.llx && box.ury > box.lly && box.ury <= 842);
             Assert.NotNull(PdfCommon.GetConfigFromFile(cert.SerialNumber));
         }
+
+        /// <summary>Opens the placement dialog on a two-page PDF, acts on it once when it shows, then cancels it.</summary>
+        static PdfSigner InPlacementDialog(Action<PdfAdvancedOption> act)
+        {
+            var pdf = MakePdf(2);
+            var signer = SignerFromJson("");
+            signer.PdfReader = new PdfReader(pdf);
+            signer.pdfBytes = pdf;
+            Exception error = null;
+            RunWithDialogs(() => new PdfAdvancedOption(signer, null, "1").ShowDialog(), form =>
+            {
+                if (error != null || !(form is PdfAdvancedOption dialog) || dialog.Tag != null) return;
+                dialog.Tag = "acted";
+                try { act(dialog); } catch (Exception e) { error = e; }
+                Click(form, "btCancel");
+            });
+            if (error != null) throw new Exception("acting on the dialog", error);
+            return signer;
+        }
+
+        [Fact]
+        public void PreviewMeasuresTextAfterItHasPainted()
+        {
+            object size = null;
+            InPlacementDialog(dialog =>
+            {
+                var preview = dialog.Controls.Find("pdfPictureReview", true)[0];
+                preview.Refresh();
+                size = preview.GetType().GetMethod("GetStringSize").Invoke(preview, new object[] { "No. 12" });
+            });
+            Assert.True(((SizeF)size).Width > 0);
+        }
     }
 }

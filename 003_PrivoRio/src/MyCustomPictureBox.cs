@@ -435,10 +435,6 @@ namespace PrivoRio
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            // The paint args are kept so GetStringSize can measure text later. That call needs at
-            // least one paint to have happened first, and it measures with a Graphics that belongs
-            // to an earlier paint.
-            this._e = e;
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
             foreach (CommentBox item in MyCustomPictureBox._listCommentBox)
             {
@@ -697,14 +693,16 @@ namespace PrivoRio
             if (this.commentItalic)
             {
                 using (Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point))
+                using (Graphics graphics = base.CreateGraphics())
                 {
-                    return this._e.Graphics.MeasureString(text, font);
+                    return graphics.MeasureString(text, font);
                 }
             }
 
             using (Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point))
+            using (Graphics graphics = base.CreateGraphics())
             {
-                return this._e.Graphics.MeasureString(text, font);
+                return graphics.MeasureString(text, font);
             }
         }
 
@@ -1069,8 +1067,6 @@ namespace PrivoRio
             }
             return newImage;
         }
-
-        private PaintEventArgs _e;
 
         public Rectangle _recDocNumberDefault = new Rectangle(102, 118, 120, 28);
 
