@@ -333,5 +333,22 @@ namespace Security.Tests
             });
             Assert.True(((SizeF)size).Width > 0);
         }
+
+        [Fact]
+        public void UntickedPositionLeavesTheDescriptionWithoutLabels()
+        {
+            string ticked = null;
+            var signer = InPlacementDialog(dialog =>
+            {
+                ((CheckBox)dialog.Controls.Find("checkBoxLabelSig", true)[0]).Checked = false;
+                var position = (CheckBox)dialog.Controls.Find("checkBoxSignerPossition", true)[0];
+                position.Checked = true;
+                dialog.Controls.Find("cbChucVu", true)[0].Text = "Director";
+                ticked = dialog.Controls.Find("lbMota", true)[0].Text;
+                position.Checked = false;
+            });
+            Assert.Contains("Director", ticked);
+            Assert.DoesNotContain("Director", signer.sigText);
+        }
     }
 }

@@ -186,9 +186,9 @@ namespace PrivoRio
                 }
 
             }
-            // Unlike the label form, the position is added whenever cbChucVu has text, without
-            // checking checkBoxSignerPossition.
-            if (!string.IsNullOrEmpty(cbChucVu.Text))
+            // As in the label form, the position is added only while checkBoxSignerPossition is
+            // ticked and cbChucVu has text.
+            if (checkBoxSignerPossition.Checked && !string.IsNullOrEmpty(cbChucVu.Text))
             {
                 if (string.IsNullOrEmpty(textHienThiSigne))
                 {
