@@ -350,5 +350,30 @@ namespace Security.Tests
             Assert.Contains("Director", ticked);
             Assert.DoesNotContain("Director", signer.sigText);
         }
+
+        static void Drag(Control preview, int x, int y, int dx)
+        {
+            foreach (var (method, to) in new[] { ("OnMouseDown", x), ("OnMouseMove", x + dx), ("OnMouseUp", x + dx) })
+                typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(preview, new object[] { new MouseEventArgs(MouseButtons.Left, 1, to, y, 0) });
+        }
+
+        [Fact]
+        public void DragStartedOutsideTheBoxLeavesItWhereItIs()
+        {
+            Rectangle start = default, moved = default, after = default;
+            InPlacementDialog(dialog =>
+            {
+                var preview = dialog.Controls.Find("pdfPictureReview", true)[0];
+                preview.Refresh();
+                start = dialog.GetCurrentRectangle();
+                Drag(preview, start.X + start.Width / 2, start.Y + start.Height / 2, 30);
+                moved = dialog.GetCurrentRectangle();
+                Drag(preview, moved.X - 50, moved.Y - 50, 10);
+                after = dialog.GetCurrentRectangle();
+            });
+            Assert.Equal(start.X + 30, moved.X);
+            Assert.Equal(moved, after);
+        }
     }
 }

@@ -265,7 +265,7 @@ namespace PrivoRio
         /// <summary>
         /// A press inside the box starts a move (index 8) and records the starting rectangle. A
         /// press on a grip then overrides that with a resize, because the grips overlap the box
-        /// edges. A press outside both keeps the previous index.
+        /// edges. A press outside both clears the index, so the drag that follows changes nothing.
         /// </summary>
         private void MyPanel_MouseDown(object sender, MouseEventArgs e)
         {
@@ -282,6 +282,7 @@ namespace PrivoRio
             else
             {
                 base.Cursor = Cursors.Default;
+                this._indexMouseDown = -1;
             }
             // The grips are in the same place as at the last paint, not updated by this event.
             for (int i = 0; i < this._rc.Length; i++)
