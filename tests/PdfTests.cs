@@ -375,5 +375,24 @@ namespace Security.Tests
             Assert.Equal(start.X + 30, moved.X);
             Assert.Equal(moved, after);
         }
+
+        [Fact]
+        public void NoteAddedAfterTheLastNoteIsDeletedCanBeConfirmed()
+        {
+            bool confirmable = false;
+            InPlacementDialog(dialog =>
+            {
+                Control Find(string name) => dialog.Controls.Find(name, true)[0];
+                void Press(string button) => ((Button)Find(button)).PerformClick();
+                void Add(string note) { Find("textBoxAddCmt").Text = note; Press("buttonAddCmt"); }
+                Add("first");
+                Press("buttonEditComment1"); // confirm it
+                Add("second");
+                Press("buttonDelComment2");
+                Add("third");
+                confirmable = Find("buttonEditComment2").Enabled;
+            });
+            Assert.True(confirmable);
+        }
     }
 }

@@ -38,12 +38,16 @@ namespace PrivoRio
             }
         }
 
-        /// <summary>A one-or-more-column table that grows a row for each control added.</summary>
+        /// <summary>
+        /// A one-or-more-column table that grows a row for each control added. Its first row has its
+        /// style, as a designer writes it, so RowStyles[n] is row n's style (RemoveRow relies on it).
+        /// </summary>
         private static TableLayoutPanel Table(TableLayoutPanel table, string name, int columns, params Control[] controls)
         {
             table.Name = name;
             table.ColumnCount = columns;
             table.RowCount = 1;
+            table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             table.AutoSize = true;
             table.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             table.Dock = DockStyle.Top;
