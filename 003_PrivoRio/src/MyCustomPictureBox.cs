@@ -467,9 +467,9 @@ namespace PrivoRio
                 e.Graphics.DrawRectangle(redPen, this._disRecSignature);
                 if (this.isNotary && !string.IsNullOrEmpty(this.sImange))
                 {
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
-                    Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
-                    Image img = this.ScaleImage(bmpImg, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
+                    using MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
+                    using Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
+                    using Image img = this.ScaleImage(bmpImg, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
                     e.Graphics.DrawImage(img, this._disRecSignature.X + this.margin, this._disRecSignature.Y + this.margin, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
                 }
             }
@@ -508,9 +508,9 @@ namespace PrivoRio
                     e.Graphics.DrawRectangle(redPen, this._recCurrentSigRec);
                     if (this.isNotary && !string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
-                        Image img2 = this.ScaleImage(bmpImg2, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
+                        using MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
+                        using Image img2 = this.ScaleImage(bmpImg2, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
                         e.Graphics.DrawImage(img2, this._recCurrentSigRec.X + this.margin, this._recCurrentSigRec.Y + this.margin, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
                     }
                 }
@@ -525,8 +525,8 @@ namespace PrivoRio
                 {
                     if (!string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms3 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg3 = (Bitmap)Image.FromStream(ms3);
+                        using MemoryStream ms3 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg3 = (Bitmap)Image.FromStream(ms3);
                         // When there is both text and an image, the image takes the left half and
                         // the text the right half. With integer division an odd width loses a
                         // pixel, so for a width of 151 each half is 75.
@@ -571,11 +571,11 @@ namespace PrivoRio
                 {
                     if (!string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms4 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg4 = (Bitmap)Image.FromStream(ms4);
+                        using MemoryStream ms4 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg4 = (Bitmap)Image.FromStream(ms4);
                         if (this.isNotary)
                         {
-                            Image img3 = this.ScaleImage(bmpImg4, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
+                            using Image img3 = this.ScaleImage(bmpImg4, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
                             e.Graphics.DrawImage(img3, this._currentRectange.X + this.margin, this._currentRectange.Y + this.margin, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
                         }
                         else
@@ -954,8 +954,8 @@ namespace PrivoRio
             {
                 if (!string.IsNullOrEmpty(this.sImange))
                 {
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
-                    Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
+                    using MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
+                    using Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
                     e.Graphics.DrawImage(bmpImg, sigBox.rectangle.X, sigBox.rectangle.Y, sigBox.rectangle.Width / 2, sigBox.rectangle.Height);
                     Font f = null;
                     if (this.sTextBold == _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("UQDhRx"))
@@ -995,8 +995,8 @@ namespace PrivoRio
             }
             if (!string.IsNullOrEmpty(this.sImange))
             {
-                MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
+                using MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                using Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
                 e.Graphics.DrawImage(bmpImg2, sigBox.rectangle.X, sigBox.rectangle.Y, sigBox.rectangle.Width, sigBox.rectangle.Height);
             }
             Font f3 = null;
