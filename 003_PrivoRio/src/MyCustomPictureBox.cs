@@ -457,11 +457,11 @@ namespace PrivoRio
                 }
                 this.PaintSignatureBox(e, item2);
             }
-            Pen redPen = new Pen(Color.Red, 1f);
-            Pen bluePen = new Pen(Color.Blue, 1f);
-            Pen bluePen2 = new Pen(Color.Blue, 1f);
-            Brush redBrush = new SolidBrush(Color.Red);
-            Brush blueBrush = new SolidBrush(Color.Blue);
+            using Pen redPen = new Pen(Color.Red, 1f);
+            using Pen bluePen = new Pen(Color.Blue, 1f);
+            using Pen bluePen2 = new Pen(Color.Blue, 1f);
+            using Brush redBrush = new SolidBrush(Color.Red);
+            using Brush blueBrush = new SolidBrush(Color.Blue);
             if (this.disableSigCustome)
             {
                 e.Graphics.DrawRectangle(redPen, this._disRecSignature);
@@ -928,8 +928,8 @@ namespace PrivoRio
             {
                 return;
             }
-            Pen bluePen = new Pen(Color.Blue, 1f);
-            Brush blueBrush = new SolidBrush(Color.Blue);
+            using Pen bluePen = new Pen(Color.Blue, 1f);
+            using Brush blueBrush = new SolidBrush(Color.Blue);
             if (!this.isNotary)
             {
                 e.Graphics.DrawRectangle(bluePen, cmtBox.rectangle);
@@ -947,8 +947,8 @@ namespace PrivoRio
             {
                 return;
             }
-            Pen redPen = new Pen(Color.Red, 1f);
-            Brush redBrush = new SolidBrush(Color.Red);
+            using Pen redPen = new Pen(Color.Red, 1f);
+            using Brush redBrush = new SolidBrush(Color.Red);
             e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
             if (!string.IsNullOrEmpty(this.sContent))
             {
