@@ -548,6 +548,7 @@ namespace PrivoRio
                         }
 
                         TextRenderer.DrawText(e.Graphics, this.sContent, f, new Rectangle(this._currentRectange.X + this._currentRectange.Width / 2, this._currentRectange.Y, this._currentRectange.Width / 2, this._currentRectange.Height), Color.Black, flags);
+                        f.Dispose();
                         e.Graphics.DrawRectangle(redPen, this._currentRectange);
                     }
                     else
@@ -564,6 +565,7 @@ namespace PrivoRio
 
                         TextFormatFlags flags2 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
                         TextRenderer.DrawText(e.Graphics, this.sContent, f2, this._currentRectange, Color.Black, flags2);
+                        f2.Dispose();
                         e.Graphics.DrawRectangle(redPen, this._currentRectange);
                     }
                 }
@@ -595,6 +597,7 @@ namespace PrivoRio
 
                     TextFormatFlags flags3 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
                     TextRenderer.DrawText(e.Graphics, "", f3, this._currentRectange, Color.Black, flags3);
+                    f3.Dispose();
                     e.Graphics.DrawRectangle(redPen, this._currentRectange);
                 }
             }
@@ -714,8 +717,8 @@ namespace PrivoRio
         /// </summary>
         private void SetTextToRectangle(PaintEventArgs e, Pen p, Rectangle rec, string tex, DocTextType type)
         {
-            Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
-            Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
+            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
             if (this.docDateItalic)
             {
                 if (type == DocTextType.docSendDate)
@@ -775,10 +778,10 @@ namespace PrivoRio
 
         private void SetTextToCmtBox(PaintEventArgs e, Pen p, Rectangle rec, CommentBox cmtBox)
         {
-            Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Regular, GraphicsUnit.Point);
-            Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Italic, GraphicsUnit.Point);
-            Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold, GraphicsUnit.Point);
-            Font fontItalicBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point);
+            using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Regular, GraphicsUnit.Point);
+            using Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold, GraphicsUnit.Point);
+            using Font fontItalicBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point);
             // Notary info is drawn as a row of measured pieces placed left to right, one line
             // above the box top (rec.Y minus the first piece's height). The date goes at the box
             // top. Each piece's X is the sum of the earlier widths.
@@ -969,6 +972,7 @@ namespace PrivoRio
 
                     TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.RightToLeft;
                     TextRenderer.DrawText(e.Graphics, this.sContent, f, new Rectangle(sigBox.rectangle.X + sigBox.rectangle.Width / 2, sigBox.rectangle.Y, sigBox.rectangle.Width / 2, sigBox.rectangle.Height), Color.Black, flags);
+                    f.Dispose();
                 }
                 else
                 {
@@ -989,6 +993,7 @@ namespace PrivoRio
                     }
 
                     TextRenderer.DrawText(e.Graphics, this.sContent, f2, sigBox.rectangle, Color.Black, flags2);
+                    f2.Dispose();
                 }
                 e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
                 return;
@@ -1011,6 +1016,7 @@ namespace PrivoRio
 
             TextFormatFlags flags3 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
             TextRenderer.DrawText(e.Graphics, "", f3, sigBox.rectangle, Color.Black, flags3);
+            f3.Dispose();
             e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
         }
 
