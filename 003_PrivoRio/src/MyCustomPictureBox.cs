@@ -803,7 +803,7 @@ namespace PrivoRio
                 Size size2 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LwCSHV") + cmtBox.SoChungThuc, font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, cmtBox.SoChungThuc, font, new Rectangle(rec.X + size.Width, rec.Y - size.Height, size2.Width, rec.Height), Color.Blue, formatFlags);
                 Size size3 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, proposedSize, formatFlags);
-                TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, new Rectangle(rec.X + size.Width + size2.Width, rec.Y - size.Height, size.Width, rec.Height), Color.Blue, formatFlags);
+                TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, new Rectangle(rec.X + size.Width + size2.Width, rec.Y - size.Height, size3.Width, rec.Height), Color.Blue, formatFlags);
                 Size size4 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LwCSHV") + cmtBox.QuyenSo, font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, cmtBox.QuyenSo, font, new Rectangle(rec.X + size.Width + size2.Width + size3.Width, rec.Y - size.Height, size4.Width, rec.Height), Color.Blue, formatFlags);
                 Size size5 = TextRenderer.MeasureText(e.Graphics, cmtBox.NgayChungThuc, font, proposedSize, formatFlags);
