@@ -404,8 +404,10 @@ namespace PrivoRio
                 }
             }
 
-            // Show the rendered bitmap
+            // Show the rendered bitmap; the page shown before is released
+            Image oldImage = pdfPictureReview.Image;
             pdfPictureReview.Image = bitmap;
+            oldImage?.Dispose();
             pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 
             // These page-to-preview ratios are kept in fields because btApply_Click_1 uses them to

@@ -353,7 +353,9 @@ public class PdfAdvancedView : Form
 				}
 			}
 			pdfPictureReview.ShowRecSignature(cmd: false);
+			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
+			oldImage?.Dispose();
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}
 	}
@@ -384,7 +386,9 @@ public class PdfAdvancedView : Form
 				}
 			}
 			pdfPictureReview.ShowRecSignature(cmd: false);
+			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
+			oldImage?.Dispose();
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}
 	}
