@@ -400,6 +400,10 @@ public class PdfAdvancedView : Form
 		{
 			components.Dispose();
 		}
+		if (disposing && _pdfWrapper != null)
+		{
+			_pdfWrapper.Dispose();
+		}
 		base.Dispose(disposing);
 	}
 

@@ -8,7 +8,7 @@ using iTextSharp.text.pdf;
 
 namespace PDFLibNet
 {
-    public class PDFWrapper
+    public class PDFWrapper : IDisposable
     {
         private PdfReader _reader;
         private int _currentPage = 1;
@@ -50,6 +50,13 @@ namespace PDFLibNet
             PageWidth = Math.Max(1, (int)Math.Round(size.Width * Zoom / 100d));
             PageHeight = Math.Max(1, (int)Math.Round(size.Height * Zoom / 100d));
             return true;
+        }
+
+        /// <summary>Releases the loaded document, as the renderer's Dispose frees its decoded one.</summary>
+        public void Dispose()
+        {
+            _reader?.Close();
+            _reader = null;
         }
 
         /// <summary>Draws the current page, a blank white sheet, on the device context.</summary>

@@ -1727,7 +1727,7 @@ namespace PrivoRio.Signatures
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string ViewValidFile(string data)
         {
-            PdfAdvancedView view = new PdfAdvancedView(data);
+            using PdfAdvancedView view = new PdfAdvancedView(data);
             view.ShowDialog();
             return "";
         }
