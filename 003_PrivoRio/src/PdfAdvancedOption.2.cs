@@ -184,10 +184,15 @@ namespace PrivoRio
                 float ratio = GetImageScale(SignaturePic.Width, SignaturePic.Height, bitmap.Width, bitmap.Height);
                 Bitmap img = ResizeBitmap(bitmap, (int)(bitmap.Width * ratio), (int)(bitmap.Height * ratio));
 
+                // The image shown before is released once replaced, and the decoded one once the
+                // resized copy stands in for it.
+                Image oldImage = SignaturePic.Image;
                 SignaturePic.Image = img;
+                oldImage?.Dispose();
 
                 ImageConverter _imageConverter = new ImageConverter();
                 byte[] xByte = (byte[])_imageConverter.ConvertTo(img, typeof(byte[]));
+                if (img != bitmap) bitmap.Dispose();
 
                 // The resized copy is kept separately, and the original ImageBase64 is left
                 // unchanged.
