@@ -200,8 +200,9 @@ namespace PrivoRio
 
                 PreviewPage(_pdfSigner, (int)numPage.Value);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utils.LOG("Form1_Shown():==>", ex.Message);
             }
         }
 
