@@ -12,7 +12,7 @@ namespace PrivoRio
         [DllImport("User32.dll")]
         private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, Int32 x, Int32 y, Int32 cx, Int32 cy, UInt32 uFlags);
 
-        const uint WINDOW_SHOW = 0x00000001; //Displays the window in its current size and position.
+        const uint WINDOW_SHOW = 0x00000005; //Displays the window in its current size and position.
         const UInt32 SWP_NOSIZE = 0x0001;
         const UInt32 SWP_NOMOVE = 0x0002;
         static readonly IntPtr HWND_TOPMOST = new IntPtr(-1);
