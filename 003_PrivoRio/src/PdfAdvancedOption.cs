@@ -227,9 +227,9 @@ namespace PrivoRio
                 catch (Exception ex)
                 {
                     Utils.LOG("PdfAdvancedOption():==>", ex.Message);
-                    // The check matches on the message text rather than the exception type, so it
-                    // only fires if the message itself contains that word.
-                    if (ex.Message.Contains("ArgumentOutOfRangeException"))
+                    // An out-of-range value, such as a stored page past the document's last page,
+                    // is reported to the user.
+                    if (ex is ArgumentOutOfRangeException)
                     {
                         string message = "File đã xử dụng hết trang ký";
                         string title = "Chú ý";
