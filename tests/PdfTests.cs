@@ -302,5 +302,98 @@ namespace Security.Tests
             Assert.True(box.urx > box.llx && box.ury > box.lly && box.ury <= 842);
             Assert.NotNull(PdfCommon.GetConfigFromFile(cert.SerialNumber));
         }
+
+        /// <summary>Opens the placement dialog on a two-page PDF, acts on it once when it shows, then cancels it.</summary>
+        static PdfSigner InPlacementDialog(Action<PdfAdvancedOption> act)
+        {
+            var pdf = MakePdf(2);
+            var signer = SignerFromJson("");
+            signer.PdfReader = new PdfReader(pdf);
+            signer.pdfBytes = pdf;
+            Exception error = null;
+            RunWithDialogs(() => new PdfAdvancedOption(signer, null, "1").ShowDialog(), form =>
+            {
+                if (error != null || !(form is PdfAdvancedOption dialog) || dialog.Tag != null) return;
+                dialog.Tag = "acted";
+                try { act(dialog); } catch (Exception e) { error = e; }
+                Click(form, "btCancel");
+            });
+            if (error != null) throw new Exception("acting on the dialog", error);
+            return signer;
+        }
+
+        [Fact]
+        public void PreviewMeasuresTextAfterItHasPainted()
+        {
+            object size = null;
+            InPlacementDialog(dialog =>
+            {
+                var preview = dialog.Controls.Find("pdfPictureReview", true)[0];
+                preview.Refresh();
+                size = preview.GetType().GetMethod("GetStringSize").Invoke(preview, new object[] { "No. 12" });
+            });
+            Assert.True(((SizeF)size).Width > 0);
+        }
+
+        [Fact]
+        public void UntickedPositionLeavesTheDescriptionWithoutLabels()
+        {
+            string ticked = null;
+            var signer = InPlacementDialog(dialog =>
+            {
+                ((CheckBox)dialog.Controls.Find("checkBoxLabelSig", true)[0]).Checked = false;
+                var position = (CheckBox)dialog.Controls.Find("checkBoxSignerPossition", true)[0];
+                position.Checked = true;
+                dialog.Controls.Find("cbChucVu", true)[0].Text = "Director";
+                ticked = dialog.Controls.Find("lbMota", true)[0].Text;
+                position.Checked = false;
+            });
+            Assert.Contains("Director", ticked);
+            Assert.DoesNotContain("Director", signer.sigText);
+        }
+
+        static void Drag(Control preview, int x, int y, int dx)
+        {
+            foreach (var (method, to) in new[] { ("OnMouseDown", x), ("OnMouseMove", x + dx), ("OnMouseUp", x + dx) })
+                typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(preview, new object[] { new MouseEventArgs(MouseButtons.Left, 1, to, y, 0) });
+        }
+
+        [Fact]
+        public void DragStartedOutsideTheBoxLeavesItWhereItIs()
+        {
+            Rectangle start = default, moved = default, after = default;
+            InPlacementDialog(dialog =>
+            {
+                var preview = dialog.Controls.Find("pdfPictureReview", true)[0];
+                preview.Refresh();
+                start = dialog.GetCurrentRectangle();
+                Drag(preview, start.X + start.Width / 2, start.Y + start.Height / 2, 30);
+                moved = dialog.GetCurrentRectangle();
+                Drag(preview, moved.X - 50, moved.Y - 50, 10);
+                after = dialog.GetCurrentRectangle();
+            });
+            Assert.Equal(start.X + 30, moved.X);
+            Assert.Equal(moved, after);
+        }
+
+        [Fact]
+        public void NoteAddedAfterTheLastNoteIsDeletedCanBeConfirmed()
+        {
+            bool confirmable = false;
+            InPlacementDialog(dialog =>
+            {
+                Control Find(string name) => dialog.Controls.Find(name, true)[0];
+                void Press(string button) => ((Button)Find(button)).PerformClick();
+                void Add(string note) { Find("textBoxAddCmt").Text = note; Press("buttonAddCmt"); }
+                Add("first");
+                Press("buttonEditComment1"); // confirm it
+                Add("second");
+                Press("buttonDelComment2");
+                Add("third");
+                confirmable = Find("buttonEditComment2").Enabled;
+            });
+            Assert.True(confirmable);
+        }
     }
 }

@@ -265,7 +265,7 @@ namespace PrivoRio
         /// <summary>
         /// A press inside the box starts a move (index 8) and records the starting rectangle. A
         /// press on a grip then overrides that with a resize, because the grips overlap the box
-        /// edges. A press outside both keeps the previous index.
+        /// edges. A press outside both clears the index, so the drag that follows changes nothing.
         /// </summary>
         private void MyPanel_MouseDown(object sender, MouseEventArgs e)
         {
@@ -282,6 +282,7 @@ namespace PrivoRio
             else
             {
                 base.Cursor = Cursors.Default;
+                this._indexMouseDown = -1;
             }
             // The grips are in the same place as at the last paint, not updated by this event.
             for (int i = 0; i < this._rc.Length; i++)
@@ -435,10 +436,6 @@ namespace PrivoRio
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            // The paint args are kept so GetStringSize can measure text later. That call needs at
-            // least one paint to have happened first, and it measures with a Graphics that belongs
-            // to an earlier paint.
-            this._e = e;
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
             foreach (CommentBox item in MyCustomPictureBox._listCommentBox)
             {
@@ -460,19 +457,19 @@ namespace PrivoRio
                 }
                 this.PaintSignatureBox(e, item2);
             }
-            Pen redPen = new Pen(Color.Red, 1f);
-            Pen bluePen = new Pen(Color.Blue, 1f);
-            Pen bluePen2 = new Pen(Color.Blue, 1f);
-            Brush redBrush = new SolidBrush(Color.Red);
-            Brush blueBrush = new SolidBrush(Color.Blue);
+            using Pen redPen = new Pen(Color.Red, 1f);
+            using Pen bluePen = new Pen(Color.Blue, 1f);
+            using Pen bluePen2 = new Pen(Color.Blue, 1f);
+            using Brush redBrush = new SolidBrush(Color.Red);
+            using Brush blueBrush = new SolidBrush(Color.Blue);
             if (this.disableSigCustome)
             {
                 e.Graphics.DrawRectangle(redPen, this._disRecSignature);
                 if (this.isNotary && !string.IsNullOrEmpty(this.sImange))
                 {
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
-                    Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
-                    Image img = this.ScaleImage(bmpImg, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
+                    using MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
+                    using Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
+                    using Image img = this.ScaleImage(bmpImg, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
                     e.Graphics.DrawImage(img, this._disRecSignature.X + this.margin, this._disRecSignature.Y + this.margin, this._disRecSignature.Width - this.margin, this._disRecSignature.Height - this.margin);
                 }
             }
@@ -511,9 +508,9 @@ namespace PrivoRio
                     e.Graphics.DrawRectangle(redPen, this._recCurrentSigRec);
                     if (this.isNotary && !string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
-                        Image img2 = this.ScaleImage(bmpImg2, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
+                        using MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
+                        using Image img2 = this.ScaleImage(bmpImg2, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
                         e.Graphics.DrawImage(img2, this._recCurrentSigRec.X + this.margin, this._recCurrentSigRec.Y + this.margin, this._recCurrentSigRec.Width - this.margin, this._recCurrentSigRec.Height - this.margin);
                     }
                 }
@@ -528,8 +525,8 @@ namespace PrivoRio
                 {
                     if (!string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms3 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg3 = (Bitmap)Image.FromStream(ms3);
+                        using MemoryStream ms3 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg3 = (Bitmap)Image.FromStream(ms3);
                         // When there is both text and an image, the image takes the left half and
                         // the text the right half. With integer division an odd width loses a
                         // pixel, so for a width of 151 each half is 75.
@@ -551,6 +548,7 @@ namespace PrivoRio
                         }
 
                         TextRenderer.DrawText(e.Graphics, this.sContent, f, new Rectangle(this._currentRectange.X + this._currentRectange.Width / 2, this._currentRectange.Y, this._currentRectange.Width / 2, this._currentRectange.Height), Color.Black, flags);
+                        f.Dispose();
                         e.Graphics.DrawRectangle(redPen, this._currentRectange);
                     }
                     else
@@ -567,6 +565,7 @@ namespace PrivoRio
 
                         TextFormatFlags flags2 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
                         TextRenderer.DrawText(e.Graphics, this.sContent, f2, this._currentRectange, Color.Black, flags2);
+                        f2.Dispose();
                         e.Graphics.DrawRectangle(redPen, this._currentRectange);
                     }
                 }
@@ -574,11 +573,11 @@ namespace PrivoRio
                 {
                     if (!string.IsNullOrEmpty(this.sImange))
                     {
-                        MemoryStream ms4 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                        Bitmap bmpImg4 = (Bitmap)Image.FromStream(ms4);
+                        using MemoryStream ms4 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                        using Bitmap bmpImg4 = (Bitmap)Image.FromStream(ms4);
                         if (this.isNotary)
                         {
-                            Image img3 = this.ScaleImage(bmpImg4, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
+                            using Image img3 = this.ScaleImage(bmpImg4, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
                             e.Graphics.DrawImage(img3, this._currentRectange.X + this.margin, this._currentRectange.Y + this.margin, this._currentRectange.Width - this.margin, this._currentRectange.Height - this.margin);
                         }
                         else
@@ -598,6 +597,7 @@ namespace PrivoRio
 
                     TextFormatFlags flags3 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
                     TextRenderer.DrawText(e.Graphics, "", f3, this._currentRectange, Color.Black, flags3);
+                    f3.Dispose();
                     e.Graphics.DrawRectangle(redPen, this._currentRectange);
                 }
             }
@@ -697,14 +697,16 @@ namespace PrivoRio
             if (this.commentItalic)
             {
                 using (Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point))
+                using (Graphics graphics = base.CreateGraphics())
                 {
-                    return this._e.Graphics.MeasureString(text, font);
+                    return graphics.MeasureString(text, font);
                 }
             }
 
             using (Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point))
+            using (Graphics graphics = base.CreateGraphics())
             {
-                return this._e.Graphics.MeasureString(text, font);
+                return graphics.MeasureString(text, font);
             }
         }
 
@@ -715,8 +717,8 @@ namespace PrivoRio
         /// </summary>
         private void SetTextToRectangle(PaintEventArgs e, Pen p, Rectangle rec, string tex, DocTextType type)
         {
-            Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
-            Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
+            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
             if (this.docDateItalic)
             {
                 if (type == DocTextType.docSendDate)
@@ -776,10 +778,10 @@ namespace PrivoRio
 
         private void SetTextToCmtBox(PaintEventArgs e, Pen p, Rectangle rec, CommentBox cmtBox)
         {
-            Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Regular, GraphicsUnit.Point);
-            Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Italic, GraphicsUnit.Point);
-            Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold, GraphicsUnit.Point);
-            Font fontItalicBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point);
+            using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Regular, GraphicsUnit.Point);
+            using Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold, GraphicsUnit.Point);
+            using Font fontItalicBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)cmtBox.commentFontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point);
             // Notary info is drawn as a row of measured pieces placed left to right, one line
             // above the box top (rec.Y minus the first piece's height). The date goes at the box
             // top. Each piece's X is the sum of the earlier widths.
@@ -801,7 +803,7 @@ namespace PrivoRio
                 Size size2 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LwCSHV") + cmtBox.SoChungThuc, font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, cmtBox.SoChungThuc, font, new Rectangle(rec.X + size.Width, rec.Y - size.Height, size2.Width, rec.Height), Color.Blue, formatFlags);
                 Size size3 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, proposedSize, formatFlags);
-                TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, new Rectangle(rec.X + size.Width + size2.Width, rec.Y - size.Height, size.Width, rec.Height), Color.Blue, formatFlags);
+                TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LVAqdt"), font, new Rectangle(rec.X + size.Width + size2.Width, rec.Y - size.Height, size3.Width, rec.Height), Color.Blue, formatFlags);
                 Size size4 = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("LwCSHV") + cmtBox.QuyenSo, font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, cmtBox.QuyenSo, font, new Rectangle(rec.X + size.Width + size2.Width + size3.Width, rec.Y - size.Height, size4.Width, rec.Height), Color.Blue, formatFlags);
                 Size size5 = TextRenderer.MeasureText(e.Graphics, cmtBox.NgayChungThuc, font, proposedSize, formatFlags);
@@ -929,8 +931,8 @@ namespace PrivoRio
             {
                 return;
             }
-            Pen bluePen = new Pen(Color.Blue, 1f);
-            Brush blueBrush = new SolidBrush(Color.Blue);
+            using Pen bluePen = new Pen(Color.Blue, 1f);
+            using Brush blueBrush = new SolidBrush(Color.Blue);
             if (!this.isNotary)
             {
                 e.Graphics.DrawRectangle(bluePen, cmtBox.rectangle);
@@ -948,15 +950,15 @@ namespace PrivoRio
             {
                 return;
             }
-            Pen redPen = new Pen(Color.Red, 1f);
-            Brush redBrush = new SolidBrush(Color.Red);
+            using Pen redPen = new Pen(Color.Red, 1f);
+            using Brush redBrush = new SolidBrush(Color.Red);
             e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
             if (!string.IsNullOrEmpty(this.sContent))
             {
                 if (!string.IsNullOrEmpty(this.sImange))
                 {
-                    MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
-                    Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
+                    using MemoryStream ms = new MemoryStream(Convert.FromBase64String(this.sImange));
+                    using Bitmap bmpImg = (Bitmap)Image.FromStream(ms);
                     e.Graphics.DrawImage(bmpImg, sigBox.rectangle.X, sigBox.rectangle.Y, sigBox.rectangle.Width / 2, sigBox.rectangle.Height);
                     Font f = null;
                     if (this.sTextBold == _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("UQDhRx"))
@@ -970,6 +972,7 @@ namespace PrivoRio
 
                     TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.RightToLeft;
                     TextRenderer.DrawText(e.Graphics, this.sContent, f, new Rectangle(sigBox.rectangle.X + sigBox.rectangle.Width / 2, sigBox.rectangle.Y, sigBox.rectangle.Width / 2, sigBox.rectangle.Height), Color.Black, flags);
+                    f.Dispose();
                 }
                 else
                 {
@@ -990,14 +993,15 @@ namespace PrivoRio
                     }
 
                     TextRenderer.DrawText(e.Graphics, this.sContent, f2, sigBox.rectangle, Color.Black, flags2);
+                    f2.Dispose();
                 }
                 e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
                 return;
             }
             if (!string.IsNullOrEmpty(this.sImange))
             {
-                MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
-                Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
+                using MemoryStream ms2 = new MemoryStream(Convert.FromBase64String(this.sImange));
+                using Bitmap bmpImg2 = (Bitmap)Image.FromStream(ms2);
                 e.Graphics.DrawImage(bmpImg2, sigBox.rectangle.X, sigBox.rectangle.Y, sigBox.rectangle.Width, sigBox.rectangle.Height);
             }
             Font f3 = null;
@@ -1012,6 +1016,7 @@ namespace PrivoRio
 
             TextFormatFlags flags3 = TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
             TextRenderer.DrawText(e.Graphics, "", f3, sigBox.rectangle, Color.Black, flags3);
+            f3.Dispose();
             e.Graphics.DrawRectangle(redPen, sigBox.rectangle);
         }
 
@@ -1069,8 +1074,6 @@ namespace PrivoRio
             }
             return newImage;
         }
-
-        private PaintEventArgs _e;
 
         public Rectangle _recDocNumberDefault = new Rectangle(102, 118, 120, 28);
 

@@ -184,10 +184,15 @@ namespace PrivoRio
                 float ratio = GetImageScale(SignaturePic.Width, SignaturePic.Height, bitmap.Width, bitmap.Height);
                 Bitmap img = ResizeBitmap(bitmap, (int)(bitmap.Width * ratio), (int)(bitmap.Height * ratio));
 
+                // The image shown before is released once replaced, and the decoded one once the
+                // resized copy stands in for it.
+                Image oldImage = SignaturePic.Image;
                 SignaturePic.Image = img;
+                oldImage?.Dispose();
 
                 ImageConverter _imageConverter = new ImageConverter();
                 byte[] xByte = (byte[])_imageConverter.ConvertTo(img, typeof(byte[]));
+                if (img != bitmap) bitmap.Dispose();
 
                 // The resized copy is kept separately, and the original ImageBase64 is left
                 // unchanged.
@@ -195,8 +200,9 @@ namespace PrivoRio
 
                 PreviewPage(_pdfSigner, (int)numPage.Value);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utils.LOG("Form1_Shown():==>", ex.Message);
             }
         }
 
@@ -404,8 +410,10 @@ namespace PrivoRio
                 }
             }
 
-            // Show the rendered bitmap
+            // Show the rendered bitmap; the page shown before is released
+            Image oldImage = pdfPictureReview.Image;
             pdfPictureReview.Image = bitmap;
+            oldImage?.Dispose();
             pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 
             // These page-to-preview ratios are kept in fields because btApply_Click_1 uses them to

@@ -353,7 +353,9 @@ public class PdfAdvancedView : Form
 				}
 			}
 			pdfPictureReview.ShowRecSignature(cmd: false);
+			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
+			oldImage?.Dispose();
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}
 	}
@@ -384,7 +386,9 @@ public class PdfAdvancedView : Form
 				}
 			}
 			pdfPictureReview.ShowRecSignature(cmd: false);
+			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
+			oldImage?.Dispose();
 			pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 		}
 	}
@@ -395,6 +399,10 @@ public class PdfAdvancedView : Form
 		if (disposing && components != null)
 		{
 			components.Dispose();
+		}
+		if (disposing && _pdfWrapper != null)
+		{
+			_pdfWrapper.Dispose();
 		}
 		base.Dispose(disposing);
 	}
