@@ -253,10 +253,11 @@ namespace WebSocketsCmd.Server
                 using (StreamReader reader = new StreamReader(fileTemp))
                 {
                     StringBuilder res = new StringBuilder();
-                    String line;
-                    while ((line = reader.ReadLine()) != null)
+                    char[] data = new char[4096];
+                    int read;
+                    while ((read = reader.Read(data, 0, data.Length)) > 0)
                     {
-                        res.Append(line);
+                        res.Append(data, 0, read);
                     }
                     result = res.ToString();
                 }
