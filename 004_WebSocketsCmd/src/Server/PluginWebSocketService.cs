@@ -31,12 +31,12 @@ namespace WebSocketsCmd.Server
 
         protected override void OnTextFrame(string text)
         {
+            string callback = DocumentSigner.ERR_NONE;
             try
             {
                 JObject requestObj = null;
                 int funcId = -1;
                 JArray funcArgs = null;
-                string callback = DocumentSigner.ERR_NONE;
                 string returnStr = "";
                 DocumentSigner userFunction = new DocumentSigner(_logger);
                 CertificateHandle _handle = new CertificateHandle();
@@ -263,6 +263,14 @@ namespace WebSocketsCmd.Server
             catch (Exception exx)
             {
                 _logger.Error(this.GetType(), exx);
+                try
+                {
+                    Send(DocumentSigner.CreateJsonResult(-1, "", exx.Message) + DocumentSigner.RESPONSE_DATA_JOIN + callback);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(this.GetType(), ex);
+                }
             }
         }
     }
