@@ -179,7 +179,7 @@ namespace WebSocketsCmd.Server
                     case (int)ProtocolType.SET_IGNORE_FILES:
                         List<String> ignoreListFileJsonStr = DocumentSigner.JArrayToArray(funcArgs);
                         string ignoreListFile = ignoreListFileJsonStr.Count > 0 ? ignoreListFileJsonStr[0] : null;
-                        ignoreListFiles = JsonConvert.DeserializeObject<List<string>>(ignoreListFile);
+                        ignoreListFiles = ignoreListFile != null ? JsonConvert.DeserializeObject<List<string>>(ignoreListFile) : null;
                         DocumentSigner.IgnoreListFiles = ignoreListFiles;
                         returnStr = DocumentSigner.ERR_NONE;
                         break;
