@@ -203,10 +203,12 @@ namespace WebSocketsCmd.Server
         [MethodImpl(MethodImplOptions.NoInlining)]
         public String EncodeBase64(byte[] input)
         {
+            String fileTempInput = null;
+            String fileTempOut = null;
             try
             {
-                String fileTempInput = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
-                String fileTempOut = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
+                fileTempInput = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
+                fileTempOut = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
 
                 //Create temp file
                 FileUtils.WriteFileFromByte(input, fileTempInput);
@@ -235,6 +237,14 @@ namespace WebSocketsCmd.Server
             catch(Exception ex)
             {
                 Utils.LOG("EncodeBase64: ", ex.Message);
+            }
+            if (File.Exists(fileTempInput))
+            {
+                File.Delete(fileTempInput);
+            }
+            if (File.Exists(fileTempOut))
+            {
+                File.Delete(fileTempOut);
             }
             return null;
         }
