@@ -43,8 +43,8 @@ namespace WebSocketsCmd.Server
                                 {
                                     //If encounter exception: Use new JsonSerializer() to avoid limit converter
                                     var ser = new JsonSerializer();
-                                    ser.Converters.Add(new JavaScriptDateTimeConverter());
-                                    ser.NullValueHandling = NullValueHandling.Ignore;
+                                    ser.Converters.Add(new IsoDateTimeConverter());
+                                    ser.NullValueHandling = NullValueHandling.Include;
 
                                     //Write de-serialize object to file
                                     ser.Serialize(jsonReader, obj);
