@@ -38,5 +38,21 @@ namespace Security.Tests
                 File.Delete(Path.Combine(ScanHome.LanguageFolder, "vi.lang"));
             }
         }
+
+        [Fact]
+        public void TextsAfterARepeatedKeyAreLoaded()
+        {
+            File.WriteAllLines(Path.Combine(ScanHome.LanguageFolder, "en.props"), new[] { "LANGUAGE_DESC=English", "FORM_SCAN_NAME=Scan", "FORM_SCAN_NAME=Scan documents", "FORM_SCAN_ADF=Feeder" });
+            try
+            {
+                Assert.True(new LanguageOption().SetDefault("en"));
+                Assert.Equal("Feeder", new LanguageOption().LANGUAGE_DICT[LanguageOption.FORM_SCAN_ADF]);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(ScanHome.LanguageFolder, "idx.ini"));
+                File.Delete(Path.Combine(ScanHome.LanguageFolder, "en.props"));
+            }
+        }
     }
 }

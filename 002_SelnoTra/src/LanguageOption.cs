@@ -138,7 +138,7 @@ namespace SelnoTra
                     // Only the text between the first and second '=' becomes the value, so "A=b=c"
                     // gives "b". A line without '=' has no split[1], and the exception ends the read.
                     String[] split = buffer.Split(new char[] { '=' });
-                    OPTION_BUFFER.Add(split[0].Trim(), split[1].Trim());
+                    OPTION_BUFFER[split[0].Trim()] = split[1].Trim();
                 }
             }
             catch (Exception e)
@@ -173,8 +173,8 @@ namespace SelnoTra
                         }
                         String[] split = buffer.Split(new char[] { '=' });
                         // Entries are added to the existing LANGUAGE_DICT, which is never cleared.
-                        // A key already present throws, and the read stops there.
-                        LANGUAGE_DICT.Add(split[0].Trim(), split[1].Trim());
+                        // A key already present takes the later value, and the read goes on.
+                        LANGUAGE_DICT[split[0].Trim()] = split[1].Trim();
                     }
                 }
                 catch
