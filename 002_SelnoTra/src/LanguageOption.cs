@@ -126,7 +126,7 @@ namespace SelnoTra
             Dictionary<string, string> OPTION_BUFFER = new Dictionary<string, string>();
             try
             {
-                StreamReader sr = new StreamReader(filename);
+                using StreamReader sr = new StreamReader(filename);
                 String buffer = "";
                 while ((buffer = sr.ReadLine()) != null)
                 {
@@ -162,7 +162,7 @@ namespace SelnoTra
                 }
                 try
                 {
-                    StreamReader sr = new StreamReader(pathToIdxFile);
+                    using StreamReader sr = new StreamReader(pathToIdxFile);
                     String buffer = "";
                     while ((buffer = sr.ReadLine()) != null)
                     {
@@ -201,7 +201,7 @@ namespace SelnoTra
                 {
                     try
                     {
-                        StreamReader sr = new StreamReader(file);
+                        using StreamReader sr = new StreamReader(file);
                         String buffer = "";
                         while ((buffer = sr.ReadLine()) != null)
                         {
