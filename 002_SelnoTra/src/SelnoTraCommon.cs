@@ -112,12 +112,12 @@ namespace SelnoTra
 
                 return File.ReadAllBytes(filePath);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                SelnoTraCommon.LOG("SelnoTraCommon.ReadFileToByte", e.Message);
             }
 
-            // Any failure gives null without a log entry.
+            // Any failure is logged and reported only as null.
             return null;
         }
 
