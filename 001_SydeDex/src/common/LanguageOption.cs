@@ -100,7 +100,7 @@ namespace SydeDex.common
         /// </summary>
         public LanguageOption()
         {
-            CURRENT_LANGUAGE = GetCurrent();
+            CURRENT_LANGUAGE = GetCurrent().Trim();
         }
 
         /// <summary>
