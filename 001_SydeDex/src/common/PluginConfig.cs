@@ -304,7 +304,7 @@ namespace SydeDex.common
             try
             {
                 var certList = new List<CertificateInfo>();
-                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                using X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.OpenExistingOnly);
                 foreach (X509Certificate2 mCert in store.Certificates)
                 {
