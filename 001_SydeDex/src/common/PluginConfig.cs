@@ -51,6 +51,10 @@ namespace SydeDex.common
             try
             {
                 PluginCustomerInfo installerInfo = GetInfo();
+                if (installerInfo == null)
+                {
+                    return;
+                }
 
                 string configFile = Path.Combine(CONFIG_FOLDER, CONFIG_FILE_NAME);
 
