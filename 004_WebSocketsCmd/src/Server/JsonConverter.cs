@@ -43,8 +43,8 @@ namespace WebSocketsCmd.Server
                                 {
                                     //If encounter exception: Use new JsonSerializer() to avoid limit converter
                                     var ser = new JsonSerializer();
-                                    ser.Converters.Add(new JavaScriptDateTimeConverter());
-                                    ser.NullValueHandling = NullValueHandling.Ignore;
+                                    ser.Converters.Add(new IsoDateTimeConverter());
+                                    ser.NullValueHandling = NullValueHandling.Include;
 
                                     //Write de-serialize object to file
                                     ser.Serialize(jsonReader, obj);
@@ -203,10 +203,12 @@ namespace WebSocketsCmd.Server
         [MethodImpl(MethodImplOptions.NoInlining)]
         public String EncodeBase64(byte[] input)
         {
+            String fileTempInput = null;
+            String fileTempOut = null;
             try
             {
-                String fileTempInput = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
-                String fileTempOut = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
+                fileTempInput = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
+                fileTempOut = Path.GetTempPath() + Guid.NewGuid().ToString() + ".tmp";
 
                 //Create temp file
                 FileUtils.WriteFileFromByte(input, fileTempInput);
@@ -236,6 +238,14 @@ namespace WebSocketsCmd.Server
             {
                 Utils.LOG("EncodeBase64: ", ex.Message);
             }
+            if (File.Exists(fileTempInput))
+            {
+                File.Delete(fileTempInput);
+            }
+            if (File.Exists(fileTempOut))
+            {
+                File.Delete(fileTempOut);
+            }
             return null;
         }
 
@@ -253,10 +263,11 @@ namespace WebSocketsCmd.Server
                 using (StreamReader reader = new StreamReader(fileTemp))
                 {
                     StringBuilder res = new StringBuilder();
-                    String line;
-                    while ((line = reader.ReadLine()) != null)
+                    char[] data = new char[4096];
+                    int read;
+                    while ((read = reader.Read(data, 0, data.Length)) > 0)
                     {
-                        res.Append(line);
+                        res.Append(data, 0, read);
                     }
                     result = res.ToString();
                 }

@@ -31,12 +31,12 @@ namespace WebSocketsCmd.Server
 
         protected override void OnTextFrame(string text)
         {
+            string callback = DocumentSigner.ERR_NONE;
             try
             {
                 JObject requestObj = null;
                 int funcId = -1;
                 JArray funcArgs = null;
-                string callback = DocumentSigner.ERR_NONE;
                 string returnStr = "";
                 DocumentSigner userFunction = new DocumentSigner(_logger);
                 CertificateHandle _handle = new CertificateHandle();
@@ -179,7 +179,7 @@ namespace WebSocketsCmd.Server
                     case (int)ProtocolType.SET_IGNORE_FILES:
                         List<String> ignoreListFileJsonStr = DocumentSigner.JArrayToArray(funcArgs);
                         string ignoreListFile = ignoreListFileJsonStr.Count > 0 ? ignoreListFileJsonStr[0] : null;
-                        ignoreListFiles = JsonConvert.DeserializeObject<List<string>>(ignoreListFile);
+                        ignoreListFiles = ignoreListFile != null ? JsonConvert.DeserializeObject<List<string>>(ignoreListFile) : null;
                         DocumentSigner.IgnoreListFiles = ignoreListFiles;
                         returnStr = DocumentSigner.ERR_NONE;
                         break;
@@ -263,6 +263,14 @@ namespace WebSocketsCmd.Server
             catch (Exception exx)
             {
                 _logger.Error(this.GetType(), exx);
+                try
+                {
+                    Send(DocumentSigner.CreateJsonResult(-1, "", exx.Message) + DocumentSigner.RESPONSE_DATA_JOIN + callback);
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(this.GetType(), ex);
+                }
             }
         }
     }
