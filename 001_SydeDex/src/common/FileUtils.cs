@@ -17,7 +17,7 @@ namespace SydeDex.common
         /// </summary>
         public static byte[] ReadFileToByte(string filePath)
         {
-            byte[] imageData = null;
+            byte[] fileData = null;
             try
             {
                 if (String.IsNullOrEmpty(filePath))
@@ -28,11 +28,11 @@ namespace SydeDex.common
                 {
                     throw new NullReferenceException("File not found. check file name.");
                 }
-                imageData = File.ReadAllBytes(filePath);
+                fileData = File.ReadAllBytes(filePath);
             }
             catch (Exception)
             { }
-            return imageData;
+            return fileData;
         }
 
         /// <summary>
