@@ -155,14 +155,14 @@ namespace SelnoTra
         {
             try
             {
-                String pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".props");
-                if (!File.Exists(pathToIdxFile))
+                String pathToLanguageFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".props");
+                if (!File.Exists(pathToLanguageFile))
                 {
-                    pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".lang");
+                    pathToLanguageFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".lang");
                 }
                 try
                 {
-                    using StreamReader sr = new StreamReader(pathToIdxFile);
+                    using StreamReader sr = new StreamReader(pathToLanguageFile);
                     String buffer = "";
                     while ((buffer = sr.ReadLine()) != null)
                     {
