@@ -266,9 +266,7 @@ namespace SelnoTra
         public Boolean SetDefault(String languageDefault)
         {
             String pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER,"idx.ini");
-            Boolean check = SelnoTraCommon.WriteFileFromByte(System.Text.Encoding.UTF8.GetBytes(languageDefault), pathToIdxFile);
-
-            return check;
+            return SelnoTraCommon.WriteFileFromByte(System.Text.Encoding.UTF8.GetBytes(languageDefault), pathToIdxFile);
         }
     }
 }

@@ -202,15 +202,12 @@ namespace SelnoTra
                 return GetResult(SCAN_RESULT.scInvalidArg, null, null, path);
             }
 
-            string base64 = null;
             byte[] bytes = SelnoTraCommon.ReadFileToByte(path);
             
             if (bytes != null)
             {
                 // Base64 needs 4 characters per 3 bytes, so a 300 KB file becomes a 400 KB string.
-                base64 = Convert.ToBase64String(bytes);
-
-                return GetResult(SCAN_RESULT.scScanComplete, base64, "PDF", path);
+                return GetResult(SCAN_RESULT.scScanComplete, Convert.ToBase64String(bytes), "PDF", path);
             }
 
             // Any read failure is reported with this code. The path is returned as given.
