@@ -155,14 +155,14 @@ namespace SelnoTra
         {
             try
             {
-                String pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".props");
-                if (!File.Exists(pathToIdxFile))
+                String pathToLanguageFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".props");
+                if (!File.Exists(pathToLanguageFile))
                 {
-                    pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".lang");
+                    pathToLanguageFile = Path.Combine(PATH_LANGUAGE_FOLDER, name + ".lang");
                 }
                 try
                 {
-                    using StreamReader sr = new StreamReader(pathToIdxFile);
+                    using StreamReader sr = new StreamReader(pathToLanguageFile);
                     String buffer = "";
                     while ((buffer = sr.ReadLine()) != null)
                     {
@@ -266,9 +266,7 @@ namespace SelnoTra
         public Boolean SetDefault(String languageDefault)
         {
             String pathToIdxFile = Path.Combine(PATH_LANGUAGE_FOLDER,"idx.ini");
-            Boolean check = SelnoTraCommon.WriteFileFromByte(System.Text.Encoding.UTF8.GetBytes(languageDefault), pathToIdxFile);
-
-            return check;
+            return SelnoTraCommon.WriteFileFromByte(System.Text.Encoding.UTF8.GetBytes(languageDefault), pathToIdxFile);
         }
     }
 }
