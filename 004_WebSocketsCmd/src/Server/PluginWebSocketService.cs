@@ -227,7 +227,7 @@ namespace WebSocketsCmd.Server
                     case (int)(ProtocolType.OPEN_DOCUMENT_LSN):
                         returnStr = scanner.OpenDocumentLSN(funcArgs);
                         break;
-                    case 2020:
+                    case (int)functionId.CheckThread:
                         returnStr = scanner.CheckThread(funcArgs);
                         break;
                     case (int)(ProtocolType.SET_ISSUER_CERT):
