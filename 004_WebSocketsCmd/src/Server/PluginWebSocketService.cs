@@ -40,7 +40,6 @@ namespace WebSocketsCmd.Server
                 string returnStr = "";
                 DocumentSigner userFunction = new DocumentSigner(_logger);
                 CertificateHandle _handle = new CertificateHandle();
-                List<string> ignoreListFiles = null;
                 Scanner scanner = new Scanner();
                 try
                 {
@@ -160,12 +159,10 @@ namespace WebSocketsCmd.Server
                         returnStr = userFunction.SetLanguage(funcArgs);
                         break;
                     case (int)ProtocolType.SCAN_DOCUMENT:
-                        ScanProcessing scanProcessing = new ScanProcessing();
-                        returnStr = scanProcessing.Scan(funcArgs);
+                        returnStr = new ScanProcessing().Scan(funcArgs);
                         break;
                     case (int)ProtocolType.GET_SCAN_PREVIEW:
-                        ScanProcessing scanProcessing2 = new ScanProcessing();
-                        returnStr = scanProcessing2.GetDataScanned(funcArgs);
+                        returnStr = new ScanProcessing().GetDataScanned(funcArgs);
                         break;
                     case (int)ProtocolType.OPEN_SCAN_DOCUMENT:
                         returnStr = scanner.OpenDocument(funcArgs);
@@ -179,8 +176,7 @@ namespace WebSocketsCmd.Server
                     case (int)ProtocolType.SET_IGNORE_FILES:
                         List<String> ignoreListFileJsonStr = DocumentSigner.JArrayToArray(funcArgs);
                         string ignoreListFile = ignoreListFileJsonStr.Count > 0 ? ignoreListFileJsonStr[0] : null;
-                        ignoreListFiles = ignoreListFile != null ? JsonConvert.DeserializeObject<List<string>>(ignoreListFile) : null;
-                        DocumentSigner.IgnoreListFiles = ignoreListFiles;
+                        DocumentSigner.IgnoreListFiles = ignoreListFile != null ? JsonConvert.DeserializeObject<List<string>>(ignoreListFile) : null;
                         returnStr = DocumentSigner.ERR_NONE;
                         break;
                     case (int)(ProtocolType.GET_ALL_SCAN_FILES):
