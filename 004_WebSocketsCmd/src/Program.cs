@@ -209,8 +209,7 @@ namespace WebSocketsCmd
                                 new Thread(delegate ()
                                 {
                                     Thread.CurrentThread.IsBackground = true;
-                                    int time = 3000;
-                                    Thread.Sleep(time);
+                                    Thread.Sleep(3000);
                                     notifyIcon.Visible = false;
                                 }).Start();
                                 // Temp document cleanup is delayed three seconds and runs on a
