@@ -143,7 +143,7 @@ namespace WebSocketsCmd
             AppConfig.Config(false);
             // Index into ports; raised only in the catch below, so a clean listen never advances
             // it.
-            int ProtIdx = 0;
+            int PortIdx = 0;
             do
             {
                 try
@@ -173,7 +173,7 @@ namespace WebSocketsCmd
                         }
                         // Throwing here, for example when the port is taken, disposes the server
                         // through the using block and retries on the next port.
-                        server.Listen(ports[ProtIdx], cert);
+                        server.Listen(ports[PortIdx], cert);
                         // Passing NOTIFY as the first argument skips the balloon and the temp file
                         // cleanup.
                         if (args == null || args.Length == 0 || !args[0].Equals("NOTIFY"))
@@ -236,9 +236,9 @@ namespace WebSocketsCmd
                 catch (Exception e)
                 {
                     _logger.Error(typeof(Program), e);
-                    ProtIdx++;
+                    PortIdx++;
                 }
-            } while (ProtIdx < ports.Length);
+            } while (PortIdx < ports.Length);
             Environment.Exit(-1);
         }
     }
