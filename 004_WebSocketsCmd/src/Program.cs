@@ -80,7 +80,7 @@ namespace WebSocketsCmd
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static X509Certificate2 GetCertificate_SHA256_2()
+        private static X509Certificate2 GetCertificate_SHA256()
         {
             SecureString SecurePass = new SecureString();
             Array.ForEach("HUBkUrSfzP0ctcsSL7EaKgJqR2Y1XcjNvpW6BiIipsjOH5u0exagm4YKnLWfKJJIzsu4ej".ToCharArray(), SecurePass.AppendChar);
@@ -161,7 +161,7 @@ namespace WebSocketsCmd
                         }
                         else if (ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"] != null && ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"].Equals("SHA-256"))
                         {
-                            cert = GetCertificate_SHA256_2();
+                            cert = GetCertificate_SHA256();
                         }
                         else if (ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"] != null && ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"].Equals("SHA-256 Advanced"))
                         {
