@@ -39,7 +39,7 @@ namespace WebSocketsCmd.Server
                         {
                             using (var streamWriter = new StreamWriter(fileStream))
                             {
-                                using (JsonTextWriter jsonReader = new JsonTextWriter(streamWriter))
+                                using (JsonTextWriter jsonWriter = new JsonTextWriter(streamWriter))
                                 {
                                     //If encounter exception: Use new JsonSerializer() to avoid limit converter
                                     var ser = new JsonSerializer();
@@ -47,7 +47,7 @@ namespace WebSocketsCmd.Server
                                     ser.NullValueHandling = NullValueHandling.Include;
 
                                     //Write de-serialize object to file
-                                    ser.Serialize(jsonReader, obj);
+                                    ser.Serialize(jsonWriter, obj);
                                     streamWriter.Close();
                                 }
                             }
