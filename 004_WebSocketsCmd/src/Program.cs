@@ -80,7 +80,7 @@ namespace WebSocketsCmd
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static X509Certificate2 GetCertificate_SHA256_2()
+        private static X509Certificate2 GetCertificate_SHA256()
         {
             SecureString SecurePass = new SecureString();
             Array.ForEach("HUBkUrSfzP0ctcsSL7EaKgJqR2Y1XcjNvpW6BiIipsjOH5u0exagm4YKnLWfKJJIzsu4ej".ToCharArray(), SecurePass.AppendChar);
@@ -143,7 +143,7 @@ namespace WebSocketsCmd
             AppConfig.Config(false);
             // Index into ports; raised only in the catch below, so a clean listen never advances
             // it.
-            int ProtIdx = 0;
+            int PortIdx = 0;
             do
             {
                 try
@@ -161,7 +161,7 @@ namespace WebSocketsCmd
                         }
                         else if (ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"] != null && ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"].Equals("SHA-256"))
                         {
-                            cert = GetCertificate_SHA256_2();
+                            cert = GetCertificate_SHA256();
                         }
                         else if (ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"] != null && ConfigurationManager.AppSettings["age1jDVCjOAJFbhzTkcDpfjZgrxqXmwl5TCX0fyOx78"].Equals("SHA-256 Advanced"))
                         {
@@ -173,7 +173,7 @@ namespace WebSocketsCmd
                         }
                         // Throwing here, for example when the port is taken, disposes the server
                         // through the using block and retries on the next port.
-                        server.Listen(ports[ProtIdx], cert);
+                        server.Listen(ports[PortIdx], cert);
                         // Passing NOTIFY as the first argument skips the balloon and the temp file
                         // cleanup.
                         if (args == null || args.Length == 0 || !args[0].Equals("NOTIFY"))
@@ -209,8 +209,7 @@ namespace WebSocketsCmd
                                 new Thread(delegate ()
                                 {
                                     Thread.CurrentThread.IsBackground = true;
-                                    int time = 3000;
-                                    Thread.Sleep(time);
+                                    Thread.Sleep(3000);
                                     notifyIcon.Visible = false;
                                 }).Start();
                                 // Temp document cleanup is delayed three seconds and runs on a
@@ -237,9 +236,9 @@ namespace WebSocketsCmd
                 catch (Exception e)
                 {
                     _logger.Error(typeof(Program), e);
-                    ProtIdx++;
+                    PortIdx++;
                 }
-            } while (ProtIdx < ports.Length);
+            } while (PortIdx < ports.Length);
             Environment.Exit(-1);
         }
     }
