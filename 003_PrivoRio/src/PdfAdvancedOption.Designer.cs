@@ -11,7 +11,7 @@ namespace PrivoRio
     /// </summary>
     public partial class PdfAdvancedOption
     {
-        /// <summary>Put the signature box in a corner of the page (handlers in PdfAdvancedOption.2.cs).</summary>
+        /// <summary>Put the signature box in a corner of the page (handlers in PdfAdvancedOption.PreviewAndApply.cs).</summary>
         private RadioButton rbTopLeft;
         private RadioButton rbTopRight;
         private RadioButton rbBottomleft;
