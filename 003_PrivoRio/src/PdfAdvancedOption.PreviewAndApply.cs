@@ -196,7 +196,7 @@ namespace PrivoRio
 
                 // The resized copy is kept separately, and the original ImageBase64 is left
                 // unchanged.
-                _pdfSigner.ImageResizeBase64 = Convert.ToBase64String((byte[])xByte);
+                _pdfSigner.ImageResizeBase64 = Convert.ToBase64String(xByte);
 
                 PreviewPage(_pdfSigner, (int)numPage.Value);
             }
@@ -529,8 +529,8 @@ namespace PrivoRio
                 //Replace all signature before exit winform
                 ApplyAllSignBox();
                 Rectangle winRec = pdfPictureReview.GetCurrentRec();
-                float resizeRatioX = (float)(_originalW / pdfPictureReview.Width);
-                float resizeRatioY = (float)(_originalH / pdfPictureReview.Height);
+                float resizeRatioX = _originalW / pdfPictureReview.Width;
+                float resizeRatioY = _originalH / pdfPictureReview.Height;
 
                 //Kich thuoc tren man hinh == kich thuoc trong file pdf
                 _pdfSigner.llx = (int)(winRec.X * resizeRatioX);
@@ -629,7 +629,7 @@ namespace PrivoRio
                     _pdfSigner.DocSendDateRec.page = pdfPictureReview.DocSendDatePage;
                     // This reads the value set in the document-number branch above, so the result
                     // depends on that branch having run first in this call.
-                    _pdfSigner.DocSendDateHeight = (_pdfSigner.DocSendDateHeight - (float)pdfPictureReview._docSendDateSizeF.Height / 2) * _scaleY;
+                    _pdfSigner.DocSendDateHeight = (_pdfSigner.DocSendDateHeight - pdfPictureReview._docSendDateSizeF.Height / 2) * _scaleY;
                     _pdfSigner._docSendDate_DateWidth = pdfPictureReview._docSendDate_DateWidth * _scaleX;
                     _pdfSigner.DocSendDateWidth = (pdfPictureReview._docSendDateSizeF.Width) * _scaleX;
                 }

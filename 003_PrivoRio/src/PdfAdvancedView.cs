@@ -144,12 +144,12 @@ public class PdfAdvancedView : Form
 				// Tree shape: root, then one child per signature. Each child has Nodes[0] for
 				// status and Nodes[1] for details. The index lookups below depend on this add
 				// order and on the tree being empty at construction.
-				treeViewValid.Nodes[0].Nodes.Add((string)signatureNames[i]);
+				treeViewValid.Nodes[0].Nodes.Add(signatureNames[i]);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_STATUS);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_INFORM);
-				iTextSharp.text.pdf.PdfPkcs7 pdfPKCS = acroFields.VerifySignature((string)signatureNames[i]);
+				iTextSharp.text.pdf.PdfPkcs7 pdfPKCS = acroFields.VerifySignature(signatureNames[i]);
 				// The signer shown is the CN field of the signing certificate's subject.
-				string text = ((iTextSharp.text.pdf.PdfPkcs7.X509Name)PdfPkcs7.GetSubjectFields(pdfPKCS.SigningCertificate)).GetField("CN");
+				string text = PdfPkcs7.GetSubjectFields(pdfPKCS.SigningCertificate).GetField("CN");
 				// When Verify fails, the status shows the certificate-invalid label, and neither
 				// the chain nor the timestamp is checked.
 				if (pdfPKCS.Verify())
