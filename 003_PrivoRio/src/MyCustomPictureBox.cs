@@ -647,7 +647,6 @@ namespace PrivoRio
                 {
                     for (int i = 0; i < this._rc.Length; i++)
                     {
-                        Rectangle rectangle = this._rc[i];
                         e.Graphics.FillRectangle(redBrush, this._rc[i]);
                     }
                     // Simply drawing the signature grips moves the signature to the page now being

@@ -456,8 +456,7 @@ namespace PrivoRio
         {
             float scaleH = boxHeight / oriHeight;
             float scaleW = boxWidth / oriWidth;
-            float scale = Math.Min(scaleH, scaleW);
-            return scale;
+            return Math.Min(scaleH, scaleW);
         }
 
         /// <summary>

@@ -108,9 +108,7 @@ namespace PrivoRio.Common
                 catch (Exception) { }
             }
 
-            ComputerInfo info2 = new ComputerInfo(computerName, osInfo, macAddress);
-
-            return JsonConvert.SerializeObject(info2);
+            return JsonConvert.SerializeObject(new ComputerInfo(computerName, osInfo, macAddress));
         }
 
         /// <summary>
