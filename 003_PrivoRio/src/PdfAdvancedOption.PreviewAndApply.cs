@@ -303,17 +303,17 @@ namespace PrivoRio
             pdfPictureReview.SetHeight((int)pageSize.Height);
             // Index 0 is text only, 1 and 3 are text with image, and 2 is image only. Other
             // indexes keep the previous preview content.
-            if (comboSig.SelectedIndex == 0)
+            if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.DescOnly)
             {
                 pdfPictureReview.sContent = _pdfSigner.sigText;
                 pdfPictureReview.sImange = "";
             }
-            else if (comboSig.SelectedIndex == 1 || comboSig.SelectedIndex == 3)
+            else if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgAndDesc || comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgAndDescBottom)
             {
                 pdfPictureReview.sContent = _pdfSigner.sigText;
                 pdfPictureReview.sImange = signer.ImageBase64;
             }
-            else if (comboSig.SelectedIndex == 2)
+            else if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgOnly)
             {
                 pdfPictureReview.sContent = "";
                 pdfPictureReview.sImange = signer.ImageBase64;

@@ -223,7 +223,7 @@ namespace PrivoRio
             Rectangle recOld = pdfPictureReview._currentRectange;
             switch (comboSig.SelectedIndex)
             {
-                case 0:
+                case (int)Signatures.PDF_SIG_TYPE.DescOnly:
                     {
                         SignaturePic.Visible = false;
                         lbMota.Visible = true;
@@ -233,7 +233,7 @@ namespace PrivoRio
                         pdfPictureReview._isSigTextBottom = false;
                         break;
                     }
-                case 1:
+                case (int)Signatures.PDF_SIG_TYPE.ImgAndDesc:
                     {
                         SignaturePic.Visible = true;
                         lbMota.Visible = true;
@@ -246,7 +246,7 @@ namespace PrivoRio
                         Form1_Shown(null, null);
                         break;
                     }
-                case 2:
+                case (int)Signatures.PDF_SIG_TYPE.ImgOnly:
                     {
 
                         SignaturePic.Visible = true;
@@ -258,7 +258,7 @@ namespace PrivoRio
                         Form1_Shown(null, null);
                         break;
                     }
-                case 3:
+                case (int)Signatures.PDF_SIG_TYPE.ImgAndDescBottom:
                     {
 
                         SignaturePic.Visible = true;

@@ -208,7 +208,7 @@ namespace PrivoRio
             IsApplyConfig = false;
             // Index 1 is the second signature format entry, labeled by lbVisibleAboveSig in
             // UpdateLanguage.
-            comboSig.SelectedIndex = 1; // default is visible signature
+            comboSig.SelectedIndex = (int)Signatures.PDF_SIG_TYPE.ImgAndDesc; // default is visible signature
             if (pdfSigner != null)
             {
                 // The order matters: the page is rendered first, then notes and the stored
