@@ -90,9 +90,9 @@ namespace PrivoRio
             base.Height = h;
         }
 
-        public void ShowRecSignature(bool cmd)
+        public void ShowRecSignature(bool show)
         {
-            this._showRecSignature = cmd;
+            this._showRecSignature = show;
             base.Invalidate(true);
         }
 
@@ -101,10 +101,10 @@ namespace PrivoRio
         /// active. Turning it off saves the doc number box and brings the signature box back. These
         /// calls must alternate, or _recSignature gets overwritten with the wrong box.
         /// </summary>
-        public void ShowRecDocNumber(bool cmd)
+        public void ShowRecDocNumber(bool show)
         {
-            this._showRecDocNumber = cmd;
-            if (cmd)
+            this._showRecDocNumber = show;
+            if (show)
             {
                 this._recSignature = new Rectangle(this._currentRectange.X, this._currentRectange.Y, this._currentRectange.Width, this._currentRectange.Height);
                 this._currentRectange = this._recDocNumberDefault;
@@ -138,10 +138,10 @@ namespace PrivoRio
         /// This uses the same swap as ShowRecDocNumber, but for the send date box. Both store into
         /// the same _recSignature.
         /// </summary>
-        public void ShowRecDocSendDate(bool cmd)
+        public void ShowRecDocSendDate(bool show)
         {
-            this._showRecDocSendDate = cmd;
-            if (cmd)
+            this._showRecDocSendDate = show;
+            if (show)
             {
                 this._recSignature = new Rectangle(this._currentRectange.X, this._currentRectange.Y, this._currentRectange.Width, this._currentRectange.Height);
                 this._currentRectange = this._recDocSendDateDefault;

@@ -72,7 +72,7 @@ namespace PrivoRio
                 // This name is built from the table's RowCount rather than row_num. The two give
                 // the same number only while the table holds exactly one row before the first
                 // comment.
-                checkBoxCmtItalic.Name = BTN_CHECK_B_UI + (tableLayoutPanelComment.RowCount - 1).ToString();
+                checkBoxCmtItalic.Name = BTN_CHECK_B_ITALIC + (tableLayoutPanelComment.RowCount - 1).ToString();
                 checkBoxCmtItalic.Dock = DockStyle.Top;
                 checkBoxCmtItalic.Text = COMMENT_ITATLIC_ON_LIST;
                 checkBoxCmtItalic.Font = new Font(checkBoxCmtItalic.Font.Name, 14, FontStyle.Italic);

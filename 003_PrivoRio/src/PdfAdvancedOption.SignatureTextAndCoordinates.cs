@@ -410,7 +410,7 @@ K√Ω ng√†y: @signerDate";
             openFileDialog.Title = @"X√°c ƒë·ªãnh t·ªáp ·∫£nh";
             string fileName = null;
 
-            List<Thread> l = new List<Thread>();
+            List<Thread> threads = new List<Thread>();
             this.TopMost = false;
             // The file dialog runs on its own STA thread, because common dialogs need a
             // single-threaded apartment. TopMost is turned off around it so the dialog is not
@@ -430,10 +430,10 @@ K√Ω ng√†y: @signerDate";
             }));
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
-            l.Add(t);
+            threads.Add(t);
             // Join blocks the UI thread until the dialog closes, so fileName has been set or left
             // null before it is read below.
-            foreach (Thread ts in l) ts.Join();
+            foreach (Thread ts in threads) ts.Join();
             this.TopMost = true;
             if (fileName != null)
             {

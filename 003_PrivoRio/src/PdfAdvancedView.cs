@@ -21,10 +21,10 @@ public class PdfAdvancedView : Form
 	private int _currentPage = 1;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private string bn;
+	private string password;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private bool bo;
+	private bool isApplyConfig;
 
 	private static string SIG_NOT_FOUND;
 
@@ -51,12 +51,12 @@ public class PdfAdvancedView : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			return bn;
+			return password;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			bn = value;
+			password = value;
 		}
 	}
 
@@ -91,12 +91,12 @@ public class PdfAdvancedView : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			return bo;
+			return isApplyConfig;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			bo = value;
+			isApplyConfig = value;
 		}
 	}
 
@@ -301,7 +301,7 @@ public class PdfAdvancedView : Form
 				graphics.ReleaseHdc();
 			}
 		}
-		pdfPictureReview.ShowRecSignature(cmd: false);
+		pdfPictureReview.ShowRecSignature(show: false);
 		pdfPictureReview.Image = bitmap;
 		pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 	}
@@ -352,7 +352,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(cmd: false);
+			pdfPictureReview.ShowRecSignature(show: false);
 			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
 			oldImage?.Dispose();
@@ -385,7 +385,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(cmd: false);
+			pdfPictureReview.ShowRecSignature(show: false);
 			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
 			oldImage?.Dispose();

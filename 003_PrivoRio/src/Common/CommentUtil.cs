@@ -19,7 +19,7 @@ namespace PrivoRio.Common
         public const string COMMENT_CONTENT_NAME = "textBoxComment";
         public const string BTN_COMMENT_NAME = "buttonEditComment";
         public const string BTN_COMMENT_DELETE_NAME = "buttonDelComment";
-        public const string BTN_CHECK_B_UI = "checkBoxCmtItalic";
+        public const string BTN_CHECK_B_ITALIC = "checkBoxCmtItalic";
         public const string BTN_CHECK_B_BOLD = "checkBoxCmtBold";
         /// <summary>Log category of the note font-size change.</summary>
         public const string EDIT_FONT_SIZE_CMT = "EDIT_FONT_SIZE_CMT";

@@ -330,10 +330,10 @@ namespace PrivoRio.Common
 		public static PdfSigner BuildPdfSigOption(PdfSigJSOption pdfSigJsOption, bool advanced)
 		{
 			var pdfSigner = new PdfSigner();
-			PdfSigner pdfSigner1 = null;
+			PdfSigner savedConfig = null;
 
 			if (advanced)
-				pdfSigner1 = GetConfigFromFile(null);
+				savedConfig = GetConfigFromFile(null);
 
 			try
 			{
@@ -367,8 +367,8 @@ namespace PrivoRio.Common
 							}
 							else
 							{
-								if (pdfSigner1 != null)
-									target.SetValue(pdfSigner, GetPropValue(pdfSigner1, propName), null);
+								if (savedConfig != null)
+									target.SetValue(pdfSigner, GetPropValue(savedConfig, propName), null);
 							}
 						}
 						else
@@ -426,27 +426,27 @@ namespace PrivoRio.Common
 							}
 							else
 							{
-								if (pdfSigner1 != null)
+								if (savedConfig != null)
 								{
 									int llx = 10;
 									int lly = 10;
 									if (propName.Equals("llx"))
 									{
-										llx = (int)GetPropValue(pdfSigner1, propName);
+										llx = (int)GetPropValue(savedConfig, propName);
 										if (llx < 0)
 											llx = 10;
 										target.SetValue(pdfSigner, llx, null);
 									}
 									else if (propName.Equals("lly"))
 									{
-										lly = (int)GetPropValue(pdfSigner1, propName);
+										lly = (int)GetPropValue(savedConfig, propName);
 										if (lly < 0)
 											lly = 10;
 										target.SetValue(pdfSigner, lly, null);
 									}
 									else if (propName.Equals("urx"))
 									{
-										var valueInt = (int)GetPropValue(pdfSigner1, propName);
+										var valueInt = (int)GetPropValue(savedConfig, propName);
 										if (valueInt < 0)
 										{
 											try
@@ -463,7 +463,7 @@ namespace PrivoRio.Common
 									}
 									else if (propName.Equals("ury"))
 									{
-										var valueInt = (int)GetPropValue(pdfSigner1, propName);
+										var valueInt = (int)GetPropValue(savedConfig, propName);
 										if (valueInt < 0)
 										{
 											try
@@ -480,7 +480,7 @@ namespace PrivoRio.Common
 									}
 									else
 									{
-										target.SetValue(pdfSigner, GetPropValue(pdfSigner1, propName), null);
+										target.SetValue(pdfSigner, GetPropValue(savedConfig, propName), null);
 									}
 								}
 							}
