@@ -717,15 +717,15 @@ namespace PrivoRio
         private void SetTextToRectangle(PaintEventArgs e, Pen p, Rectangle rec, string tex, DocTextType type)
         {
             using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
-            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
             if (this.docDateItalic)
             {
                 if (type == DocTextType.docSendDate)
                 {
                     TextFormatFlags formatFlags = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
 
-                    TextRenderer.DrawText(e.Graphics, tex, fontBold, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags);
-                    this._docSendDateSizeF = e.Graphics.MeasureString(tex, fontBold);
+                    TextRenderer.DrawText(e.Graphics, tex, fontItalic, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags);
+                    this._docSendDateSizeF = e.Graphics.MeasureString(tex, fontItalic);
                     // When the separator splits the text into exactly two parts,
                     // _docSendDate_DateWidth is set to the full text width minus the width of the
                     // second part. For other splits the previous value is kept.
@@ -735,7 +735,7 @@ namespace PrivoRio
                     }, StringSplitOptions.RemoveEmptyEntries);
                     if (temp.Length == 2)
                     {
-                        SizeF dateSign = e.Graphics.MeasureString(temp[1], fontBold);
+                        SizeF dateSign = e.Graphics.MeasureString(temp[1], fontItalic);
                         this._docSendDate_DateWidth = this._docSendDateSizeF.Width - dateSign.Width;
                     }
                     e.Graphics.DrawRectangle(p, rec);
@@ -762,7 +762,7 @@ namespace PrivoRio
                 if (type == DocTextType.docNumber)
                 {
                     TextFormatFlags formatFlags3 = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
-                    TextRenderer.DrawText(e.Graphics, tex, fontBold, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags3);
+                    TextRenderer.DrawText(e.Graphics, tex, fontItalic, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags3);
                     e.Graphics.DrawRectangle(p, rec);
                     return;
                 }

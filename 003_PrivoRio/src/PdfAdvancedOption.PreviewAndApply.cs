@@ -515,7 +515,7 @@ namespace PrivoRio
             {
                 MessageBox.Show(ALERT_DOC_SENDDATE_CONFIRM, ALERT_FORM);
             }
-            else if (CheckAllCmtIsApply())
+            else if (AnyCommentNotApplied())
             {
                 MessageBox.Show(ALERT_NOTE_CONFIRM, ALERT_FORM);
             }

@@ -215,11 +215,11 @@ namespace PrivoRio
         }
 
         /// <summary>
-        /// Returns true when at least one comment is still unconfirmed, despite what the name
-        /// suggests. With an empty list it returns false.
+        /// Returns true when at least one comment is still unconfirmed. With an empty list it
+        /// returns false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool CheckAllCmtIsApply()
+        private bool AnyCommentNotApplied()
         {
             foreach (var cmtBox in _listCommentBox)
             {

@@ -513,40 +513,35 @@ K√Ω ng√†y: @signerDate";
             // = 650.
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            // uly holds the lower y despite its name; RectangleCustom receives (llx, lower y, urx,
-            // upper y).
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
+            float ury = lly + rec.Height * _scaleY;
 
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertCmtBoxRectangle(Rectangle rec)
         {
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
+            float ury = lly + rec.Height * _scaleY;
 
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertCmtBoxRectangle(Rectangle rec, SizeF textSizeF)
         {
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
-            float recH = ury - uly;
+            float ury = lly + rec.Height * _scaleY;
+            float recH = ury - lly;
             // This shifts the box down so that its top sits one unit above the measured text
             // height instead of at the full rectangle height. Example: recH 40, text height 20 at
             // _scaleY 1.0 moves both y values down by 19.
-            uly = uly - (recH - textSizeF.Height / _scaleY - 1);
+            lly = lly - (recH - textSizeF.Height / _scaleY - 1);
             ury = ury - (recH - textSizeF.Height / _scaleY - 1);
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Rectangle ConvertCusResToWinRec(RectangleCustom rec)

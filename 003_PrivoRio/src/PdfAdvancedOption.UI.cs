@@ -257,27 +257,27 @@ namespace PrivoRio {
             };
             deleteButton.Click += new EventHandler(btnDeleteComment);
 
-            CheckBox checkBoxExpired = new CheckBox {
+            CheckBox checkBoxCmtItalic = new CheckBox {
                 Name = "checkBoxCmtItalic" + (tableLayoutPanelComment.RowCount - 1),
                 Dock = DockStyle.Top,
                 Text = COMMENT_ITATLIC_ON_LIST
             };
-            checkBoxExpired.Font = new Font(checkBoxExpired.Font.Name, 14, FontStyle.Italic);
-            checkBoxExpired.Click += new EventHandler(checBoxCmtItalicEvent);
+            checkBoxCmtItalic.Font = new Font(checkBoxCmtItalic.Font.Name, 14, FontStyle.Italic);
+            checkBoxCmtItalic.Click += new EventHandler(checBoxCmtItalicEvent);
 
-            CheckBox checkBoxStatus = new CheckBox {
+            CheckBox checkBoxCmtBold = new CheckBox {
                 Name = "checkBoxCmtBold" + (tableLayoutPanelComment.RowCount - 1),
                 Dock = DockStyle.Top,
                 Text = COMMENT_BOLD_ON_LIST
             };
-            checkBoxStatus.Font = new Font(checkBoxStatus.Font.Name, 14, FontStyle.Bold);
-            checkBoxStatus.Click += new EventHandler(checBoxCmtBoldEvent);
+            checkBoxCmtBold.Font = new Font(checkBoxCmtBold.Font.Name, 14, FontStyle.Bold);
+            checkBoxCmtBold.Click += new EventHandler(checBoxCmtBoldEvent);
 
             tableLayoutPanelComment.Controls.Add(textBox, 0, tableLayoutPanelComment.RowCount - 1);
             tableLayoutPanelComment.Controls.Add(editButton, 1, tableLayoutPanelComment.RowCount - 1);
             tableLayoutPanelComment.Controls.Add(deleteButton, 2, tableLayoutPanelComment.RowCount - 1);
-            tableLayoutPanelComment.Controls.Add(checkBoxExpired, 3, tableLayoutPanelComment.RowCount - 1);
-            tableLayoutPanelComment.Controls.Add(checkBoxStatus, 4, tableLayoutPanelComment.RowCount - 1);
+            tableLayoutPanelComment.Controls.Add(checkBoxCmtItalic, 3, tableLayoutPanelComment.RowCount - 1);
+            tableLayoutPanelComment.Controls.Add(checkBoxCmtBold, 4, tableLayoutPanelComment.RowCount - 1);
             // The new box starts in the unconfirmed state, pinned to the page shown in numPage.
             // Adding and signing stay disabled until it is confirmed through its edit button.
             CommentBox cBox = new CommentBox();
@@ -287,11 +287,11 @@ namespace PrivoRio {
             cBox.btnName = editButton.Name;
             cBox.btnDeleteName = deleteButton.Name;
             cBox.textBoxName = textBox.Name;
-            cBox.checkBoxCmtItalicName = checkBoxExpired.Name;
-            cBox.checkBoxCmtBoldName = checkBoxStatus.Name;
+            cBox.checkBoxCmtItalicName = checkBoxCmtItalic.Name;
+            cBox.checkBoxCmtBoldName = checkBoxCmtBold.Name;
             cBox.text = textBoxAddCmt.Text;
-            cBox.commentItalic = checkBoxExpired.Checked;
-            cBox.commentBold = checkBoxStatus.Checked;
+            cBox.commentItalic = checkBoxCmtItalic.Checked;
+            cBox.commentBold = checkBoxCmtBold.Checked;
             cBox.commentFontSize = (int) numericCmtSize.Value;
             _listCommentBox.Add(cBox);
             btAddNewSignature.Enabled = false;
@@ -314,10 +314,10 @@ namespace PrivoRio {
             }
         }
         void checBoxCmtBoldEvent(object sender, EventArgs e) {
-            var checkBoxCmtItalic = (CheckBox) sender;
+            var checkBoxCmtBold = (CheckBox) sender;
             foreach(var item in _listCommentBox) {
-                if(item.checkBoxCmtBoldName.Equals(checkBoxCmtItalic.Name)) {
-                    item.commentBold = checkBoxCmtItalic.Checked;
+                if(item.checkBoxCmtBoldName.Equals(checkBoxCmtBold.Name)) {
+                    item.commentBold = checkBoxCmtBold.Checked;
                     pdfPictureReview.AddCommentBox(_listCommentBox, item.index, true);
                 }
             }
