@@ -83,7 +83,7 @@ namespace PrivoRio
             // TSA
             var url = _pdfSigner.TsaUrl;
             var username = _pdfSigner.TsaUsername;
-            var passowrd = _pdfSigner.TsaPassword;
+            var password = _pdfSigner.TsaPassword;
 
             // The timestamp section is filled only from a non-empty URL. Without one, only the
             // table is disabled, and ckTsa is left as it was.
@@ -96,9 +96,9 @@ namespace PrivoRio
                     txtUser.Text = username;
                 }
 
-                if (!string.IsNullOrEmpty(passowrd))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    txtPass.Text = passowrd;
+                    txtPass.Text = password;
                 }
             }
             else

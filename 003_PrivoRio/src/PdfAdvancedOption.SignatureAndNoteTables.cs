@@ -74,7 +74,7 @@ namespace PrivoRio
                 // comment.
                 checkBoxCmtItalic.Name = BTN_CHECK_B_ITALIC + (tableLayoutPanelComment.RowCount - 1).ToString();
                 checkBoxCmtItalic.Dock = DockStyle.Top;
-                checkBoxCmtItalic.Text = COMMENT_ITATLIC_ON_LIST;
+                checkBoxCmtItalic.Text = COMMENT_ITALIC_ON_LIST;
                 checkBoxCmtItalic.Font = new Font(checkBoxCmtItalic.Font.Name, 14, FontStyle.Italic);
                 checkBoxCmtItalic.Click += new System.EventHandler(this.checBoxCmtItalicEvent);
                 checkBoxCmtItalic.Checked = comment.commentItalic;
@@ -127,7 +127,7 @@ namespace PrivoRio
                 textBox.Dock = DockStyle.Fill;
                 textBox.Name = TEXTBOX_SIGNATURE_NAME + row_num.ToString();
                 // The label shows the page that was stored on the box. Boxes that are still open
-                // get their label refreshed from numPage by UpdateSinatureName.
+                // get their label refreshed from numPage by UpdateSignatureName.
                 textBox.Text = SIGN_NAME_ON_LIST + ": " + sigBox.page.ToString();
                 textBox.ReadOnly = true;
 
@@ -150,7 +150,7 @@ namespace PrivoRio
                 tabPanelSignature.Controls.Add(buttonDeleteSignature, 2, tabPanelSignature.RowCount - 1);
 
                 sigBox.txtBoxName = textBox.Name;
-                // sigName is first set to the text box's control name. UpdateSinatureName
+                // sigName is first set to the text box's control name. UpdateSignatureName
                 // overwrites it with the visible label.
                 sigBox.sigName = textBox.Name;
                 sigBox.btnName = buttonEditSignature.Name;
@@ -253,7 +253,7 @@ namespace PrivoRio
         /// always returns true.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool UpdateSinatureName()
+        private bool UpdateSignatureName()
         {
             foreach (var cmtBox in _listSignatureBox)
             {

@@ -502,7 +502,7 @@ K√Ω ng√†y: @signerDate";
             // The preview and the signature name are refreshed for the page chosen in numPage,
             // which also covers changes made by the prev and next buttons.
             PreviewPage(_pdfSigner, (int)numPage.Value);
-            UpdateSinatureName();
+            UpdateSignatureName();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertRectangle(Rectangle rec)

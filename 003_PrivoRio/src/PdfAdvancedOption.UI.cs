@@ -260,7 +260,7 @@ namespace PrivoRio {
             CheckBox checkBoxCmtItalic = new CheckBox {
                 Name = "checkBoxCmtItalic" + (tableLayoutPanelComment.RowCount - 1),
                 Dock = DockStyle.Top,
-                Text = COMMENT_ITATLIC_ON_LIST
+                Text = COMMENT_ITALIC_ON_LIST
             };
             checkBoxCmtItalic.Font = new Font(checkBoxCmtItalic.Font.Name, 14, FontStyle.Italic);
             checkBoxCmtItalic.Click += new EventHandler(checBoxCmtItalicEvent);

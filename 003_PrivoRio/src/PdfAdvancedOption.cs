@@ -28,7 +28,7 @@ namespace PrivoRio
         private PDFWrapper _pdfWrapper = null;
         public bool IsApplyConfig { get; set; } = false;
         private int _currentPage = 1;
-        private string ImageBase64Default = E.BackgroudImage;
+        private string ImageBase64Default = E.BackgroundImage;
         private Bitmap ImageSig = null;
 
         private float _originalW = 0;
@@ -54,7 +54,7 @@ namespace PrivoRio
 
         public LanguageOption _languageOption = null;
         public static string SIGN_NAME_ON_LIST = "";
-        public static string COMMENT_ITATLIC_ON_LIST = "";
+        public static string COMMENT_ITALIC_ON_LIST = "";
         public static string COMMENT_BOLD_ON_LIST = "";
         public static string ALERT_FORM = "";
         public static string ALERT_SIG_CONFIRM = "";
@@ -323,7 +323,7 @@ namespace PrivoRio
                 // confirmation alerts; an instance sets them, so every open dialog shares the last
                 // language applied.
                 SIGN_NAME_ON_LIST = dicLanguage[E.lbSigName];
-                COMMENT_ITATLIC_ON_LIST = dicLanguage[E.lbSigItalic];
+                COMMENT_ITALIC_ON_LIST = dicLanguage[E.lbSigItalic];
                 ALERT_FORM = dicLanguage[E.lbAlertForm];
                 ALERT_SIG_CONFIRM = dicLanguage[E.lbAlertSigConfirm];
                 ALERT_NOTE_CONFIRM = dicLanguage[E.lbAlertNoteConfirm];

@@ -321,7 +321,7 @@ namespace PrivoRio.Common
 		public const string lbAlertNoteConfirm = LanguageOption.NOTIFY_NOTE_COMFIRM;
 		public const string lbAlertDocSendDateConfirm = LanguageOption.NOTIFY_DOC_SENDATE_COMFIRM;
 		public const string lbAlertDocNumberConfim = LanguageOption.NOTIFY_DOC_NUMBER_COMFIRM;
-		public static string BackgroudImage => PrivoRio.Properties.Resources.logo_cks;
+		public static string BackgroundImage => PrivoRio.Properties.Resources.logo_cks;
 	}
 
 	public class PdfCommon
