@@ -28,7 +28,7 @@ namespace PrivoRio
         private PDFWrapper _pdfWrapper = null;
         public bool IsApplyConfig { get; set; } = false;
         private int _currentPage = 1;
-        private string ImageBase64Default = E.BackgroundImage;
+        private string ImageBase64Default = LabelKeys.BackgroundImage;
         private Bitmap ImageSig = null;
 
         private float _originalW = 0;
@@ -249,62 +249,62 @@ namespace PrivoRio
         {
             try
             {
-                this.Text = dicLanguage[E.lbAdvancedCAOption];
-                groupBoxSignAdvanced.Text = dicLanguage[E.lbAdvanceSignOption];
-                ckVisibleSig.Text = dicLanguage[E.lbSigVisible];
-                ckEncrypt.Text = dicLanguage[E.lbSigEncrypt];
-                checkBoxSigner.Text = dicLanguage[E.lbSigner];
-                checkBoxSigningTime.Text = dicLanguage[E.lbSigTime];
-                checkBoxCompany.Text = dicLanguage[E.lbSigOrg];
-                checkboxEmail.Text = dicLanguage[E.lbSigeMail];
-                labelPosition.Text = dicLanguage[E.lbSigTextPosition];
-                ckTsa.Text = dicLanguage[E.lbSigTSA];
-                labelTsaUrl.Text = dicLanguage[E.lbSigTSAUrl];
-                labelTsaUsername.Text = dicLanguage[E.lbSigTSAUsername];
-                labelTsaPass.Text = dicLanguage[E.lbSigTSAPassword];
-                groupSigCoornidate.Text = dicLanguage[E.lbSigCoordinates];
-                labelCurrentPage.Text = dicLanguage[E.lbCurrentSigPage];
-                checkBoxSigAllPages.Text = dicLanguage[E.lbSigEveryPages];
-                btAddNewSignature.Text = dicLanguage[E.lbSigAddSignature];
-                groupSignatureList.Text = dicLanguage[E.lbSigAddSignature];
-                groupInterface.Text = dicLanguage[E.lbSigImgaeFormat];
-                labelSigType.Text = dicLanguage[E.lbSigFormat];
+                this.Text = dicLanguage[LabelKeys.lbAdvancedCAOption];
+                groupBoxSignAdvanced.Text = dicLanguage[LabelKeys.lbAdvanceSignOption];
+                ckVisibleSig.Text = dicLanguage[LabelKeys.lbSigVisible];
+                ckEncrypt.Text = dicLanguage[LabelKeys.lbSigEncrypt];
+                checkBoxSigner.Text = dicLanguage[LabelKeys.lbSigner];
+                checkBoxSigningTime.Text = dicLanguage[LabelKeys.lbSigTime];
+                checkBoxCompany.Text = dicLanguage[LabelKeys.lbSigOrg];
+                checkboxEmail.Text = dicLanguage[LabelKeys.lbSigeMail];
+                labelPosition.Text = dicLanguage[LabelKeys.lbSigTextPosition];
+                ckTsa.Text = dicLanguage[LabelKeys.lbSigTSA];
+                labelTsaUrl.Text = dicLanguage[LabelKeys.lbSigTSAUrl];
+                labelTsaUsername.Text = dicLanguage[LabelKeys.lbSigTSAUsername];
+                labelTsaPass.Text = dicLanguage[LabelKeys.lbSigTSAPassword];
+                groupSigCoornidate.Text = dicLanguage[LabelKeys.lbSigCoordinates];
+                labelCurrentPage.Text = dicLanguage[LabelKeys.lbCurrentSigPage];
+                checkBoxSigAllPages.Text = dicLanguage[LabelKeys.lbSigEveryPages];
+                btAddNewSignature.Text = dicLanguage[LabelKeys.lbSigAddSignature];
+                groupSignatureList.Text = dicLanguage[LabelKeys.lbSigAddSignature];
+                groupInterface.Text = dicLanguage[LabelKeys.lbSigImgaeFormat];
+                labelSigType.Text = dicLanguage[LabelKeys.lbSigFormat];
                 // The four format entries are renamed in a separate try, so a missing key or a
                 // combo box with fewer than four items leaves the rest of the labels to be
                 // applied.
                 try
                 {
-                    comboSig.Items[0] = dicLanguage[E.lbValidOnlySig];
-                    comboSig.Items[1] = dicLanguage[E.lbVisibleAboveSig];
-                    comboSig.Items[2] = dicLanguage[E.lbSingDataOnly];
-                    comboSig.Items[3] = dicLanguage[E.lbSigDataAndGraphic];
+                    comboSig.Items[0] = dicLanguage[LabelKeys.lbValidOnlySig];
+                    comboSig.Items[1] = dicLanguage[LabelKeys.lbVisibleAboveSig];
+                    comboSig.Items[2] = dicLanguage[LabelKeys.lbSingDataOnly];
+                    comboSig.Items[3] = dicLanguage[LabelKeys.lbSigDataAndGraphic];
                 }
                 catch
                 {
 
                 }
 
-                labelSigImage.Text = dicLanguage[E.lbSigImage];
-                labelSigTextSize.Text = dicLanguage[E.lbSigTextSize];
-                checkBoxUpperCase.Text = dicLanguage[E.lbSigUpperCaseName];
-                checkBoxTextBold.Text = dicLanguage[E.lbSigTextBold];
-                checkBoxLabelSig.Text = dicLanguage[E.lbDisplayLabelSig];
-                ckSigValidOption.Text = dicLanguage[E.lbValidSigConfig];
-                groupBoxDocumentEdit.Text = dicLanguage[E.lbDocumentEdit];
-                labelCommentSize.Text = dicLanguage[E.lbTextSize];
-                checkBoxDocNumber.Text = dicLanguage[E.lbDocNum];
-                checkBoxDocNumberItalic.Text = dicLanguage[E.lbItalic];
-                checkBoxDocSendDate.Text = dicLanguage[E.lbDocSendDate];
-                checkBoxDocDateItalic.Text = dicLanguage[E.lbSigItalic];
-                groupBoxDocNote.Text = dicLanguage[E.lbDocNote];
-                buttonAddCmt.Text = dicLanguage[E.lbAddDocNote];
-                groupBoxListNote.Text = dicLanguage[E.lbNoteList];
-                btApply.Text = dicLanguage[E.lbApply];
-                btCancel.Text = dicLanguage[E.lbCancel];
+                labelSigImage.Text = dicLanguage[LabelKeys.lbSigImage];
+                labelSigTextSize.Text = dicLanguage[LabelKeys.lbSigTextSize];
+                checkBoxUpperCase.Text = dicLanguage[LabelKeys.lbSigUpperCaseName];
+                checkBoxTextBold.Text = dicLanguage[LabelKeys.lbSigTextBold];
+                checkBoxLabelSig.Text = dicLanguage[LabelKeys.lbDisplayLabelSig];
+                ckSigValidOption.Text = dicLanguage[LabelKeys.lbValidSigConfig];
+                groupBoxDocumentEdit.Text = dicLanguage[LabelKeys.lbDocumentEdit];
+                labelCommentSize.Text = dicLanguage[LabelKeys.lbTextSize];
+                checkBoxDocNumber.Text = dicLanguage[LabelKeys.lbDocNum];
+                checkBoxDocNumberItalic.Text = dicLanguage[LabelKeys.lbItalic];
+                checkBoxDocSendDate.Text = dicLanguage[LabelKeys.lbDocSendDate];
+                checkBoxDocDateItalic.Text = dicLanguage[LabelKeys.lbSigItalic];
+                groupBoxDocNote.Text = dicLanguage[LabelKeys.lbDocNote];
+                buttonAddCmt.Text = dicLanguage[LabelKeys.lbAddDocNote];
+                groupBoxListNote.Text = dicLanguage[LabelKeys.lbNoteList];
+                btApply.Text = dicLanguage[LabelKeys.lbApply];
+                btCancel.Text = dicLanguage[LabelKeys.lbCancel];
 
 
 
-                comboxLanguage.Text = dicLanguage[E.lbLanguage];
+                comboxLanguage.Text = dicLanguage[LabelKeys.lbLanguage];
                 try
                 {
                     // Language names are added only once, so calling UpdateLanguage again when the
@@ -322,17 +322,17 @@ namespace PrivoRio
                 // These static texts are used by the note and signature lists and by the
                 // confirmation alerts; an instance sets them, so every open dialog shares the last
                 // language applied.
-                SIGN_NAME_ON_LIST = dicLanguage[E.lbSigName];
-                COMMENT_ITALIC_ON_LIST = dicLanguage[E.lbSigItalic];
-                ALERT_FORM = dicLanguage[E.lbAlertForm];
-                ALERT_SIG_CONFIRM = dicLanguage[E.lbAlertSigConfirm];
-                ALERT_NOTE_CONFIRM = dicLanguage[E.lbAlertNoteConfirm];
-                ALERT_DOC_SENDDATE_CONFIRM = dicLanguage[E.lbAlertDocSendDateConfirm];
-                ALERT_DOC_NUMBER_CONFIRM = dicLanguage[E.lbAlertDocNumberConfim];
+                SIGN_NAME_ON_LIST = dicLanguage[LabelKeys.lbSigName];
+                COMMENT_ITALIC_ON_LIST = dicLanguage[LabelKeys.lbSigItalic];
+                ALERT_FORM = dicLanguage[LabelKeys.lbAlertForm];
+                ALERT_SIG_CONFIRM = dicLanguage[LabelKeys.lbAlertSigConfirm];
+                ALERT_NOTE_CONFIRM = dicLanguage[LabelKeys.lbAlertNoteConfirm];
+                ALERT_DOC_SENDDATE_CONFIRM = dicLanguage[LabelKeys.lbAlertDocSendDateConfirm];
+                ALERT_DOC_NUMBER_CONFIRM = dicLanguage[LabelKeys.lbAlertDocNumberConfim];
                 SIG_ALERT_CANT_DELETE = dicLanguage[LanguageOption.SIG_ALERT_CANT_DELETE];
 
                 // The form title is set again at the end, with the same key as at the start.
-                this.Text = dicLanguage[E.lbAdvancedCAOption];
+                this.Text = dicLanguage[LabelKeys.lbAdvancedCAOption];
             }
             catch (Exception e)
             {

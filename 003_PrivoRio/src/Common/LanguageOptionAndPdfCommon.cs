@@ -272,7 +272,7 @@ namespace PrivoRio.Common
 	/// Label keys of the placement dialog under the names it reads them by; each is the LanguageOption
 	/// constant that carries the same text.
 	/// </summary>
-	public static class E
+	public static class LabelKeys
 	{
 		public const string lbAdvancedCAOption = LanguageOption.FORM_MAIN;
 		public const string lbAdvanceSignOption = LanguageOption.GROUP_SIGN_OPTION;
