@@ -186,7 +186,6 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditBtnDeleteCmt(bool isEnable, int currentIndex)
         {
-            int cmtIndex = currentIndex;
             foreach (Control cnt in tableLayoutPanelComment.Controls)
             {
                 // Contains is a substring test, so a name that holds another prefix plus a number
@@ -195,7 +194,7 @@ namespace PrivoRio
                 if (cnt.Name.Contains(BTN_COMMENT_DELETE_NAME) || cnt.Name.Contains(BTN_COMMENT_NAME))
                 {
                     int row = tableLayoutPanelComment.GetPositionFromControl(cnt).Row;
-                    if (row != cmtIndex) cnt.Enabled = isEnable;
+                    if (row != currentIndex) cnt.Enabled = isEnable;
                 }
             }
         }
@@ -203,13 +202,12 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditBtnDeleteSignature(bool isEnable, int currentIndex)
         {
-            int cmtIndex = currentIndex;
             foreach (Control cnt in tabPanelSignature.Controls)
             {
                 if (cnt.Name.Contains(BTN_SIGNATURE_DELETE_NAME) || cnt.Name.Contains(BTN_SIGNATURE_NAME))
                 {
                     int row = tabPanelSignature.GetPositionFromControl(cnt).Row;
-                    if (row != cmtIndex) cnt.Enabled = isEnable;
+                    if (row != currentIndex) cnt.Enabled = isEnable;
                 }
             }
         }
