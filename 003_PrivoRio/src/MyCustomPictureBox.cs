@@ -794,7 +794,7 @@ namespace PrivoRio
                 SizeF arrTextSize = this.GetTextSize(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font);
                 // The width 495 matches the wrap width in GetTextSize. The height is effectively
                 // unlimited, so only the width limits wrapping.
-                Size proposedSize = new Size(495, 2147483647);
+                Size proposedSize = new Size(495, int.MaxValue);
                 Size size = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font, new Rectangle(rec.X, rec.Y - size.Height, size.Width, rec.Height), Color.Blue, formatFlags);
                 // The width is measured with the separator prefix but only the value is drawn.
