@@ -164,7 +164,7 @@ namespace PrivoRio
         /// Empty, non-numeric, zero or negative input, or a value outside the Int16 range, all fall
         /// back to a size of 9. For example, "12" gives 12, while "0", "abc" or "40000" give 9.
         /// </summary>
-        public void SetDocSize(string text)
+        public void SetSigTextSize(string text)
         {
             if (text != null && text != "")
             {

@@ -155,7 +155,7 @@ namespace PrivoRio {
         }
 
         private void txtBoxSigSize_TextChanged(object sender, EventArgs e) {
-            pdfPictureReview.SetDocSize(txtBoxSigSize.Text);
+            pdfPictureReview.SetSigTextSize(txtBoxSigSize.Text);
         }
 
         private void numericDocNumSize_ValueChanged(object sender, EventArgs e) {
