@@ -498,7 +498,7 @@ namespace PrivoRio
             else if (this._showRecCmtBox)
             {
                 e.Graphics.DrawRectangle(bluePen, this._currentRectange);
-                CommentBox cmtBox = FindComentBox(MyCustomPictureBox._listCommentBox, MyCustomPictureBox._cmtIndex);
+                CommentBox cmtBox = FindCommentBox(MyCustomPictureBox._listCommentBox, MyCustomPictureBox._cmtIndex);
                 if (cmtBox != null)
                 {
                     this.SetTextToCmtBox(e, bluePen, this._currentRectange, cmtBox);
@@ -855,7 +855,7 @@ namespace PrivoRio
             MyCustomPictureBox._listCommentBox = listCmtBox;
             if (isShowComment)
             {
-                CommentBox currentBox = this.FindComentBox(MyCustomPictureBox._listCommentBox, currentCmtBox);
+                CommentBox currentBox = this.FindCommentBox(MyCustomPictureBox._listCommentBox, currentCmtBox);
                 if (currentBox != null)
                 {
                     this._currentRectange = currentBox.rectangle;
@@ -897,7 +897,7 @@ namespace PrivoRio
         /// This returns the first box with a matching index, or null. Duplicate indexes after the
         /// first are never found.
         /// </summary>
-        public CommentBox FindComentBox(List<CommentBox> list, int index)
+        public CommentBox FindCommentBox(List<CommentBox> list, int index)
         {
             foreach (CommentBox item in list)
             {
