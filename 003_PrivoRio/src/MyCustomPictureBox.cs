@@ -90,9 +90,9 @@ namespace PrivoRio
             base.Height = h;
         }
 
-        public void ShowRecSignature(bool cmd)
+        public void ShowRecSignature(bool show)
         {
-            this._showRecSignature = cmd;
+            this._showRecSignature = show;
             base.Invalidate(true);
         }
 
@@ -101,10 +101,10 @@ namespace PrivoRio
         /// active. Turning it off saves the doc number box and brings the signature box back. These
         /// calls must alternate, or _recSignature gets overwritten with the wrong box.
         /// </summary>
-        public void ShowRecDocNumber(bool cmd)
+        public void ShowRecDocNumber(bool show)
         {
-            this._showRecDocNumber = cmd;
-            if (cmd)
+            this._showRecDocNumber = show;
+            if (show)
             {
                 this._recSignature = new Rectangle(this._currentRectange.X, this._currentRectange.Y, this._currentRectange.Width, this._currentRectange.Height);
                 this._currentRectange = this._recDocNumberDefault;
@@ -138,10 +138,10 @@ namespace PrivoRio
         /// This uses the same swap as ShowRecDocNumber, but for the send date box. Both store into
         /// the same _recSignature.
         /// </summary>
-        public void ShowRecDocSendDate(bool cmd)
+        public void ShowRecDocSendDate(bool show)
         {
-            this._showRecDocSendDate = cmd;
-            if (cmd)
+            this._showRecDocSendDate = show;
+            if (show)
             {
                 this._recSignature = new Rectangle(this._currentRectange.X, this._currentRectange.Y, this._currentRectange.Width, this._currentRectange.Height);
                 this._currentRectange = this._recDocSendDateDefault;
@@ -164,7 +164,7 @@ namespace PrivoRio
         /// Empty, non-numeric, zero or negative input, or a value outside the Int16 range, all fall
         /// back to a size of 9. For example, "12" gives 12, while "0", "abc" or "40000" give 9.
         /// </summary>
-        public void SetDocSize(string text)
+        public void SetSigTextSize(string text)
         {
             if (text != null && text != "")
             {
@@ -498,7 +498,7 @@ namespace PrivoRio
             else if (this._showRecCmtBox)
             {
                 e.Graphics.DrawRectangle(bluePen, this._currentRectange);
-                CommentBox cmtBox = FindComentBox(MyCustomPictureBox._listCommentBox, MyCustomPictureBox._cmtIndex);
+                CommentBox cmtBox = FindCommentBox(MyCustomPictureBox._listCommentBox, MyCustomPictureBox._cmtIndex);
                 if (cmtBox != null)
                 {
                     this.SetTextToCmtBox(e, bluePen, this._currentRectange, cmtBox);
@@ -647,7 +647,6 @@ namespace PrivoRio
                 {
                     for (int i = 0; i < this._rc.Length; i++)
                     {
-                        Rectangle rectangle = this._rc[i];
                         e.Graphics.FillRectangle(redBrush, this._rc[i]);
                     }
                     // Simply drawing the signature grips moves the signature to the page now being
@@ -718,15 +717,15 @@ namespace PrivoRio
         private void SetTextToRectangle(PaintEventArgs e, Pen p, Rectangle rec, string tex, DocTextType type)
         {
             using Font font = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Regular, GraphicsUnit.Point);
-            using Font fontBold = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
+            using Font fontItalic = new Font(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("eZnVO1"), (float)this.DocNumTextSize, FontStyle.Italic, GraphicsUnit.Point);
             if (this.docDateItalic)
             {
                 if (type == DocTextType.docSendDate)
                 {
                     TextFormatFlags formatFlags = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
 
-                    TextRenderer.DrawText(e.Graphics, tex, fontBold, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags);
-                    this._docSendDateSizeF = e.Graphics.MeasureString(tex, fontBold);
+                    TextRenderer.DrawText(e.Graphics, tex, fontItalic, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags);
+                    this._docSendDateSizeF = e.Graphics.MeasureString(tex, fontItalic);
                     // When the separator splits the text into exactly two parts,
                     // _docSendDate_DateWidth is set to the full text width minus the width of the
                     // second part. For other splits the previous value is kept.
@@ -736,7 +735,7 @@ namespace PrivoRio
                     }, StringSplitOptions.RemoveEmptyEntries);
                     if (temp.Length == 2)
                     {
-                        SizeF dateSign = e.Graphics.MeasureString(temp[1], fontBold);
+                        SizeF dateSign = e.Graphics.MeasureString(temp[1], fontItalic);
                         this._docSendDate_DateWidth = this._docSendDateSizeF.Width - dateSign.Width;
                     }
                     e.Graphics.DrawRectangle(p, rec);
@@ -763,7 +762,7 @@ namespace PrivoRio
                 if (type == DocTextType.docNumber)
                 {
                     TextFormatFlags formatFlags3 = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
-                    TextRenderer.DrawText(e.Graphics, tex, fontBold, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags3);
+                    TextRenderer.DrawText(e.Graphics, tex, fontItalic, new Rectangle(rec.X, rec.Y + 2, rec.Width, rec.Height - 2), Color.Black, formatFlags3);
                     e.Graphics.DrawRectangle(p, rec);
                     return;
                 }
@@ -795,7 +794,7 @@ namespace PrivoRio
                 SizeF arrTextSize = this.GetTextSize(_b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font);
                 // The width 495 matches the wrap width in GetTextSize. The height is effectively
                 // unlimited, so only the width limits wrapping.
-                Size proposedSize = new Size(495, 2147483647);
+                Size proposedSize = new Size(495, int.MaxValue);
                 Size size = TextRenderer.MeasureText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font, proposedSize, formatFlags);
                 TextRenderer.DrawText(e.Graphics, _b653PLy6acfr2ClaCn.eZvtR8sExcRbsKWGMt("ydoJ67"), font, new Rectangle(rec.X, rec.Y - size.Height, size.Width, rec.Height), Color.Blue, formatFlags);
                 // The width is measured with the separator prefix but only the value is drawn.
@@ -856,7 +855,7 @@ namespace PrivoRio
             MyCustomPictureBox._listCommentBox = listCmtBox;
             if (isShowComment)
             {
-                CommentBox currentBox = this.FindComentBox(MyCustomPictureBox._listCommentBox, currentCmtBox);
+                CommentBox currentBox = this.FindCommentBox(MyCustomPictureBox._listCommentBox, currentCmtBox);
                 if (currentBox != null)
                 {
                     this._currentRectange = currentBox.rectangle;
@@ -898,7 +897,7 @@ namespace PrivoRio
         /// This returns the first box with a matching index, or null. Duplicate indexes after the
         /// first are never found.
         /// </summary>
-        public CommentBox FindComentBox(List<CommentBox> list, int index)
+        public CommentBox FindCommentBox(List<CommentBox> list, int index)
         {
             foreach (CommentBox item in list)
             {

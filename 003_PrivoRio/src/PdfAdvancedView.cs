@@ -21,10 +21,10 @@ public class PdfAdvancedView : Form
 	private int _currentPage = 1;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private string bn;
+	private string password;
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-	private bool bo;
+	private bool isApplyConfig;
 
 	private static string SIG_NOT_FOUND;
 
@@ -51,12 +51,12 @@ public class PdfAdvancedView : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			return bn;
+			return password;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			bn = value;
+			password = value;
 		}
 	}
 
@@ -91,12 +91,12 @@ public class PdfAdvancedView : Form
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			return bo;
+			return isApplyConfig;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			bo = value;
+			isApplyConfig = value;
 		}
 	}
 
@@ -144,12 +144,12 @@ public class PdfAdvancedView : Form
 				// Tree shape: root, then one child per signature. Each child has Nodes[0] for
 				// status and Nodes[1] for details. The index lookups below depend on this add
 				// order and on the tree being empty at construction.
-				treeViewValid.Nodes[0].Nodes.Add((string)signatureNames[i]);
+				treeViewValid.Nodes[0].Nodes.Add(signatureNames[i]);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_STATUS);
 				treeViewValid.Nodes[0].Nodes[i].Nodes.Add(SIG_INFORM);
-				iTextSharp.text.pdf.PdfPkcs7 pdfPKCS = acroFields.VerifySignature((string)signatureNames[i]);
+				iTextSharp.text.pdf.PdfPkcs7 pdfPKCS = acroFields.VerifySignature(signatureNames[i]);
 				// The signer shown is the CN field of the signing certificate's subject.
-				string text = ((iTextSharp.text.pdf.PdfPkcs7.X509Name)PdfPkcs7.GetSubjectFields(pdfPKCS.SigningCertificate)).GetField("CN");
+				string text = PdfPkcs7.GetSubjectFields(pdfPKCS.SigningCertificate).GetField("CN");
 				// When Verify fails, the status shows the certificate-invalid label, and neither
 				// the chain nor the timestamp is checked.
 				if (pdfPKCS.Verify())
@@ -301,7 +301,7 @@ public class PdfAdvancedView : Form
 				graphics.ReleaseHdc();
 			}
 		}
-		pdfPictureReview.ShowRecSignature(cmd: false);
+		pdfPictureReview.ShowRecSignature(show: false);
 		pdfPictureReview.Image = bitmap;
 		pdfPictureReview._fixedRectange = new Rectangle(0, 0, pdfPictureReview.Image.Width, pdfPictureReview.Image.Height);
 	}
@@ -352,7 +352,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(cmd: false);
+			pdfPictureReview.ShowRecSignature(show: false);
 			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
 			oldImage?.Dispose();
@@ -385,7 +385,7 @@ public class PdfAdvancedView : Form
 					graphics.ReleaseHdc();
 				}
 			}
-			pdfPictureReview.ShowRecSignature(cmd: false);
+			pdfPictureReview.ShowRecSignature(show: false);
 			Image oldImage = pdfPictureReview.Image;
 			pdfPictureReview.Image = image;
 			oldImage?.Dispose();

@@ -72,9 +72,9 @@ namespace PrivoRio
                 // This name is built from the table's RowCount rather than row_num. The two give
                 // the same number only while the table holds exactly one row before the first
                 // comment.
-                checkBoxCmtItalic.Name = BTN_CHECK_B_UI + (tableLayoutPanelComment.RowCount - 1).ToString();
+                checkBoxCmtItalic.Name = BTN_CHECK_B_ITALIC + (tableLayoutPanelComment.RowCount - 1).ToString();
                 checkBoxCmtItalic.Dock = DockStyle.Top;
-                checkBoxCmtItalic.Text = COMMENT_ITATLIC_ON_LIST;
+                checkBoxCmtItalic.Text = COMMENT_ITALIC_ON_LIST;
                 checkBoxCmtItalic.Font = new Font(checkBoxCmtItalic.Font.Name, 14, FontStyle.Italic);
                 checkBoxCmtItalic.Click += new System.EventHandler(this.checBoxCmtItalicEvent);
                 checkBoxCmtItalic.Checked = comment.commentItalic;
@@ -127,7 +127,7 @@ namespace PrivoRio
                 textBox.Dock = DockStyle.Fill;
                 textBox.Name = TEXTBOX_SIGNATURE_NAME + row_num.ToString();
                 // The label shows the page that was stored on the box. Boxes that are still open
-                // get their label refreshed from numPage by UpdateSinatureName.
+                // get their label refreshed from numPage by UpdateSignatureName.
                 textBox.Text = SIGN_NAME_ON_LIST + ": " + sigBox.page.ToString();
                 textBox.ReadOnly = true;
 
@@ -150,7 +150,7 @@ namespace PrivoRio
                 tabPanelSignature.Controls.Add(buttonDeleteSignature, 2, tabPanelSignature.RowCount - 1);
 
                 sigBox.txtBoxName = textBox.Name;
-                // sigName is first set to the text box's control name. UpdateSinatureName
+                // sigName is first set to the text box's control name. UpdateSignatureName
                 // overwrites it with the visible label.
                 sigBox.sigName = textBox.Name;
                 sigBox.btnName = buttonEditSignature.Name;
@@ -186,7 +186,6 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditBtnDeleteCmt(bool isEnable, int currentIndex)
         {
-            int cmtIndex = currentIndex;
             foreach (Control cnt in tableLayoutPanelComment.Controls)
             {
                 // Contains is a substring test, so a name that holds another prefix plus a number
@@ -195,7 +194,7 @@ namespace PrivoRio
                 if (cnt.Name.Contains(BTN_COMMENT_DELETE_NAME) || cnt.Name.Contains(BTN_COMMENT_NAME))
                 {
                     int row = tableLayoutPanelComment.GetPositionFromControl(cnt).Row;
-                    if (row != cmtIndex) cnt.Enabled = isEnable;
+                    if (row != currentIndex) cnt.Enabled = isEnable;
                 }
             }
         }
@@ -203,23 +202,22 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EditBtnDeleteSignature(bool isEnable, int currentIndex)
         {
-            int cmtIndex = currentIndex;
             foreach (Control cnt in tabPanelSignature.Controls)
             {
                 if (cnt.Name.Contains(BTN_SIGNATURE_DELETE_NAME) || cnt.Name.Contains(BTN_SIGNATURE_NAME))
                 {
                     int row = tabPanelSignature.GetPositionFromControl(cnt).Row;
-                    if (row != cmtIndex) cnt.Enabled = isEnable;
+                    if (row != currentIndex) cnt.Enabled = isEnable;
                 }
             }
         }
 
         /// <summary>
-        /// Returns true when at least one comment is still unconfirmed, despite what the name
-        /// suggests. With an empty list it returns false.
+        /// Returns true when at least one comment is still unconfirmed. With an empty list it
+        /// returns false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool CheckAllCmtIsApply()
+        private bool AnyCommentNotApplied()
         {
             foreach (var cmtBox in _listCommentBox)
             {
@@ -253,7 +251,7 @@ namespace PrivoRio
         /// always returns true.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool UpdateSinatureName()
+        private bool UpdateSignatureName()
         {
             foreach (var cmtBox in _listSignatureBox)
             {

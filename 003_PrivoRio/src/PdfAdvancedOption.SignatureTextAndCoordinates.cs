@@ -223,7 +223,7 @@ namespace PrivoRio
             Rectangle recOld = pdfPictureReview._currentRectange;
             switch (comboSig.SelectedIndex)
             {
-                case 0:
+                case (int)Signatures.PDF_SIG_TYPE.DescOnly:
                     {
                         SignaturePic.Visible = false;
                         lbMota.Visible = true;
@@ -233,7 +233,7 @@ namespace PrivoRio
                         pdfPictureReview._isSigTextBottom = false;
                         break;
                     }
-                case 1:
+                case (int)Signatures.PDF_SIG_TYPE.ImgAndDesc:
                     {
                         SignaturePic.Visible = true;
                         lbMota.Visible = true;
@@ -246,7 +246,7 @@ namespace PrivoRio
                         Form1_Shown(null, null);
                         break;
                     }
-                case 2:
+                case (int)Signatures.PDF_SIG_TYPE.ImgOnly:
                     {
 
                         SignaturePic.Visible = true;
@@ -258,7 +258,7 @@ namespace PrivoRio
                         Form1_Shown(null, null);
                         break;
                     }
-                case 3:
+                case (int)Signatures.PDF_SIG_TYPE.ImgAndDescBottom:
                     {
 
                         SignaturePic.Visible = true;
@@ -410,7 +410,7 @@ K√Ω ng√†y: @signerDate";
             openFileDialog.Title = @"X√°c ƒë·ªãnh t·ªáp ·∫£nh";
             string fileName = null;
 
-            List<Thread> l = new List<Thread>();
+            List<Thread> threads = new List<Thread>();
             this.TopMost = false;
             // The file dialog runs on its own STA thread, because common dialogs need a
             // single-threaded apartment. TopMost is turned off around it so the dialog is not
@@ -430,10 +430,10 @@ K√Ω ng√†y: @signerDate";
             }));
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
-            l.Add(t);
+            threads.Add(t);
             // Join blocks the UI thread until the dialog closes, so fileName has been set or left
             // null before it is read below.
-            foreach (Thread ts in l) ts.Join();
+            foreach (Thread ts in threads) ts.Join();
             this.TopMost = true;
             if (fileName != null)
             {
@@ -502,7 +502,7 @@ K√Ω ng√†y: @signerDate";
             // The preview and the signature name are refreshed for the page chosen in numPage,
             // which also covers changes made by the prev and next buttons.
             PreviewPage(_pdfSigner, (int)numPage.Value);
-            UpdateSinatureName();
+            UpdateSignatureName();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertRectangle(Rectangle rec)
@@ -513,40 +513,35 @@ K√Ω ng√†y: @signerDate";
             // = 650.
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            // uly holds the lower y despite its name; RectangleCustom receives (llx, lower y, urx,
-            // upper y).
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
+            float ury = lly + rec.Height * _scaleY;
 
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertCmtBoxRectangle(Rectangle rec)
         {
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
+            float ury = lly + rec.Height * _scaleY;
 
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RectangleCustom ConvertCmtBoxRectangle(Rectangle rec, SizeF textSizeF)
         {
             float llx = rec.X * _scaleX;
             float lly = (pdfPictureReview.Height - rec.Y - rec.Height) * _scaleY;
-            float uly = lly;
             float urx = llx + rec.Width * _scaleX;
-            float ury = uly + rec.Height * _scaleY;
-            float recH = ury - uly;
+            float ury = lly + rec.Height * _scaleY;
+            float recH = ury - lly;
             // This shifts the box down so that its top sits one unit above the measured text
             // height instead of at the full rectangle height. Example: recH 40, text height 20 at
             // _scaleY 1.0 moves both y values down by 19.
-            uly = uly - (recH - textSizeF.Height / _scaleY - 1);
+            lly = lly - (recH - textSizeF.Height / _scaleY - 1);
             ury = ury - (recH - textSizeF.Height / _scaleY - 1);
-            return new RectangleCustom(llx, uly, urx, ury);
+            return new RectangleCustom(llx, lly, urx, ury);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Rectangle ConvertCusResToWinRec(RectangleCustom rec)

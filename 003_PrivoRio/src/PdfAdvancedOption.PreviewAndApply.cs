@@ -83,7 +83,7 @@ namespace PrivoRio
             // TSA
             var url = _pdfSigner.TsaUrl;
             var username = _pdfSigner.TsaUsername;
-            var passowrd = _pdfSigner.TsaPassword;
+            var password = _pdfSigner.TsaPassword;
 
             // The timestamp section is filled only from a non-empty URL. Without one, only the
             // table is disabled, and ckTsa is left as it was.
@@ -96,9 +96,9 @@ namespace PrivoRio
                     txtUser.Text = username;
                 }
 
-                if (!string.IsNullOrEmpty(passowrd))
+                if (!string.IsNullOrEmpty(password))
                 {
-                    txtPass.Text = passowrd;
+                    txtPass.Text = password;
                 }
             }
             else
@@ -196,7 +196,7 @@ namespace PrivoRio
 
                 // The resized copy is kept separately, and the original ImageBase64 is left
                 // unchanged.
-                _pdfSigner.ImageResizeBase64 = Convert.ToBase64String((byte[])xByte);
+                _pdfSigner.ImageResizeBase64 = Convert.ToBase64String(xByte);
 
                 PreviewPage(_pdfSigner, (int)numPage.Value);
             }
@@ -303,17 +303,17 @@ namespace PrivoRio
             pdfPictureReview.SetHeight((int)pageSize.Height);
             // Index 0 is text only, 1 and 3 are text with image, and 2 is image only. Other
             // indexes keep the previous preview content.
-            if (comboSig.SelectedIndex == 0)
+            if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.DescOnly)
             {
                 pdfPictureReview.sContent = _pdfSigner.sigText;
                 pdfPictureReview.sImange = "";
             }
-            else if (comboSig.SelectedIndex == 1 || comboSig.SelectedIndex == 3)
+            else if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgAndDesc || comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgAndDescBottom)
             {
                 pdfPictureReview.sContent = _pdfSigner.sigText;
                 pdfPictureReview.sImange = signer.ImageBase64;
             }
-            else if (comboSig.SelectedIndex == 2)
+            else if (comboSig.SelectedIndex == (int)PDF_SIG_TYPE.ImgOnly)
             {
                 pdfPictureReview.sContent = "";
                 pdfPictureReview.sImange = signer.ImageBase64;
@@ -456,8 +456,7 @@ namespace PrivoRio
         {
             float scaleH = boxHeight / oriHeight;
             float scaleW = boxWidth / oriWidth;
-            float scale = Math.Min(scaleH, scaleW);
-            return scale;
+            return Math.Min(scaleH, scaleW);
         }
 
         /// <summary>
@@ -516,7 +515,7 @@ namespace PrivoRio
             {
                 MessageBox.Show(ALERT_DOC_SENDDATE_CONFIRM, ALERT_FORM);
             }
-            else if (CheckAllCmtIsApply())
+            else if (AnyCommentNotApplied())
             {
                 MessageBox.Show(ALERT_NOTE_CONFIRM, ALERT_FORM);
             }
@@ -529,8 +528,8 @@ namespace PrivoRio
                 //Replace all signature before exit winform
                 ApplyAllSignBox();
                 Rectangle winRec = pdfPictureReview.GetCurrentRec();
-                float resizeRatioX = (float)(_originalW / pdfPictureReview.Width);
-                float resizeRatioY = (float)(_originalH / pdfPictureReview.Height);
+                float resizeRatioX = _originalW / pdfPictureReview.Width;
+                float resizeRatioY = _originalH / pdfPictureReview.Height;
 
                 //Kich thuoc tren man hinh == kich thuoc trong file pdf
                 _pdfSigner.llx = (int)(winRec.X * resizeRatioX);
@@ -629,7 +628,7 @@ namespace PrivoRio
                     _pdfSigner.DocSendDateRec.page = pdfPictureReview.DocSendDatePage;
                     // This reads the value set in the document-number branch above, so the result
                     // depends on that branch having run first in this call.
-                    _pdfSigner.DocSendDateHeight = (_pdfSigner.DocSendDateHeight - (float)pdfPictureReview._docSendDateSizeF.Height / 2) * _scaleY;
+                    _pdfSigner.DocSendDateHeight = (_pdfSigner.DocSendDateHeight - pdfPictureReview._docSendDateSizeF.Height / 2) * _scaleY;
                     _pdfSigner._docSendDate_DateWidth = pdfPictureReview._docSendDate_DateWidth * _scaleX;
                     _pdfSigner.DocSendDateWidth = (pdfPictureReview._docSendDateSizeF.Width) * _scaleX;
                 }
