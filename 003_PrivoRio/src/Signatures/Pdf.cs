@@ -927,7 +927,7 @@ namespace PrivoRio.Signatures
         /// at width 150 gives 75. A zero imgWidth gives a float infinity or NaN, not an exception.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private float CaculateImageHeight(float imgWidth, float imgHeight, float sigWidth)
+        private float CalculateImageHeight(float imgWidth, float imgHeight, float sigWidth)
         {
             float SigHeight = 0;
             float Ratio = 0;
@@ -942,7 +942,7 @@ namespace PrivoRio.Signatures
         /// height 75 gives 150.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private float CaculateImageWidth(float imgWidth, float imgHeight, float sigHeight)
+        private float CalculateImageWidth(float imgWidth, float imgHeight, float sigHeight)
         {
             float SigWidth = 0;
             float Ratio = 0;
@@ -1570,8 +1570,8 @@ namespace PrivoRio.Signatures
                 var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                 // Width is taken from the box height and height from the box width. ScaleToFit
                 // then keeps the ratio within both limits.
-                float width = CaculateImageWidth(gif.Width, gif.Height, (sigConfig.ury - sigConfig.lly));
-                float height = CaculateImageHeight(gif.Width, gif.Height, (sigConfig.urx - sigConfig.llx));
+                float width = CalculateImageWidth(gif.Width, gif.Height, (sigConfig.ury - sigConfig.lly));
+                float height = CalculateImageHeight(gif.Width, gif.Height, (sigConfig.urx - sigConfig.llx));
                 gif.ScaleToFit(width, height);
                 // Centres the image horizontally inside the box.
                 float xImg = (sigConfig.urx - sigConfig.llx - width) / 2;
