@@ -57,7 +57,7 @@ namespace PrivoRio.Signatures
             var ocspResp = new OcspResp(binaryResp);
             var respStatus = ocspResp.Status;
             OcspCertStatus certStatus = OcspCertStatus.UNKNOWN;
-            if (respStatus == (int)OcspRespStatus.Successful)
+            if (respStatus == OcspRespStatus.Successful)
             {
                 var basicResp = (BasicOcspResp)ocspResp.GetResponseObject();
                 if (!IsSignedForIssuer(basicResp, issuerCert))

@@ -1044,13 +1044,12 @@ namespace PrivoRio.Signatures
                     }
                 }
 
-                foreach (var oid1 in certificate.Extensions)
+                foreach (var oid in certificate.Extensions)
                 {
-                    var oid = (System.Security.Cryptography.X509Certificates.X509Extension)oid1;
-                    var eoid = new System.Security.Cryptography.AsnEncodedData(((System.Security.Cryptography.AsnEncodedData)oid).Oid, ((System.Security.Cryptography.AsnEncodedData)oid).RawData);
+                    var eoid = new System.Security.Cryptography.AsnEncodedData(oid.Oid, oid.RawData);
                     // 1.2.840.113549.1.9.1 is the PKCS#9 emailAddress OID. The value is taken
                     // after '=' in the formatted text, with line breaks and the OID removed.
-                    if (((System.Security.Cryptography.AsnEncodedData)oid).Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
+                    if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                     {
                         var e = eoid.Format(true);
                         var e2 = e.Split('=');
@@ -1142,11 +1141,10 @@ namespace PrivoRio.Signatures
                 if (sigConfig.SigEmailVisible)
                 {
                     string signedEmail = null;
-                    foreach (X509Extension oid1 in certificate.Extensions)
+                    foreach (X509Extension oid in certificate.Extensions)
                     {                        
-                        var oid = ((X509Extension)oid1);
-                        var eoid = new AsnEncodedData(((AsnEncodedData)oid).Oid, ((AsnEncodedData)oid).RawData);
-                        if (((AsnEncodedData)oid).Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
+                        var eoid = new AsnEncodedData(oid.Oid, oid.RawData);
+                        if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                         {
                             string e = eoid.Format(true);
                             string[] e2 = e.Split('=');

@@ -372,8 +372,8 @@ namespace PrivoRio.Signatures
                 string xmlRefAlgo = refUseSha256 ? "http://www.w3.org/2001/04/xmlenc#sha256" : "http://www.w3.org/2000/09/xmldsig#sha1";
 
                 // Helper functions for hashing dependent on algorithm
-                Func<HashAlgorithm> getCertHashAlgo = () => useSha1 ? (HashAlgorithm)new SHA1CryptoServiceProvider() : new SHA256CryptoServiceProvider();
-                Func<HashAlgorithm> getDigestHashAlgo = () => refUseSha256 ? (HashAlgorithm)new SHA256CryptoServiceProvider() : new SHA1CryptoServiceProvider();
+                Func<HashAlgorithm> getCertHashAlgo = () => useSha1 ? new SHA1CryptoServiceProvider() : new SHA256CryptoServiceProvider();
+                Func<HashAlgorithm> getDigestHashAlgo = () => refUseSha256 ? new SHA256CryptoServiceProvider() : new SHA1CryptoServiceProvider();
 
                 XmlDocument xmlDoc = new XmlDocument { PreserveWhitespace = false };
 
