@@ -61,9 +61,9 @@ namespace PrivoRio.Signatures
             output = null;
             try
             {
-                if (data == null || data.Length == 0) return 1;
-                if (cert == null) return 2;
-                if (!cert.HasPrivateKey) return 4;
+                if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+                if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
+                if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
                 var digest_oid = HashAlgorithmName.SHA1;
                 if (DigestAlgrothim == "SHA256")
@@ -81,17 +81,17 @@ namespace PrivoRio.Signatures
                     signature = rsa.SignHash(data, digest_oid, RSASignaturePadding.Pss);
                 }
                 output = signature;
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 if (ex.Message.Contains("Cancel") || ex.Message.Contains("Do not enter password"))
                 {
-                    return 11;
+                    return (int)ERROR.CANCEL_SIGN;
                 }
                 Common.Utils.LOG("Cms", ex.Message);
             }
-            return 3;
+            return (int)ERROR.GENERAL;
         }
 
         public int SignData(out byte[] output, X509Certificate2 cert)
@@ -99,9 +99,9 @@ namespace PrivoRio.Signatures
             output = null;
             try
             {
-                if (data == null || data.Length == 0) return 1;
-                if (cert == null) return 2;
-                if (!cert.HasPrivateKey) return 4;
+                if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+                if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
+                if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
                 var digest_oid = HashAlgorithmName.SHA1;
                 if (DigestAlgrothim == "SHA256")
@@ -110,21 +110,21 @@ namespace PrivoRio.Signatures
                 }
                 byte[] signature = rsa.SignData(data, digest_oid, RSASignaturePadding.Pkcs1);
                 output = signature;
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 Common.Utils.LOG("Cms", ex.Message);
             }
-            return 3;
+            return (int)ERROR.GENERAL;
         }
 
         public int Sign(out byte[] output, X509Certificate2 certificate)
         {
             output = null;
-            if (data == null || data.Length == 0) return 1;
-            if (certificate == null) { Common.Utils.LOG("Cms", "empty_cert"); return 2; }
-            if (certificate.PrivateKey == null) { Common.Utils.LOG("Cms", "empty_prvkey"); return 4; }
+            if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+            if (certificate == null) { Common.Utils.LOG("Cms", "empty_cert"); return (int)ERROR.CERT_NOT_FOUND; }
+            if (certificate.PrivateKey == null) { Common.Utils.LOG("Cms", "empty_prvkey"); return (int)ERROR.NOT_HAVE_PRIVATE_KEY; }
             try
             {
                 ContentInfo contentInfo = new ContentInfo(data);
@@ -145,11 +145,11 @@ namespace PrivoRio.Signatures
                 Common.Utils.LOG("Cms", ex.Message);
                 if (ex.Message.Contains("Cancel") || ex.Message.Contains("Do not enter password"))
                 {
-                    return 11;
+                    return (int)ERROR.CANCEL_SIGN;
                 }
-                return 3;
+                return (int)ERROR.GENERAL;
             }
-            return 0;
+            return (int)ERROR.SUCCESS;
         }
 
         public bool Verify(byte[] input, DateTime validateTime)

@@ -150,7 +150,7 @@ namespace PrivoRio.Signatures
 
         public static OcspReq GenerateOcspRequest(Org.BouncyCastle.X509.X509Certificate issuerCert, Org.BouncyCastle.Math.BigInteger serialNumber)
         {
-            return GenerateOcspRequest(issuerCert, serialNumber, "2.16.840.1.101.3.4.2.1");
+            return GenerateOcspRequest(issuerCert, serialNumber, HashSha256);
         }
 
         public static OcspReq GenerateOcspRequest(Org.BouncyCastle.X509.X509Certificate issuerCert, Org.BouncyCastle.Math.BigInteger serialNumber, string hashAlgorithmOid)

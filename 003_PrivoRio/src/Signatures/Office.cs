@@ -232,24 +232,24 @@ namespace PrivoRio.Signatures
                         if (cert == null)
                         {
                             Utils.LOG("Sign Office", "Token not found");
-                            return 2;
+                            return (int)ERROR.CERT_NOT_FOUND;
                         }
                         if (!cert.HasPrivateKey)
                         {
                             Utils.LOG("Sign Office", "Token not connected or certificat not found on token");
-                            return 4;
+                            return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                         }
                         this.SignAllParts(package, cert);
                         output = mem.ToArray();
                         if (Verify(output))
                         {
                             Utils.LOG("Sign Office", "Successful");                          
-                            return 0;
+                            return (int)ERROR.SUCCESS;
                         }
                         else
                         {
                             Utils.LOG("Sign Office", "Fail to sign");
-                            return 3;
+                            return (int)ERROR.GENERAL;
                         }
 
                     }

@@ -117,24 +117,24 @@ namespace PrivoRio.Signatures
                 if (data == null || data.Length == 0)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The data that should to be signed is empty.");
-                    return 1;
+                    return (int)ERROR.NULL_OR_EMPTY_FILE;
                 }
                 if (cert == null)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The certificate is null.");
-                    return 2;
+                    return (int)ERROR.CERT_NOT_FOUND;
                 }
                 if (!cert.HasPrivateKey)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The certificate has no private key.");
-                    return 4;
+                    return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 }
                 if (xmlSigner != null && xmlSigner.ValidateBefore)
                 {
                     int checkSignResult = VerifySignature(data);
                     if (checkSignResult == 1)
                     {
-                        return 10;
+                        return (int)ERROR.SIGN_AFTER_SIGN;
                     }
                 }
                 // Ký bằng RSA-PSS
@@ -344,7 +344,7 @@ namespace PrivoRio.Signatures
                 }
                 PrivoRio.Common.Utils.LOG(Name, "Sign successful!");
                 output = Encoding.UTF8.GetBytes(xmlDoc.OuterXml);
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
@@ -354,7 +354,7 @@ namespace PrivoRio.Signatures
                 {
                     return 11;
                 }
-                return 3;
+                return (int)ERROR.GENERAL;
             }
         }
 
@@ -699,12 +699,12 @@ namespace PrivoRio.Signatures
 
                 PrivoRio.Common.Utils.LOG(Name, "Sign successful!");
                 output = Encoding.UTF8.GetBytes(xmlDoc.OuterXml);
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 PrivoRio.Common.Utils.LOG(Name, ex.Message);
-                return 3;
+                return (int)ERROR.GENERAL;
             }
         }
 
