@@ -1511,8 +1511,8 @@ namespace PrivoRio.Signatures
 
             float x = (120 * (oldSigCount % 5));
             float y = (45 * (oldSigCount / 5));
-            float wid = x + 150;
-            float hei = y + 75;
+            float right = x + 150;
+            float top = y + 75;
 
             int pageSig = 1;
             // The configured rectangle is used only when urx and ury are both positive.
@@ -1520,20 +1520,20 @@ namespace PrivoRio.Signatures
             {
                 x = sigConfig.llx;
                 y = sigConfig.lly;
-                wid = sigConfig.urx;
-                hei = sigConfig.ury;
+                right = sigConfig.urx;
+                top = sigConfig.ury;
                 pageSig = sigConfig.page;
             }
 
             try
             {
                 // If the requested page is rejected, the same rectangle is placed on page 1.
-                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, wid, hei), pageSig, null);
+                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, right, top), pageSig, null);
             }
             catch (Exception e)
             {
                 Utils.LOG(Utils.KEY_CREDENTIALS, e.Message);
-                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, wid, hei), 1, null);
+                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, right, top), 1, null);
             }
         }
 
@@ -1643,11 +1643,11 @@ namespace PrivoRio.Signatures
             string tmpOutPath = Path.GetTempFileName();
             try
             {
-                using (Stream outputStream = new MemoryStream(input))
+                using (Stream inputStream = new MemoryStream(input))
                 {
                     using (Stream os = new FileStream(tmpOutPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
-                        PdfReader inputReader = new PdfReader(outputStream);
+                        PdfReader inputReader = new PdfReader(inputStream);
                         PdfEncryptor.Encrypt(inputReader, os, true, passWord, passWord, PdfWriter.AllowPrinting);
                     }
                 }
@@ -1796,7 +1796,7 @@ namespace PrivoRio.Signatures
         /// italic and bold flags are not used.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static float MeasureText(string text, float width, float textSize, bool isIatalic, bool isBold)
+        public static float MeasureText(string text, float width, float textSize, bool isItalic, bool isBold)
         {
             var columnText = new ColumnText(null);
             float high = 10000;
@@ -1813,24 +1813,24 @@ namespace PrivoRio.Signatures
         /// Size in GDI+ pixels on a 1x1 bitmap. Returns 0x0 if measuring fails.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static SizeF MeasureString(string s, int textSize, bool isIatalic, bool isBold)
+        public static SizeF MeasureString(string s, int textSize, bool isItalic, bool isBold)
         {
             System.Drawing.Font font;
             SizeF area;
             try
             {
                 font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
-                if (isIatalic & !isBold)
+                if (isItalic & !isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);
                 }
-                else if (!isIatalic & isBold)
+                else if (!isItalic & isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel);
                 }
-                else if (isIatalic & isBold)
+                else if (isItalic & isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);                    

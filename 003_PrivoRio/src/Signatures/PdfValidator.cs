@@ -34,7 +34,7 @@ namespace PrivoRio.Signatures
     {
         public  List<VerifyResult> Verify(byte[] data, bool iCheckOcsp = false)
         {
-            List<VerifyResult> t_svrs = new List<VerifyResult>();
+            List<VerifyResult> results = new List<VerifyResult>();
 
             if (data == null)
             {
@@ -60,15 +60,15 @@ namespace PrivoRio.Signatures
             int index = 0;
             foreach (string name in names)
             {
-                VerifyResult msore = new VerifyResult();
-                t_svrs.Add(msore);
-                msore.signatureIndex = index;
-                msore.certStatus = ValidateStatus.UNKNOW;
+                VerifyResult verifyResult = new VerifyResult();
+                results.Add(verifyResult);
+                verifyResult.signatureIndex = index;
+                verifyResult.certStatus = ValidateStatus.UNKNOW;
                 PdfPkcs7 sig = fields.VerifySignature(name);
                 DateTime cal = sig.SignDate;
-                msore.signingTime = ConvertDateToStringTZ(cal);
-                msore.signatureStatus = sig.Verify();
-                if (msore.signatureStatus)
+                verifyResult.signingTime = ConvertDateToStringTZ(cal);
+                verifyResult.signatureStatus = sig.Verify();
+                if (verifyResult.signatureStatus)
                 {
                     Org.BouncyCastle.X509.X509Certificate[] pkc = sig.Certificates;
                     // the signer's certificate must chain to a trusted root at the signing time (revocation is iCheckOcsp's)
@@ -80,55 +80,55 @@ namespace PrivoRio.Signatures
                         chain.ChainPolicy.ExtraStore.Add(new X509Certificate2(pk.GetEncoded()));
                         if (pk.Equals(sig.SigningCertificate))
                         {
-                            msore.certificate = Convert.ToBase64String(pk.GetEncoded());
+                            verifyResult.certificate = Convert.ToBase64String(pk.GetEncoded());
                         }
                     }
 
-                    X509Certificate2 cert2 = new X509Certificate2(Convert.FromBase64String(msore.certificate));
+                    X509Certificate2 cert2 = new X509Certificate2(Convert.FromBase64String(verifyResult.certificate));
 
-                    msore.serialNumber = cert2.GetSerialNumberString();
-                    msore.validTo = cert2.NotAfter.ToShortDateString().Replace("/", "-");
-                    msore.validFrom = cert2.NotBefore.ToShortDateString().Replace("/", "-");
-                    msore.thumbprint = cert2.Thumbprint;
+                    verifyResult.serialNumber = cert2.GetSerialNumberString();
+                    verifyResult.validTo = cert2.NotAfter.ToShortDateString().Replace("/", "-");
+                    verifyResult.validFrom = cert2.NotBefore.ToShortDateString().Replace("/", "-");
+                    verifyResult.thumbprint = cert2.Thumbprint;
                     if (iCheckOcsp)
                     {
-                        if (!String.IsNullOrEmpty(msore.certificate))
+                        if (!String.IsNullOrEmpty(verifyResult.certificate))
                         {
                             CertificateHandle ch = new CertificateHandle();
                             int result = 0;
-                            result = ch.CheckOCSPBase64(msore.certificate, null, null);
-                            msore.certStatus = (ValidateStatus)Enum.ToObject(typeof(ValidateStatus), result);                            
-                            if (msore.certStatus == ValidateStatus.GOOD)
+                            result = ch.CheckOCSPBase64(verifyResult.certificate, null, null);
+                            verifyResult.certStatus = (ValidateStatus)Enum.ToObject(typeof(ValidateStatus), result);                            
+                            if (verifyResult.certStatus == ValidateStatus.GOOD)
                             {
-                                msore.code = VERIFY_RESULT.vefSigSucess;
+                                verifyResult.code = VERIFY_RESULT.vefSigSucess;
                             }
                             else
                             {
-                                msore.code = VERIFY_RESULT.vefCertNotGood;
+                                verifyResult.code = VERIFY_RESULT.vefCertNotGood;
                             }
                         }
                         else
                         {
-                            msore.code = VERIFY_RESULT.vefCertNotGood;
+                            verifyResult.code = VERIFY_RESULT.vefCertNotGood;
                         }
                     } else
                     {
-                        msore.code = VERIFY_RESULT.vefSigSucess;
+                        verifyResult.code = VERIFY_RESULT.vefSigSucess;
                     }
                     if (!chain.Build(cert2))
                     {
-                        msore.code = VERIFY_RESULT.vefCertNotGood;
+                        verifyResult.code = VERIFY_RESULT.vefCertNotGood;
                     }
 
                 }
                 else
                 {
-                    msore.code = VERIFY_RESULT.vefSigInValid;
+                    verifyResult.code = VERIFY_RESULT.vefSigInValid;
                 }
                 index++;
             }    
 
-            return t_svrs;
+            return results;
         }
 
         public static String ConvertDateToStringTZ(DateTime t)

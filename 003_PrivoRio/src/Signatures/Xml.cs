@@ -295,12 +295,12 @@ namespace PrivoRio.Signatures
                     prop.InnerText = signTime;
                     if (prop != null)
                     {
-                        XmlElement specDuration = xmlDoc.CreateElement("SignatureProperty");
-                        specDuration.SetAttribute("Id", "SigningTime");
-                        specDuration.SetAttribute("Target", "http://www.w3.org/2000/09/xmldsig#");
-                        specDuration.AppendChild(prop);
+                        XmlElement signatureProperty = xmlDoc.CreateElement("SignatureProperty");
+                        signatureProperty.SetAttribute("Id", "SigningTime");
+                        signatureProperty.SetAttribute("Target", "http://www.w3.org/2000/09/xmldsig#");
+                        signatureProperty.AppendChild(prop);
 
-                        signaturePropertiesRoot.AppendChild(specDuration);
+                        signaturePropertiesRoot.AppendChild(signatureProperty);
 
                         DataObjectCustom dos = new DataObjectCustom();
                         dos.Data = signaturePropertiesRoot.SelectNodes("SignatureProperty");
@@ -481,7 +481,7 @@ namespace PrivoRio.Signatures
                     sigID = xmlSigner.sigID;
                 }
 
-                string refenceObjectID = sigID + "-ref0";
+                string referenceObjectID = sigID + "-ref0";
                 string signedPropertiesID = "SignedProperties-" + sigID;
 
                 // Tái tạo template
@@ -563,7 +563,7 @@ namespace PrivoRio.Signatures
                 xdSignedProperties.AppendChild(signedDataObjectProperties);
 
                 XmlElement dataObjectFormat = xmlTemplate.CreateElement("xd", "DataObjectFormat", "http://uri.etsi.org/01903/v1.3.2#");
-                dataObjectFormat.SetAttribute("ObjectReference", "#" + refenceObjectID);
+                dataObjectFormat.SetAttribute("ObjectReference", "#" + referenceObjectID);
                 signedDataObjectProperties.AppendChild(dataObjectFormat);
 
                 XmlElement description = xmlTemplate.CreateElement("xd", "Description", "http://uri.etsi.org/01903/v1.3.2#");
@@ -612,7 +612,7 @@ namespace PrivoRio.Signatures
                 rsaPssParams.AppendChild(trailerField);
 
                 XmlElement reference0 = xmlTemplate.CreateElement("ds", "Reference", "http://www.w3.org/2000/09/xmldsig#");
-                reference0.SetAttribute("Id", refenceObjectID);
+                reference0.SetAttribute("Id", referenceObjectID);
                 reference0.SetAttribute("URI", target);
                 signedInfo.AppendChild(reference0);
 

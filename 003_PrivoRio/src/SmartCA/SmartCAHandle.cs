@@ -27,8 +27,8 @@ namespace PrivoRio.SmartCA
         {
             // This overload narrows the lookup by serial number. Its null handling is the same as
             // the uid-only overload.
-            var listCerts = SmartCAAPI.GetSmartCACert(uid, serialNumber);
-            return listCerts != null ? JsonConvert.SerializeObject(listCerts) : null;
+            var cert = SmartCAAPI.GetSmartCACert(uid, serialNumber);
+            return cert != null ? JsonConvert.SerializeObject(cert) : null;
         }
 
         /// <summary>

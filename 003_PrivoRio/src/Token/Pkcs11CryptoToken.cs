@@ -244,8 +244,8 @@ namespace PrivoRio.Token
                     var dir = System.IO.Path.Combine(Environment.SystemDirectory, dllName + ".dll");
                     if (System.IO.File.Exists(dir))
                     {
-                        List<ITokenInfo> tokekTkInfos = GetListTokenInfo(dllName.Trim());
-                        foreach (var itemTokenInfo in tokekTkInfos)
+                        List<ITokenInfo> tokenInfos = GetListTokenInfo(dllName.Trim());
+                        foreach (var itemTokenInfo in tokenInfos)
                         {
 
                             // Saving before returning lets the next CheckToken try this driver
