@@ -108,8 +108,7 @@ namespace PrivoRio.Signatures
                 {
                     digest_oid = HashAlgorithmName.SHA256;
                 }
-                byte[] signature = rsa.SignData(data, digest_oid, RSASignaturePadding.Pkcs1);
-                output = signature;
+                output = rsa.SignData(data, digest_oid, RSASignaturePadding.Pkcs1);
                 return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)

@@ -279,7 +279,6 @@ namespace PrivoRio.Signatures
             if (!psm.IsSigned)
                 return false;
             
-            string sh_alg = psm.HashAlgorithm;
             System.IO.Packaging.VerifyResult vr = psm.VerifySignatures(false);
 
             return vr == System.IO.Packaging.VerifyResult.Success;

@@ -705,8 +705,7 @@ namespace PrivoRio.Signatures
                     }
                     new_data = new MemoryStream(this.data);
                     reader = new PdfReader(new_data);
-                    int result = Sign(reader, signer, chain, certificate, false, out output);
-                    return result;
+                    return Sign(reader, signer, chain, certificate, false, out output);
                 }
                 return (int)ERROR.GENERAL;
             }
@@ -976,8 +975,7 @@ namespace PrivoRio.Signatures
                             day = int.Parse(arrDate[0]);
                             month = int.Parse(arrDate[1]);
                             year = int.Parse(arrDate[2]);
-                            DateTime dateTime = new DateTime(year, month, day, hour, min, sec);
-                            return dateTime;
+                            return new DateTime(year, month, day, hour, min, sec);
                         }
                     }
 
@@ -1805,8 +1803,7 @@ namespace PrivoRio.Signatures
             columnText.SetSimpleColumn(0, 0, width, high);
             columnText.SetText(new Phrase(text, font));
             columnText.Go(true);
-            var height = high - columnText.YLine;
-            return height;
+            return high - columnText.YLine;
         }
 
         /// <summary>

@@ -133,7 +133,6 @@ namespace PrivoRio.Signatures
 
         public static String ConvertDateToStringTZ(DateTime t)
         {
-            Boolean nhay = true;
             try
             {
                 return t.ToUniversalTime().AddHours(7).ToString("yyyyMMddHHmmss+0'700'");

@@ -754,9 +754,7 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            bool result = CheckSignatureWithItsCertificate(signedXml);
-
-            return result;
+            return CheckSignatureWithItsCertificate(signedXml);
         }
         public static int VerifySignature(byte[] signedData)
         {

@@ -30,8 +30,7 @@ namespace PrivoRio.SmartCA
             string jsonResponse = Query(new object(), serviceUri);
             if (jsonResponse != null)
             {
-                ResStatus res = JsonConvert.DeserializeObject<ResStatus>(jsonResponse);
-                return res;
+                return JsonConvert.DeserializeObject<ResStatus>(jsonResponse);
             }
 
             return null;

@@ -60,8 +60,7 @@ namespace PrivoRio.SmartCA
         /// </summary>
         public static bool ValidateRemoteCertificate(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors policyErrors)
         {
-            bool result = policyErrors == System.Net.Security.SslPolicyErrors.None;
-            return result;
+            return policyErrors == System.Net.Security.SslPolicyErrors.None;
         }
     }
 
