@@ -65,20 +65,20 @@ namespace PrivoRio.Signatures
                 if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
                 if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
-                var digest_oid = HashAlgorithmName.SHA1;
+                var hashName = HashAlgorithmName.SHA1;
                 if (DigestAlgrothim == "SHA256")
                 {
-                    digest_oid = HashAlgorithmName.SHA256;
+                    hashName = HashAlgorithmName.SHA256;
                 }
                 byte[] signature;
                 if (!rsa_pss)
                 {
-                    signature = rsa.SignHash(data, digest_oid, RSASignaturePadding.Pkcs1);
+                    signature = rsa.SignHash(data, hashName, RSASignaturePadding.Pkcs1);
                 }
                 else
                 {
                     Common.Utils.LOG("Cms", "Use Pss Signature");
-                    signature = rsa.SignHash(data, digest_oid, RSASignaturePadding.Pss);
+                    signature = rsa.SignHash(data, hashName, RSASignaturePadding.Pss);
                 }
                 output = signature;
                 return (int)ERROR.SUCCESS;
@@ -103,12 +103,12 @@ namespace PrivoRio.Signatures
                 if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
                 if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
-                var digest_oid = HashAlgorithmName.SHA1;
+                var hashName = HashAlgorithmName.SHA1;
                 if (DigestAlgrothim == "SHA256")
                 {
-                    digest_oid = HashAlgorithmName.SHA256;
+                    hashName = HashAlgorithmName.SHA256;
                 }
-                output = rsa.SignData(data, digest_oid, RSASignaturePadding.Pkcs1);
+                output = rsa.SignData(data, hashName, RSASignaturePadding.Pkcs1);
                 return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)

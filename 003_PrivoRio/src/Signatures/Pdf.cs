@@ -1049,9 +1049,9 @@ namespace PrivoRio.Signatures
                     // after '=' in the formatted text, with line breaks and the OID removed.
                     if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                     {
-                        var e = eoid.Format(true);
-                        var e2 = e.Split('=');
-                        if (e2.Length > 1) signer.signedEmail = e2[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
+                        var formatted = eoid.Format(true);
+                        var parts = formatted.Split('=');
+                        if (parts.Length > 1) signer.signedEmail = parts[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
                     }
                 }
 
@@ -1144,9 +1144,9 @@ namespace PrivoRio.Signatures
                         var eoid = new AsnEncodedData(oid.Oid, oid.RawData);
                         if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                         {
-                            string e = eoid.Format(true);
-                            string[] e2 = e.Split('=');
-                            if (e2.Length > 1) signedEmail = e2[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
+                            string formatted = eoid.Format(true);
+                            string[] parts = formatted.Split('=');
+                            if (parts.Length > 1) signedEmail = parts[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
                         }
                     }
                     if (signedEmail != null)

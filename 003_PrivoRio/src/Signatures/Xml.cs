@@ -731,10 +731,10 @@ namespace PrivoRio.Signatures
         {
             byte[] serial = cert.GetSerialNumber();
 
-            byte[] serial2 = new byte[serial.Length + 1];
-            Array.Copy(serial, serial2, serial.Length);
-            serial2[serial2.Length - 1] = 0;
-            return new BigInteger(serial2).ToString();
+            byte[] unsignedSerial = new byte[serial.Length + 1];
+            Array.Copy(serial, unsignedSerial, serial.Length);
+            unsignedSerial[unsignedSerial.Length - 1] = 0;
+            return new BigInteger(unsignedSerial).ToString();
         }
 
         public static bool Verify(byte[] signedData)

@@ -278,12 +278,12 @@ namespace PrivoRio.Token
             try
             {
                 list.Sort();
-                List<string> list1 = new List<string>();
+                List<string> reversed = new List<string>();
                 for (int i = list.Count - 1; i >= 0; i--)
                 {
-                    list1.Add(list[i]);
+                    reversed.Add(list[i]);
                 }
-                return list1;
+                return reversed;
             }
             catch (Exception)
             {
