@@ -49,7 +49,7 @@ namespace Security.Tests
         [Fact]
         public void Cms_SignByStoreSerial_ThenVerify()
         {
-            var cms = new Cms(Encoding.UTF8.GetBytes("hello")) { DigestAlgrothim = "SHA256" };
+            var cms = new Cms(Encoding.UTF8.GetBytes("hello")) { DigestAlgorithm = "SHA256" };
             Assert.Equal(0, cms.Sign(out byte[] signed, f.Good.SerialNumber));
             Assert.True(cms.Verify(signed, DateTime.Now));
             Assert.Equal(2, cms.Sign(out _, "0102030405"));
@@ -116,7 +116,7 @@ namespace Security.Tests
             Assert.Equal(0, new Office(docx.ToArray()).Sign(out byte[] signed, f.Good));
             Assert.True(Office.Verify(signed));
             // signing again also signs the first signature, through the origin's relationships
-            Assert.Equal(0, new Office(signed) { DigestAlgrothim = "SHA1" }.Sign(out byte[] twice, f.Good));
+            Assert.Equal(0, new Office(signed) { DigestAlgorithm = "SHA1" }.Sign(out byte[] twice, f.Good));
             Assert.True(Office.Verify(twice));
         }
 

@@ -9,18 +9,18 @@ namespace PrivoRio.Signatures
     {
         public byte[] data { get; set; }
 
-        public string DigestAlgrothim { get; set; }
+        public string DigestAlgorithm { get; set; }
 
         public bool rsa_pss;
 
         public Cms()
         {
-            DigestAlgrothim = "SHA1";
+            DigestAlgorithm = "SHA1";
             rsa_pss = false;
         }
         public Cms(byte[] data)
         {
-            DigestAlgrothim = "SHA1";
+            DigestAlgorithm = "SHA1";
             rsa_pss = false;
             this.data = data;
         }
@@ -66,7 +66,7 @@ namespace PrivoRio.Signatures
                 if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
                 var hashName = HashAlgorithmName.SHA1;
-                if (DigestAlgrothim == "SHA256")
+                if (DigestAlgorithm == "SHA256")
                 {
                     hashName = HashAlgorithmName.SHA256;
                 }
@@ -104,7 +104,7 @@ namespace PrivoRio.Signatures
                 if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
                 var hashName = HashAlgorithmName.SHA1;
-                if (DigestAlgrothim == "SHA256")
+                if (DigestAlgorithm == "SHA256")
                 {
                     hashName = HashAlgorithmName.SHA256;
                 }
@@ -130,7 +130,7 @@ namespace PrivoRio.Signatures
                 SignedCms signedCms = new SignedCms(contentInfo, false);
                 CmsSigner signer = new CmsSigner(SubjectIdentifierType.IssuerAndSerialNumber, certificate);
                 signer.IncludeOption = X509IncludeOption.EndCertOnly;
-                if (DigestAlgrothim != null && DigestAlgrothim.ToUpper().Equals("SHA256"))
+                if (DigestAlgorithm != null && DigestAlgorithm.ToUpper().Equals("SHA256"))
                 {
                     Common.Utils.LOG("Digest alghorithm", "SHA256");
                     signer.DigestAlgorithm = new Oid("SHA256");

@@ -16,7 +16,7 @@ namespace PrivoRio.Signatures
 {
     public class Office : Data
     {
-        public string DigestAlgrothim { get; set; } = "SHA256";
+        public string DigestAlgorithm { get; set; } = "SHA256";
 
         public byte[] data { get; set; }
         public DateTime timeSigning { get; set; }
@@ -32,7 +32,7 @@ namespace PrivoRio.Signatures
 
         private void SignAllParts(Package package, X509Certificate2 certificate)
         {
-            if (DigestAlgrothim == null || !DigestAlgrothim.ToUpper().Equals("SHA256") && !DigestAlgrothim.ToUpper().Equals("SHA1"))
+            if (DigestAlgorithm == null || !DigestAlgorithm.ToUpper().Equals("SHA256") && !DigestAlgorithm.ToUpper().Equals("SHA1"))
                 throw new Exception("Digest algrothim is not valid. Must be use SHA256 or SHA1");
 
             var parts2BeSigned = new List<Uri>();
@@ -51,7 +51,7 @@ namespace PrivoRio.Signatures
             #endregion
             
             PackageDigitalSignatureManager dsm = null;
-            if (DigestAlgrothim.ToUpper().Equals("SHA1"))
+            if (DigestAlgorithm.ToUpper().Equals("SHA1"))
             {
                 dsm = new PackageDigitalSignatureManager(package)
                 {
@@ -134,14 +134,14 @@ namespace PrivoRio.Signatures
             XmlDocument doc = new XmlDocument();
             XmlDocument doc_custom = new XmlDocument();
             String xml = Resources.SignatureComment;
-            if (this.DigestAlgrothim.ToLower().Equals("sha1"))
+            if (this.DigestAlgorithm.ToLower().Equals("sha1"))
             {
                 xml = Resources.SignatureComment_sha1;
             }
             doc_custom.LoadXml(xml);
 
             //add sign time in host, not server
-            if (this.DigestAlgrothim.ToUpper().Equals("SHA1"))
+            if (this.DigestAlgorithm.ToUpper().Equals("SHA1"))
                 doc.LoadXml(String.Format(doc_custom.OuterXml, "idPackageSignature",
                     "SHA1"));
             else

@@ -104,7 +104,7 @@ namespace WebSocketsCmd.Server
                     code = new Office(data).Sign(out output, cert);
                     break;
                 default:
-                    code = new Cms(data) { DigestAlgrothim = options ?? "SHA1" }.Sign(out output, cert);
+                    code = new Cms(data) { DigestAlgorithm = options ?? "SHA1" }.Sign(out output, cert);
                     break;
             }
             return Answer(code, output, type, cert);
@@ -340,7 +340,7 @@ namespace WebSocketsCmd.Server
                 int code;
                 X509Certificate2 cert = FindCertificate(Arg(list, 1), out code);
                 byte[] output;
-                code = new Cms(FromBase64(Arg(list, 0))) { DigestAlgrothim = Arg(list, 2) ?? "SHA1" }.SignHash(out output, cert);
+                code = new Cms(FromBase64(Arg(list, 0))) { DigestAlgorithm = Arg(list, 2) ?? "SHA1" }.SignHash(out output, cert);
                 return JsonConvert.SerializeObject(Answer(code, output, "hash", cert));
             });
         }
@@ -361,7 +361,7 @@ namespace WebSocketsCmd.Server
                 foreach (string item in items)
                 {
                     byte[] output;
-                    var cms = new Cms(FromBase64(item)) { DigestAlgrothim = parameters.sigOptions ?? "SHA1" };
+                    var cms = new Cms(FromBase64(item)) { DigestAlgorithm = parameters.sigOptions ?? "SHA1" };
                     code = parameters.type == "hash" ? cms.SignHash(out output, cert) : parameters.type == "data" ? cms.SignData(out output, cert) : cms.Sign(out output, cert);
                     if (code != (int)ERROR.SUCCESS)
                         return JsonConvert.SerializeObject(Answer(code, null, parameters.type, cert));
