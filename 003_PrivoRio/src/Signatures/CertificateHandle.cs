@@ -110,7 +110,7 @@ namespace PrivoRio.Signatures
         /// Reads the dates the page sends: "dd/MM/yyyy HH:mm:ss" or "HH:mm:ss dd/MM/yyyy",
         /// local time, given back in UTC as the revocation times it is compared with.
         /// </summary>
-        public static DateTime ConverStringToDate(string date)
+        public static DateTime ConvertStringToDate(string date)
         {
             return DateTime.ParseExact(date.Trim(), new[] { "dd/MM/yyyy HH:mm:ss", "HH:mm:ss dd/MM/yyyy" },
                 CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal);
@@ -119,7 +119,7 @@ namespace PrivoRio.Signatures
         public static ValidateStatus CheckValidTime(X509Certificate2 cert, DateTime time)
         {
             if (cert == null) return ValidateStatus.GENERAL;
-            // compared in UTC: the time may be local (the callers' clock) or UTC (ConverStringToDate)
+            // compared in UTC: the time may be local (the callers' clock) or UTC (ConvertStringToDate)
             if (time.ToUniversalTime() < cert.NotBefore.ToUniversalTime()) return ValidateStatus.NOT_YET_VALID;
             if (time.ToUniversalTime() > cert.NotAfter.ToUniversalTime()) return ValidateStatus.EXPIRED;
             return ValidateStatus.SUCCESS;

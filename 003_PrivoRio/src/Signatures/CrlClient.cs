@@ -57,7 +57,7 @@ namespace PrivoRio.Signatures
                     {
                         if (!string.IsNullOrEmpty(timeCheck))
                         {
-                            var timeCheckDate = CertificateHandle.ConverStringToDate(timeCheck);
+                            var timeCheckDate = CertificateHandle.ConvertStringToDate(timeCheck);
                             var revoked = crl.GetRevokedCertificate(cert.SerialNumber);
 
                             var revokedDate = revoked.RevocationDate;

@@ -81,7 +81,7 @@ namespace PrivoRio.Signatures
                         {
                             var revoked = (RevokedStatus)status;
                             var date = revoked.RevocationTime;
-                            var timecheck = CertificateHandle.ConverStringToDate(dateTime);
+                            var timecheck = CertificateHandle.ConvertStringToDate(dateTime);
                             if (date > timecheck) // Kiểm tra ngày hủy và ngày cần kiểm tra xem ngày nào nhỏ hơn.
                             {
                                 certStatus = OcspCertStatus.GOOD;

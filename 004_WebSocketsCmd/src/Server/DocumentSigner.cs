@@ -549,7 +549,7 @@ namespace WebSocketsCmd.Server
 
         private static ValidateStatus ValidTime(X509Certificate2 cert, List<string> list)
         {
-            return CertificateHandle.CheckValidTime(cert, Arg(list, 1) == null ? DateTime.Now : CertificateHandle.ConverStringToDate(Arg(list, 1)));
+            return CertificateHandle.CheckValidTime(cert, Arg(list, 1) == null ? DateTime.Now : CertificateHandle.ConvertStringToDate(Arg(list, 1)));
         }
 
         private static ValidateStatus Ocsp(X509Certificate2 cert, List<string> list)
