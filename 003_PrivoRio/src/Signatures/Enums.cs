@@ -12,8 +12,8 @@ namespace PrivoRio.Signatures
     }
 
     /// <summary>
-    /// Result codes of the signing calls. The numbered ones are the codes Cms, Xml and Office return
-    /// as literals; 1 never means success here (Pdf keeps its own SIG_CRYPTO_SUCCESS = 1 apart).
+    /// Result codes of the signing calls. The numbered ones are the codes Cms, Xml and Office return;
+    /// 1 never means success here (Pdf keeps its own SIG_CRYPTO_SUCCESS = 1 apart).
     /// </summary>
     public enum ERROR
     {
