@@ -417,7 +417,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                             // Text height is ascent minus descent at DocNumberSize, and it is
                             // doubled for padding. For example, an ascent of 8 and a descent of -2
                             // give 10, doubled to 20.
@@ -468,7 +468,7 @@ namespace PrivoRio.Signatures
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
                         // Alignment code 5 (Element.ALIGN_MIDDLE) centres the text vertically in the
                         // box (DrawOnLayer2). Comment boxes use 4, the top, when they are tall.
-                        sig.commentTextAlign = 5;
+                        sig.commentTextAlign = Element.ALIGN_MIDDLE;
                         result = Sign(reader, sig, chain, certificate, false, out output);
                         if (result == (int)ERROR.CONNECTION_ERR)
                         {
@@ -501,7 +501,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                             h = ft.BaseFont.GetAscentPoint(signer.DocSendDateText, signer.DocNumberSize) - ft.BaseFont.GetDescentPoint(signer.DocSendDateText, signer.DocNumberSize);
                             h = h * 2;
                         }
@@ -541,7 +541,7 @@ namespace PrivoRio.Signatures
                         sig.TsaUsername = signer.TsaUsername;
                         sig.TsaPassword = signer.TsaPassword;
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
-                        sig.commentTextAlign = 5;
+                        sig.commentTextAlign = Element.ALIGN_MIDDLE;
                         result = Sign(reader, sig, chain, certificate, false, out output);
 
                         if (result == (int)ERROR.CONNECTION_ERR)
@@ -613,11 +613,11 @@ namespace PrivoRio.Signatures
                             sig.commentFontSize = signer.listComment[i].commentFontSize;
                             if (topBottom)
                             {
-                                sig.commentTextAlign = 4;
+                                sig.commentTextAlign = Element.ALIGN_TOP;
                             }
                             else
                             {
-                                sig.commentTextAlign = 5;
+                                sig.commentTextAlign = Element.ALIGN_MIDDLE;
                             }
                             sig.TsaUrl = signer.TsaUrl;
                             sig.TsaUsername = signer.TsaUsername;
@@ -689,7 +689,7 @@ namespace PrivoRio.Signatures
                     reader = new PdfReader(new_data);
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        PdfStamper stamper = new PdfStamper(reader, ms, '5');
+                        PdfStamper stamper = new PdfStamper(reader, ms, PdfWriter.VERSION_1_5);
                         PdfWriter writer = stamper.Writer;
                         writer.SetPdfVersion(PdfWriter.PdfVersion15);
                         writer.CompressionLevel = PdfStream.BEST_COMPRESSION;
@@ -1328,22 +1328,22 @@ namespace PrivoRio.Signatures
                     {
                         if (sigConfig.commentItalic)
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, 3, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLDITALIC, color);
                         }
                         else
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, 1, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, color);
                         }
                     }
                     else
                     {
                         if (sigConfig.commentItalic)
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC, BaseFont.IDENTITY_H, true, SigTextSize, 2, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.ITALIC, color);
                         }
                         else
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, color);
                         }
                     }
                 }
@@ -1359,7 +1359,7 @@ namespace PrivoRio.Signatures
                 iTextSharp.text.Font fontDocNumber = null;
                 // The bold font at DocNumberSize is stored on sigConfig.font for use by the
                 // doc-number layout.
-                fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, 1, color);                
+                fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, iTextSharp.text.Font.BOLD, color);                
                 sigConfig.font = fontDocNumber.BaseFont;
             }
 
@@ -1375,7 +1375,7 @@ namespace PrivoRio.Signatures
                         {
                             sigAppearance.GetLayer(2).BeginText();
                             var FONT_T = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\timesbd.ttf";
-                            var font_text = iTextSharp.text.FontFactory.GetFont(FONT_T, BaseFont.IDENTITY_H, true, SigTextSize, 1, color);
+                            var font_text = iTextSharp.text.FontFactory.GetFont(FONT_T, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, color);
                             sigAppearance.GetLayer(2).SetFontAndSize(font_text.BaseFont, font_text.Size);
                             sigAppearance.GetLayer(2).ShowTextAligned(PdfContentByte.ALIGN_CENTER, content, (sigConfig.urx - sigConfig.llx) / 2, (sigConfig.ury - sigConfig.lly) / 3, 0);
                             sigAppearance.GetLayer(2).EndText();
@@ -1547,7 +1547,7 @@ namespace PrivoRio.Signatures
             {
                 var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
                 iTextSharp.text.Font font = null;
-                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.Blue);
+                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, BaseColor.Blue);
                 if (sigConfig.SigTextSize > 0)
                 {
                     font.Size = sigConfig.SigTextSize;
@@ -1724,13 +1724,13 @@ namespace PrivoRio.Signatures
                     {
                         SigTextSize = sigConfig.SigTextSize;
                     }
-                    font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, color);
+                    font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, color);
                     font.Size = SigTextSize;
                     var fContent = font.BaseFont;
                     fContent.Subset = false;
 
                     iTextSharp.text.Font fontDocNumber = null;
-                    fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, 1, color);
+                    fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, iTextSharp.text.Font.BOLD, color);
 
                     return fontDocNumber.BaseFont;
                 }
@@ -1799,7 +1799,7 @@ namespace PrivoRio.Signatures
             var columnText = new ColumnText(null);
             float high = 10000;
             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-            var font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, textSize, 0);
+            var font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, textSize, iTextSharp.text.Font.NORMAL);
             columnText.SetSimpleColumn(0, 0, width, high);
             columnText.SetText(new Phrase(text, font));
             columnText.Go(true);
