@@ -580,27 +580,27 @@ namespace PrivoRio.Signatures
                             {
                                 topBottom = true;
                             }
-                            // The Drawing measurement gives hText. Only hPDFTMP, the wrapped
+                            // The Drawing measurement gives hText. Only hWrapped, the wrapped
                             // height from iText at the box width, moves the box.
                             var size = MeasureString(signer.listComment[i].Description, signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
                             hText = (int)size.Height;
-                            int hPDFTMP = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
+                            int hWrapped = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
                                                             signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
                             Common.PdfSigner sig = new Common.PdfSigner();
                             sig.page = signer.listComment[i].page;
                             sig.llx = signer.listComment[i].llx;
                             sig.urx = signer.listComment[i].urx;
-                            // Tall box example: h 60, hPDFTMP 20, ury 500 gives ury 560 and lly
-                            // 470. Short box example: h 30, hPDFTMP 12, ury 500 gives ury 518 and
+                            // Tall box example: h 60, hWrapped 20, ury 500 gives ury 560 and lly
+                            // 470. Short box example: h 30, hWrapped 12, ury 500 gives ury 518 and
                             // lly 474.
                             if (topBottom)
                             {
-                                sig.ury = signer.listComment[i].ury + h - hPDFTMP + 20;
+                                sig.ury = signer.listComment[i].ury + h - hWrapped + 20;
                                 sig.lly = sig.ury - h - 30;
                             }
                             else
                             {
-                                sig.ury = signer.listComment[i].ury + h - hPDFTMP;
+                                sig.ury = signer.listComment[i].ury + h - hWrapped;
                                 sig.lly = signer.listComment[i].ury - h + 4;
                             }
                             sig.Description = signer.listComment[i].Description;

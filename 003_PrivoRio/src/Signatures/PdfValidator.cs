@@ -65,8 +65,8 @@ namespace PrivoRio.Signatures
                 verifyResult.signatureIndex = index;
                 verifyResult.certStatus = ValidateStatus.UNKNOW;
                 PdfPkcs7 sig = fields.VerifySignature(name);
-                DateTime cal = sig.SignDate;
-                verifyResult.signingTime = ConvertDateToStringTZ(cal);
+                DateTime signDate = sig.SignDate;
+                verifyResult.signingTime = ConvertDateToStringTZ(signDate);
                 verifyResult.signatureStatus = sig.Verify();
                 if (verifyResult.signatureStatus)
                 {
@@ -74,7 +74,7 @@ namespace PrivoRio.Signatures
                     // the signer's certificate must chain to a trusted root at the signing time (revocation is iCheckOcsp's)
                     X509Chain chain = new X509Chain();
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                    chain.ChainPolicy.VerificationTime = cal;
+                    chain.ChainPolicy.VerificationTime = signDate;
                     foreach (Org.BouncyCastle.X509.X509Certificate pk in pkc)
                     {
                         chain.ChainPolicy.ExtraStore.Add(new X509Certificate2(pk.GetEncoded()));

@@ -521,10 +521,10 @@ namespace PrivoRio.Token
                                                 string end = name.Substring(name.Length - 2, 2);
                                                 if (end.Equals("CS"))
                                                 {
-                                                    string name1 = name.Substring(0, name.Length - 2);
-                                                    if (dllListChecked == null || (!dllListChecked.Contains(name1)))
+                                                    string pkcs11Name = name.Substring(0, name.Length - 2);
+                                                    if (dllListChecked == null || (!dllListChecked.Contains(pkcs11Name)))
                                                     {
-                                                        listResults.Add(name1);
+                                                        listResults.Add(pkcs11Name);
                                                     }
                                                 }
                                                 else
@@ -569,8 +569,8 @@ namespace PrivoRio.Token
         public List<string> GetDriverListOnPC(List<string> dllListChecked)
         {
             List<string> listResults = new List<string>();
-            DirectoryInfo d = new DirectoryInfo(Environment.SystemDirectory);
-            FileInfo[] Files = d.GetFiles("*.dll");
+            DirectoryInfo systemDirectory = new DirectoryInfo(Environment.SystemDirectory);
+            FileInfo[] Files = systemDirectory.GetFiles("*.dll");
 
             if (_pkcs11Driver.dllListNotPkcs11 == null)
             {
