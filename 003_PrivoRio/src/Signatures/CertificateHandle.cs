@@ -110,7 +110,7 @@ namespace PrivoRio.Signatures
         /// Reads the dates the page sends: "dd/MM/yyyy HH:mm:ss" or "HH:mm:ss dd/MM/yyyy",
         /// local time, given back in UTC as the revocation times it is compared with.
         /// </summary>
-        public static DateTime ConverStringToDate(string date)
+        public static DateTime ConvertStringToDate(string date)
         {
             return DateTime.ParseExact(date.Trim(), new[] { "dd/MM/yyyy HH:mm:ss", "HH:mm:ss dd/MM/yyyy" },
                 CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal);
@@ -119,7 +119,7 @@ namespace PrivoRio.Signatures
         public static ValidateStatus CheckValidTime(X509Certificate2 cert, DateTime time)
         {
             if (cert == null) return ValidateStatus.GENERAL;
-            // compared in UTC: the time may be local (the callers' clock) or UTC (ConverStringToDate)
+            // compared in UTC: the time may be local (the callers' clock) or UTC (ConvertStringToDate)
             if (time.ToUniversalTime() < cert.NotBefore.ToUniversalTime()) return ValidateStatus.NOT_YET_VALID;
             if (time.ToUniversalTime() > cert.NotAfter.ToUniversalTime()) return ValidateStatus.EXPIRED;
             return ValidateStatus.SUCCESS;
@@ -154,7 +154,7 @@ namespace PrivoRio.Signatures
                     }
                 }
             }
-            foreach (string url in CertExtention.GetAuthorityInfoAccess(cert, AccessDescription.IdADCAIssuers))
+            foreach (string url in CertExtension.GetAuthorityInfoAccess(cert, AccessDescription.IdADCAIssuers))
             {
                 try
                 {
@@ -189,7 +189,7 @@ namespace PrivoRio.Signatures
 
         private static OcspCertStatus QueryOcsp(X509Certificate2 cert, X509Certificate2 issuer, string timeCheck)
         {
-            var urls = CertExtention.GetAuthorityInfoAccess(cert, AccessDescription.IdADOcsp);
+            var urls = CertExtension.GetAuthorityInfoAccess(cert, AccessDescription.IdADOcsp);
             if (urls.Count == 0) return OcspCertStatus.UNKNOWN;
             var parser = new X509CertificateParser();
             var ee = parser.ReadCertificate(cert.RawData);

@@ -9,18 +9,18 @@ namespace PrivoRio.Signatures
     {
         public byte[] data { get; set; }
 
-        public string DigestAlgrothim { get; set; }
+        public string DigestAlgorithm { get; set; }
 
         public bool rsa_pss;
 
         public Cms()
         {
-            DigestAlgrothim = "SHA1";
+            DigestAlgorithm = "SHA1";
             rsa_pss = false;
         }
         public Cms(byte[] data)
         {
-            DigestAlgrothim = "SHA1";
+            DigestAlgorithm = "SHA1";
             rsa_pss = false;
             this.data = data;
         }
@@ -61,37 +61,37 @@ namespace PrivoRio.Signatures
             output = null;
             try
             {
-                if (data == null || data.Length == 0) return 1;
-                if (cert == null) return 2;
-                if (!cert.HasPrivateKey) return 4;
+                if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+                if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
+                if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
-                var digest_oid = HashAlgorithmName.SHA1;
-                if (DigestAlgrothim == "SHA256")
+                var hashName = HashAlgorithmName.SHA1;
+                if (DigestAlgorithm == "SHA256")
                 {
-                    digest_oid = HashAlgorithmName.SHA256;
+                    hashName = HashAlgorithmName.SHA256;
                 }
                 byte[] signature;
                 if (!rsa_pss)
                 {
-                    signature = rsa.SignHash(data, digest_oid, RSASignaturePadding.Pkcs1);
+                    signature = rsa.SignHash(data, hashName, RSASignaturePadding.Pkcs1);
                 }
                 else
                 {
                     Common.Utils.LOG("Cms", "Use Pss Signature");
-                    signature = rsa.SignHash(data, digest_oid, RSASignaturePadding.Pss);
+                    signature = rsa.SignHash(data, hashName, RSASignaturePadding.Pss);
                 }
                 output = signature;
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 if (ex.Message.Contains("Cancel") || ex.Message.Contains("Do not enter password"))
                 {
-                    return 11;
+                    return (int)ERROR.CANCEL_SIGN;
                 }
                 Common.Utils.LOG("Cms", ex.Message);
             }
-            return 3;
+            return (int)ERROR.GENERAL;
         }
 
         public int SignData(out byte[] output, X509Certificate2 cert)
@@ -99,39 +99,38 @@ namespace PrivoRio.Signatures
             output = null;
             try
             {
-                if (data == null || data.Length == 0) return 1;
-                if (cert == null) return 2;
-                if (!cert.HasPrivateKey) return 4;
+                if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+                if (cert == null) return (int)ERROR.CERT_NOT_FOUND;
+                if (!cert.HasPrivateKey) return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 RSA rsa = cert.GetRSAPrivateKey();
-                var digest_oid = HashAlgorithmName.SHA1;
-                if (DigestAlgrothim == "SHA256")
+                var hashName = HashAlgorithmName.SHA1;
+                if (DigestAlgorithm == "SHA256")
                 {
-                    digest_oid = HashAlgorithmName.SHA256;
+                    hashName = HashAlgorithmName.SHA256;
                 }
-                byte[] signature = rsa.SignData(data, digest_oid, RSASignaturePadding.Pkcs1);
-                output = signature;
-                return 0;
+                output = rsa.SignData(data, hashName, RSASignaturePadding.Pkcs1);
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 Common.Utils.LOG("Cms", ex.Message);
             }
-            return 3;
+            return (int)ERROR.GENERAL;
         }
 
         public int Sign(out byte[] output, X509Certificate2 certificate)
         {
             output = null;
-            if (data == null || data.Length == 0) return 1;
-            if (certificate == null) { Common.Utils.LOG("Cms", "empty_cert"); return 2; }
-            if (certificate.PrivateKey == null) { Common.Utils.LOG("Cms", "empty_prvkey"); return 4; }
+            if (data == null || data.Length == 0) return (int)ERROR.NULL_OR_EMPTY_FILE;
+            if (certificate == null) { Common.Utils.LOG("Cms", "empty_cert"); return (int)ERROR.CERT_NOT_FOUND; }
+            if (certificate.PrivateKey == null) { Common.Utils.LOG("Cms", "empty_prvkey"); return (int)ERROR.NOT_HAVE_PRIVATE_KEY; }
             try
             {
                 ContentInfo contentInfo = new ContentInfo(data);
                 SignedCms signedCms = new SignedCms(contentInfo, false);
                 CmsSigner signer = new CmsSigner(SubjectIdentifierType.IssuerAndSerialNumber, certificate);
                 signer.IncludeOption = X509IncludeOption.EndCertOnly;
-                if (DigestAlgrothim != null && DigestAlgrothim.ToUpper().Equals("SHA256"))
+                if (DigestAlgorithm != null && DigestAlgorithm.ToUpper().Equals("SHA256"))
                 {
                     Common.Utils.LOG("Digest alghorithm", "SHA256");
                     signer.DigestAlgorithm = new Oid("SHA256");
@@ -145,11 +144,11 @@ namespace PrivoRio.Signatures
                 Common.Utils.LOG("Cms", ex.Message);
                 if (ex.Message.Contains("Cancel") || ex.Message.Contains("Do not enter password"))
                 {
-                    return 11;
+                    return (int)ERROR.CANCEL_SIGN;
                 }
-                return 3;
+                return (int)ERROR.GENERAL;
             }
-            return 0;
+            return (int)ERROR.SUCCESS;
         }
 
         public bool Verify(byte[] input, DateTime validateTime)

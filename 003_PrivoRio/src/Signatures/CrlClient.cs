@@ -18,7 +18,7 @@ namespace PrivoRio.Signatures
                 }
                 else
                 {
-                    var crlUrls = CertExtention.GetCRLDistributionPoint(x509Cert);
+                    var crlUrls = CertExtension.GetCRLDistributionPoint(x509Cert);
                     if (crlUrls.Count == 0)
                     {
                         Common.Utils.LOG("CrlClient", "can't read crl URL from X509Certificate");
@@ -57,7 +57,7 @@ namespace PrivoRio.Signatures
                     {
                         if (!string.IsNullOrEmpty(timeCheck))
                         {
-                            var timeCheckDate = CertificateHandle.ConverStringToDate(timeCheck);
+                            var timeCheckDate = CertificateHandle.ConvertStringToDate(timeCheck);
                             var revoked = crl.GetRevokedCertificate(cert.SerialNumber);
 
                             var revokedDate = revoked.RevocationDate;

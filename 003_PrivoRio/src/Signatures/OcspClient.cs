@@ -57,7 +57,7 @@ namespace PrivoRio.Signatures
             var ocspResp = new OcspResp(binaryResp);
             var respStatus = ocspResp.Status;
             OcspCertStatus certStatus = OcspCertStatus.UNKNOWN;
-            if (respStatus == (int)OcspRespStatus.Successful)
+            if (respStatus == OcspRespStatus.Successful)
             {
                 var basicResp = (BasicOcspResp)ocspResp.GetResponseObject();
                 if (!IsSignedForIssuer(basicResp, issuerCert))
@@ -81,7 +81,7 @@ namespace PrivoRio.Signatures
                         {
                             var revoked = (RevokedStatus)status;
                             var date = revoked.RevocationTime;
-                            var timecheck = CertificateHandle.ConverStringToDate(dateTime);
+                            var timecheck = CertificateHandle.ConvertStringToDate(dateTime);
                             if (date > timecheck) // Kiểm tra ngày hủy và ngày cần kiểm tra xem ngày nào nhỏ hơn.
                             {
                                 certStatus = OcspCertStatus.GOOD;
@@ -150,7 +150,7 @@ namespace PrivoRio.Signatures
 
         public static OcspReq GenerateOcspRequest(Org.BouncyCastle.X509.X509Certificate issuerCert, Org.BouncyCastle.Math.BigInteger serialNumber)
         {
-            return GenerateOcspRequest(issuerCert, serialNumber, "2.16.840.1.101.3.4.2.1");
+            return GenerateOcspRequest(issuerCert, serialNumber, HashSha256);
         }
 
         public static OcspReq GenerateOcspRequest(Org.BouncyCastle.X509.X509Certificate issuerCert, Org.BouncyCastle.Math.BigInteger serialNumber, string hashAlgorithmOid)

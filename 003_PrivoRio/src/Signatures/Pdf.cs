@@ -417,7 +417,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                             // Text height is ascent minus descent at DocNumberSize, and it is
                             // doubled for padding. For example, an ascent of 8 and a descent of -2
                             // give 10, doubled to 20.
@@ -468,7 +468,7 @@ namespace PrivoRio.Signatures
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
                         // Alignment code 5 (Element.ALIGN_MIDDLE) centres the text vertically in the
                         // box (DrawOnLayer2). Comment boxes use 4, the top, when they are tall.
-                        sig.commentTextAlign = 5;
+                        sig.commentTextAlign = Element.ALIGN_MIDDLE;
                         result = Sign(reader, sig, chain, certificate, false, out output);
                         if (result == (int)ERROR.CONNECTION_ERR)
                         {
@@ -501,7 +501,7 @@ namespace PrivoRio.Signatures
                         try
                         {
                             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, BaseColor.Black);
+                            var ft = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, BaseColor.Black);
                             h = ft.BaseFont.GetAscentPoint(signer.DocSendDateText, signer.DocNumberSize) - ft.BaseFont.GetDescentPoint(signer.DocSendDateText, signer.DocNumberSize);
                             h = h * 2;
                         }
@@ -541,7 +541,7 @@ namespace PrivoRio.Signatures
                         sig.TsaUsername = signer.TsaUsername;
                         sig.TsaPassword = signer.TsaPassword;
                         sig.DigestAlgorithm = signer.DigestAlgorithm;
-                        sig.commentTextAlign = 5;
+                        sig.commentTextAlign = Element.ALIGN_MIDDLE;
                         result = Sign(reader, sig, chain, certificate, false, out output);
 
                         if (result == (int)ERROR.CONNECTION_ERR)
@@ -580,27 +580,27 @@ namespace PrivoRio.Signatures
                             {
                                 topBottom = true;
                             }
-                            // The Drawing measurement gives hText. Only hPDFTMP, the wrapped
+                            // The Drawing measurement gives hText. Only hWrapped, the wrapped
                             // height from iText at the box width, moves the box.
                             var size = MeasureString(signer.listComment[i].Description, signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
                             hText = (int)size.Height;
-                            int hPDFTMP = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
+                            int hWrapped = (int)MeasureText(signer.listComment[i].Description, signer.listComment[i].urx - signer.listComment[i].llx,
                                                             signer.listComment[i].commentFontSize, signer.listComment[i].commentItalic, signer.listComment[i].commentBold);
                             Common.PdfSigner sig = new Common.PdfSigner();
                             sig.page = signer.listComment[i].page;
                             sig.llx = signer.listComment[i].llx;
                             sig.urx = signer.listComment[i].urx;
-                            // Tall box example: h 60, hPDFTMP 20, ury 500 gives ury 560 and lly
-                            // 470. Short box example: h 30, hPDFTMP 12, ury 500 gives ury 518 and
+                            // Tall box example: h 60, hWrapped 20, ury 500 gives ury 560 and lly
+                            // 470. Short box example: h 30, hWrapped 12, ury 500 gives ury 518 and
                             // lly 474.
                             if (topBottom)
                             {
-                                sig.ury = signer.listComment[i].ury + h - hPDFTMP + 20;
+                                sig.ury = signer.listComment[i].ury + h - hWrapped + 20;
                                 sig.lly = sig.ury - h - 30;
                             }
                             else
                             {
-                                sig.ury = signer.listComment[i].ury + h - hPDFTMP;
+                                sig.ury = signer.listComment[i].ury + h - hWrapped;
                                 sig.lly = signer.listComment[i].ury - h + 4;
                             }
                             sig.Description = signer.listComment[i].Description;
@@ -613,11 +613,11 @@ namespace PrivoRio.Signatures
                             sig.commentFontSize = signer.listComment[i].commentFontSize;
                             if (topBottom)
                             {
-                                sig.commentTextAlign = 4;
+                                sig.commentTextAlign = Element.ALIGN_TOP;
                             }
                             else
                             {
-                                sig.commentTextAlign = 5;
+                                sig.commentTextAlign = Element.ALIGN_MIDDLE;
                             }
                             sig.TsaUrl = signer.TsaUrl;
                             sig.TsaUsername = signer.TsaUsername;
@@ -689,7 +689,7 @@ namespace PrivoRio.Signatures
                     reader = new PdfReader(new_data);
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        PdfStamper stamper = new PdfStamper(reader, ms, '5');
+                        PdfStamper stamper = new PdfStamper(reader, ms, PdfWriter.VERSION_1_5);
                         PdfWriter writer = stamper.Writer;
                         writer.SetPdfVersion(PdfWriter.PdfVersion15);
                         writer.CompressionLevel = PdfStream.BEST_COMPRESSION;
@@ -705,8 +705,7 @@ namespace PrivoRio.Signatures
                     }
                     new_data = new MemoryStream(this.data);
                     reader = new PdfReader(new_data);
-                    int result = Sign(reader, signer, chain, certificate, false, out output);
-                    return result;
+                    return Sign(reader, signer, chain, certificate, false, out output);
                 }
                 return (int)ERROR.GENERAL;
             }
@@ -927,7 +926,7 @@ namespace PrivoRio.Signatures
         /// at width 150 gives 75. A zero imgWidth gives a float infinity or NaN, not an exception.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private float CaculateImageHeight(float imgWidth, float imgHeight, float sigWidth)
+        private float CalculateImageHeight(float imgWidth, float imgHeight, float sigWidth)
         {
             float SigHeight = 0;
             float Ratio = 0;
@@ -942,7 +941,7 @@ namespace PrivoRio.Signatures
         /// height 75 gives 150.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private float CaculateImageWidth(float imgWidth, float imgHeight, float sigHeight)
+        private float CalculateImageWidth(float imgWidth, float imgHeight, float sigHeight)
         {
             float SigWidth = 0;
             float Ratio = 0;
@@ -976,8 +975,7 @@ namespace PrivoRio.Signatures
                             day = int.Parse(arrDate[0]);
                             month = int.Parse(arrDate[1]);
                             year = int.Parse(arrDate[2]);
-                            DateTime dateTime = new DateTime(year, month, day, hour, min, sec);
-                            return dateTime;
+                            return new DateTime(year, month, day, hour, min, sec);
                         }
                     }
 
@@ -1044,17 +1042,16 @@ namespace PrivoRio.Signatures
                     }
                 }
 
-                foreach (var oid1 in certificate.Extensions)
+                foreach (var oid in certificate.Extensions)
                 {
-                    var oid = (System.Security.Cryptography.X509Certificates.X509Extension)oid1;
-                    var eoid = new System.Security.Cryptography.AsnEncodedData(((System.Security.Cryptography.AsnEncodedData)oid).Oid, ((System.Security.Cryptography.AsnEncodedData)oid).RawData);
+                    var eoid = new System.Security.Cryptography.AsnEncodedData(oid.Oid, oid.RawData);
                     // 1.2.840.113549.1.9.1 is the PKCS#9 emailAddress OID. The value is taken
                     // after '=' in the formatted text, with line breaks and the OID removed.
-                    if (((System.Security.Cryptography.AsnEncodedData)oid).Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
+                    if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                     {
-                        var e = eoid.Format(true);
-                        var e2 = e.Split('=');
-                        if (e2.Length > 1) signer.signedEmail = e2[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
+                        var formatted = eoid.Format(true);
+                        var parts = formatted.Split('=');
+                        if (parts.Length > 1) signer.signedEmail = parts[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
                     }
                 }
 
@@ -1142,15 +1139,14 @@ namespace PrivoRio.Signatures
                 if (sigConfig.SigEmailVisible)
                 {
                     string signedEmail = null;
-                    foreach (X509Extension oid1 in certificate.Extensions)
+                    foreach (X509Extension oid in certificate.Extensions)
                     {                        
-                        var oid = ((X509Extension)oid1);
-                        var eoid = new AsnEncodedData(((AsnEncodedData)oid).Oid, ((AsnEncodedData)oid).RawData);
-                        if (((AsnEncodedData)oid).Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
+                        var eoid = new AsnEncodedData(oid.Oid, oid.RawData);
+                        if (oid.Oid.Value.ToString().Equals("1.2.840.113549.1.9.1"))
                         {
-                            string e = eoid.Format(true);
-                            string[] e2 = e.Split('=');
-                            if (e2.Length > 1) signedEmail = e2[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
+                            string formatted = eoid.Format(true);
+                            string[] parts = formatted.Split('=');
+                            if (parts.Length > 1) signedEmail = parts[1].Replace("\r\n", "").Replace("1.2.840.113549.1.9.1", "");
                         }
                     }
                     if (signedEmail != null)
@@ -1332,22 +1328,22 @@ namespace PrivoRio.Signatures
                     {
                         if (sigConfig.commentItalic)
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, 3, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLDITALIC, color);
                         }
                         else
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, 1, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_BOLD, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, color);
                         }
                     }
                     else
                     {
                         if (sigConfig.commentItalic)
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC, BaseFont.IDENTITY_H, true, SigTextSize, 2, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT_ITALIC, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.ITALIC, color);
                         }
                         else
                         {
-                            font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, color);
+                            font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, color);
                         }
                     }
                 }
@@ -1363,7 +1359,7 @@ namespace PrivoRio.Signatures
                 iTextSharp.text.Font fontDocNumber = null;
                 // The bold font at DocNumberSize is stored on sigConfig.font for use by the
                 // doc-number layout.
-                fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, 1, color);                
+                fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, iTextSharp.text.Font.BOLD, color);                
                 sigConfig.font = fontDocNumber.BaseFont;
             }
 
@@ -1379,7 +1375,7 @@ namespace PrivoRio.Signatures
                         {
                             sigAppearance.GetLayer(2).BeginText();
                             var FONT_T = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\timesbd.ttf";
-                            var font_text = iTextSharp.text.FontFactory.GetFont(FONT_T, BaseFont.IDENTITY_H, true, SigTextSize, 1, color);
+                            var font_text = iTextSharp.text.FontFactory.GetFont(FONT_T, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, color);
                             sigAppearance.GetLayer(2).SetFontAndSize(font_text.BaseFont, font_text.Size);
                             sigAppearance.GetLayer(2).ShowTextAligned(PdfContentByte.ALIGN_CENTER, content, (sigConfig.urx - sigConfig.llx) / 2, (sigConfig.ury - sigConfig.lly) / 3, 0);
                             sigAppearance.GetLayer(2).EndText();
@@ -1513,8 +1509,8 @@ namespace PrivoRio.Signatures
 
             float x = (120 * (oldSigCount % 5));
             float y = (45 * (oldSigCount / 5));
-            float wid = x + 150;
-            float hei = y + 75;
+            float right = x + 150;
+            float top = y + 75;
 
             int pageSig = 1;
             // The configured rectangle is used only when urx and ury are both positive.
@@ -1522,20 +1518,20 @@ namespace PrivoRio.Signatures
             {
                 x = sigConfig.llx;
                 y = sigConfig.lly;
-                wid = sigConfig.urx;
-                hei = sigConfig.ury;
+                right = sigConfig.urx;
+                top = sigConfig.ury;
                 pageSig = sigConfig.page;
             }
 
             try
             {
                 // If the requested page is rejected, the same rectangle is placed on page 1.
-                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, wid, hei), pageSig, null);
+                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, right, top), pageSig, null);
             }
             catch (Exception e)
             {
                 Utils.LOG(Utils.KEY_CREDENTIALS, e.Message);
-                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, wid, hei), 1, null);
+                sigAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, right, top), 1, null);
             }
         }
 
@@ -1551,7 +1547,7 @@ namespace PrivoRio.Signatures
             {
                 var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
                 iTextSharp.text.Font font = null;
-                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 1, BaseColor.Blue);
+                font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.BOLD, BaseColor.Blue);
                 if (sigConfig.SigTextSize > 0)
                 {
                     font.Size = sigConfig.SigTextSize;
@@ -1570,8 +1566,8 @@ namespace PrivoRio.Signatures
                 var gif = iTextSharp.text.Image.GetInstance(Convert.FromBase64String(sigConfig.ImageBase64));
                 // Width is taken from the box height and height from the box width. ScaleToFit
                 // then keeps the ratio within both limits.
-                float width = CaculateImageWidth(gif.Width, gif.Height, (sigConfig.ury - sigConfig.lly));
-                float height = CaculateImageHeight(gif.Width, gif.Height, (sigConfig.urx - sigConfig.llx));
+                float width = CalculateImageWidth(gif.Width, gif.Height, (sigConfig.ury - sigConfig.lly));
+                float height = CalculateImageHeight(gif.Width, gif.Height, (sigConfig.urx - sigConfig.llx));
                 gif.ScaleToFit(width, height);
                 // Centres the image horizontally inside the box.
                 float xImg = (sigConfig.urx - sigConfig.llx - width) / 2;
@@ -1645,11 +1641,11 @@ namespace PrivoRio.Signatures
             string tmpOutPath = Path.GetTempFileName();
             try
             {
-                using (Stream outputStream = new MemoryStream(input))
+                using (Stream inputStream = new MemoryStream(input))
                 {
                     using (Stream os = new FileStream(tmpOutPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
-                        PdfReader inputReader = new PdfReader(outputStream);
+                        PdfReader inputReader = new PdfReader(inputStream);
                         PdfEncryptor.Encrypt(inputReader, os, true, passWord, passWord, PdfWriter.AllowPrinting);
                     }
                 }
@@ -1728,13 +1724,13 @@ namespace PrivoRio.Signatures
                     {
                         SigTextSize = sigConfig.SigTextSize;
                     }
-                    font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, 0, color);
+                    font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, SigTextSize, iTextSharp.text.Font.NORMAL, color);
                     font.Size = SigTextSize;
                     var fContent = font.BaseFont;
                     fContent.Subset = false;
 
                     iTextSharp.text.Font fontDocNumber = null;
-                    fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, 1, color);
+                    fontDocNumber = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, sigConfig.DocNumberSize, iTextSharp.text.Font.BOLD, color);
 
                     return fontDocNumber.BaseFont;
                 }
@@ -1798,41 +1794,40 @@ namespace PrivoRio.Signatures
         /// italic and bold flags are not used.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static float MeasureText(string text, float width, float textSize, bool isIatalic, bool isBold)
+        public static float MeasureText(string text, float width, float textSize, bool isItalic, bool isBold)
         {
             var columnText = new ColumnText(null);
             float high = 10000;
             var FONT = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\times.ttf";
-            var font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, textSize, 0);
+            var font = iTextSharp.text.FontFactory.GetFont(FONT, BaseFont.IDENTITY_H, true, textSize, iTextSharp.text.Font.NORMAL);
             columnText.SetSimpleColumn(0, 0, width, high);
             columnText.SetText(new Phrase(text, font));
             columnText.Go(true);
-            var height = high - columnText.YLine;
-            return height;
+            return high - columnText.YLine;
         }
 
         /// <summary>
         /// Size in GDI+ pixels on a 1x1 bitmap. Returns 0x0 if measuring fails.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static SizeF MeasureString(string s, int textSize, bool isIatalic, bool isBold)
+        public static SizeF MeasureString(string s, int textSize, bool isItalic, bool isBold)
         {
             System.Drawing.Font font;
             SizeF area;
             try
             {
                 font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
-                if (isIatalic & !isBold)
+                if (isItalic & !isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);
                 }
-                else if (!isIatalic & isBold)
+                else if (!isItalic & isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel);
                 }
-                else if (isIatalic & isBold)
+                else if (isItalic & isBold)
                 {
                     font.Dispose();
                     font = new System.Drawing.Font("Times New Roman", textSize, System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic, GraphicsUnit.Pixel);                    

@@ -17,7 +17,7 @@ namespace PrivoRio.Signatures
     {
         public byte[] data { get; set; }
         public DateTime timeSigning { get; set; }
-        public XML_SIGING_TYPE sigingType { get; set; }
+        public XML_SIGNING_TYPE signingType { get; set; }
         public Xml(byte[] data)
         {
             this.data = data;
@@ -117,24 +117,24 @@ namespace PrivoRio.Signatures
                 if (data == null || data.Length == 0)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The data that should to be signed is empty.");
-                    return 1;
+                    return (int)ERROR.NULL_OR_EMPTY_FILE;
                 }
                 if (cert == null)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The certificate is null.");
-                    return 2;
+                    return (int)ERROR.CERT_NOT_FOUND;
                 }
                 if (!cert.HasPrivateKey)
                 {
                     PrivoRio.Common.Utils.LOG(Name, "The certificate has no private key.");
-                    return 4;
+                    return (int)ERROR.NOT_HAVE_PRIVATE_KEY;
                 }
                 if (xmlSigner != null && xmlSigner.ValidateBefore)
                 {
                     int checkSignResult = VerifySignature(data);
                     if (checkSignResult == 1)
                     {
-                        return 10;
+                        return (int)ERROR.SIGN_AFTER_SIGN;
                     }
                 }
                 // Ký bằng RSA-PSS
@@ -295,12 +295,12 @@ namespace PrivoRio.Signatures
                     prop.InnerText = signTime;
                     if (prop != null)
                     {
-                        XmlElement specDuration = xmlDoc.CreateElement("SignatureProperty");
-                        specDuration.SetAttribute("Id", "SigningTime");
-                        specDuration.SetAttribute("Target", "http://www.w3.org/2000/09/xmldsig#");
-                        specDuration.AppendChild(prop);
+                        XmlElement signatureProperty = xmlDoc.CreateElement("SignatureProperty");
+                        signatureProperty.SetAttribute("Id", "SigningTime");
+                        signatureProperty.SetAttribute("Target", "http://www.w3.org/2000/09/xmldsig#");
+                        signatureProperty.AppendChild(prop);
 
-                        signaturePropertiesRoot.AppendChild(specDuration);
+                        signaturePropertiesRoot.AppendChild(signatureProperty);
 
                         DataObjectCustom dos = new DataObjectCustom();
                         dos.Data = signaturePropertiesRoot.SelectNodes("SignatureProperty");
@@ -344,7 +344,7 @@ namespace PrivoRio.Signatures
                 }
                 PrivoRio.Common.Utils.LOG(Name, "Sign successful!");
                 output = Encoding.UTF8.GetBytes(xmlDoc.OuterXml);
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
@@ -354,7 +354,7 @@ namespace PrivoRio.Signatures
                 {
                     return 11;
                 }
-                return 3;
+                return (int)ERROR.GENERAL;
             }
         }
 
@@ -372,8 +372,8 @@ namespace PrivoRio.Signatures
                 string xmlRefAlgo = refUseSha256 ? "http://www.w3.org/2001/04/xmlenc#sha256" : "http://www.w3.org/2000/09/xmldsig#sha1";
 
                 // Helper functions for hashing dependent on algorithm
-                Func<HashAlgorithm> getCertHashAlgo = () => useSha1 ? (HashAlgorithm)new SHA1CryptoServiceProvider() : new SHA256CryptoServiceProvider();
-                Func<HashAlgorithm> getDigestHashAlgo = () => refUseSha256 ? (HashAlgorithm)new SHA256CryptoServiceProvider() : new SHA1CryptoServiceProvider();
+                Func<HashAlgorithm> getCertHashAlgo = () => useSha1 ? new SHA1CryptoServiceProvider() : new SHA256CryptoServiceProvider();
+                Func<HashAlgorithm> getDigestHashAlgo = () => refUseSha256 ? new SHA256CryptoServiceProvider() : new SHA1CryptoServiceProvider();
 
                 XmlDocument xmlDoc = new XmlDocument { PreserveWhitespace = false };
 
@@ -481,7 +481,7 @@ namespace PrivoRio.Signatures
                     sigID = xmlSigner.sigID;
                 }
 
-                string refenceObjectID = sigID + "-ref0";
+                string referenceObjectID = sigID + "-ref0";
                 string signedPropertiesID = "SignedProperties-" + sigID;
 
                 // Tái tạo template
@@ -563,7 +563,7 @@ namespace PrivoRio.Signatures
                 xdSignedProperties.AppendChild(signedDataObjectProperties);
 
                 XmlElement dataObjectFormat = xmlTemplate.CreateElement("xd", "DataObjectFormat", "http://uri.etsi.org/01903/v1.3.2#");
-                dataObjectFormat.SetAttribute("ObjectReference", "#" + refenceObjectID);
+                dataObjectFormat.SetAttribute("ObjectReference", "#" + referenceObjectID);
                 signedDataObjectProperties.AppendChild(dataObjectFormat);
 
                 XmlElement description = xmlTemplate.CreateElement("xd", "Description", "http://uri.etsi.org/01903/v1.3.2#");
@@ -612,7 +612,7 @@ namespace PrivoRio.Signatures
                 rsaPssParams.AppendChild(trailerField);
 
                 XmlElement reference0 = xmlTemplate.CreateElement("ds", "Reference", "http://www.w3.org/2000/09/xmldsig#");
-                reference0.SetAttribute("Id", refenceObjectID);
+                reference0.SetAttribute("Id", referenceObjectID);
                 reference0.SetAttribute("URI", target);
                 signedInfo.AppendChild(reference0);
 
@@ -699,12 +699,12 @@ namespace PrivoRio.Signatures
 
                 PrivoRio.Common.Utils.LOG(Name, "Sign successful!");
                 output = Encoding.UTF8.GetBytes(xmlDoc.OuterXml);
-                return 0;
+                return (int)ERROR.SUCCESS;
             }
             catch (Exception ex)
             {
                 PrivoRio.Common.Utils.LOG(Name, ex.Message);
-                return 3;
+                return (int)ERROR.GENERAL;
             }
         }
 
@@ -731,10 +731,10 @@ namespace PrivoRio.Signatures
         {
             byte[] serial = cert.GetSerialNumber();
 
-            byte[] serial2 = new byte[serial.Length + 1];
-            Array.Copy(serial, serial2, serial.Length);
-            serial2[serial2.Length - 1] = 0;
-            return new BigInteger(serial2).ToString();
+            byte[] unsignedSerial = new byte[serial.Length + 1];
+            Array.Copy(serial, unsignedSerial, serial.Length);
+            unsignedSerial[unsignedSerial.Length - 1] = 0;
+            return new BigInteger(unsignedSerial).ToString();
         }
 
         public static bool Verify(byte[] signedData)
@@ -754,9 +754,7 @@ namespace PrivoRio.Signatures
             }
 
             signedXml.LoadXml((XmlElement)nodeList[0]);
-            bool result = CheckSignatureWithItsCertificate(signedXml);
-
-            return result;
+            return CheckSignatureWithItsCertificate(signedXml);
         }
         public static int VerifySignature(byte[] signedData)
         {

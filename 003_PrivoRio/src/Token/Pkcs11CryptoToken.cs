@@ -244,8 +244,8 @@ namespace PrivoRio.Token
                     var dir = System.IO.Path.Combine(Environment.SystemDirectory, dllName + ".dll");
                     if (System.IO.File.Exists(dir))
                     {
-                        List<ITokenInfo> tokekTkInfos = GetListTokenInfo(dllName.Trim());
-                        foreach (var itemTokenInfo in tokekTkInfos)
+                        List<ITokenInfo> tokenInfos = GetListTokenInfo(dllName.Trim());
+                        foreach (var itemTokenInfo in tokenInfos)
                         {
 
                             // Saving before returning lets the next CheckToken try this driver
@@ -278,12 +278,12 @@ namespace PrivoRio.Token
             try
             {
                 list.Sort();
-                List<string> list1 = new List<string>();
+                List<string> reversed = new List<string>();
                 for (int i = list.Count - 1; i >= 0; i--)
                 {
-                    list1.Add(list[i]);
+                    reversed.Add(list[i]);
                 }
-                return list1;
+                return reversed;
             }
             catch (Exception)
             {
@@ -521,10 +521,10 @@ namespace PrivoRio.Token
                                                 string end = name.Substring(name.Length - 2, 2);
                                                 if (end.Equals("CS"))
                                                 {
-                                                    string name1 = name.Substring(0, name.Length - 2);
-                                                    if (dllListChecked == null || (!dllListChecked.Contains(name1)))
+                                                    string pkcs11Name = name.Substring(0, name.Length - 2);
+                                                    if (dllListChecked == null || (!dllListChecked.Contains(pkcs11Name)))
                                                     {
-                                                        listResults.Add(name1);
+                                                        listResults.Add(pkcs11Name);
                                                     }
                                                 }
                                                 else
@@ -569,8 +569,8 @@ namespace PrivoRio.Token
         public List<string> GetDriverListOnPC(List<string> dllListChecked)
         {
             List<string> listResults = new List<string>();
-            DirectoryInfo d = new DirectoryInfo(Environment.SystemDirectory);
-            FileInfo[] Files = d.GetFiles("*.dll");
+            DirectoryInfo systemDirectory = new DirectoryInfo(Environment.SystemDirectory);
+            FileInfo[] Files = systemDirectory.GetFiles("*.dll");
 
             if (_pkcs11Driver.dllListNotPkcs11 == null)
             {
