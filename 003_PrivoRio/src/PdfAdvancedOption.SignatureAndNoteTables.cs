@@ -236,9 +236,9 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool CheckAllSignatureIsApply()
         {
-            foreach (var cmtBox in _listSignatureBox)
+            foreach (var sigBox in _listSignatureBox)
             {
-                if (!cmtBox.isConfirm)
+                if (!sigBox.isConfirm)
                 {
                     return false;
                 }
@@ -253,14 +253,14 @@ namespace PrivoRio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool UpdateSignatureName()
         {
-            foreach (var cmtBox in _listSignatureBox)
+            foreach (var sigBox in _listSignatureBox)
             {
-                if (!cmtBox.isConfirm)
+                if (!sigBox.isConfirm)
                 {
                     var text = SIGN_NAME_ON_LIST + ": " + ((int)numPage.Value).ToString();
-                    var txtSignName = ((TextBox)FindControl(tabPanelSignature, cmtBox.txtBoxName));
+                    var txtSignName = ((TextBox)FindControl(tabPanelSignature, sigBox.txtBoxName));
                     txtSignName.Text = text;
-                    cmtBox.sigName = text;
+                    sigBox.sigName = text;
                 }
             }
             return true;
@@ -340,9 +340,9 @@ namespace PrivoRio
                 // The loop goes over a copy because the box is removed from _listSignatureBox
                 // inside it. Changing a list while iterating over it with foreach throws.
                 var clonedList = CloneSigBoxList(_listSignatureBox);
-                foreach (var cmtBox in clonedList)
+                foreach (var sigBox in clonedList)
                 {
-                    if (cmtBox.btnDeleteName.Equals(btnDel.Name))
+                    if (sigBox.btnDeleteName.Equals(btnDel.Name))
                     {
                         // At least one signature box must always remain.
                         if (_listSignatureBox.Count == 1)
@@ -350,17 +350,17 @@ namespace PrivoRio
                             MessageBox.Show(SIG_ALERT_CANT_DELETE);
                             return;
                         }
-                        var cmtDelete = FindSigBoxInList(cmtBox.index);
+                        var sigBoxToDelete = FindSigBoxInList(sigBox.index);
                         // Open boxes are confirmed before removal, so no box is left unconfirmed
                         // while rows are renumbered.
-                        if (!cmtDelete.isConfirm)
+                        if (!sigBoxToDelete.isConfirm)
                         {
                             ApplyAllSignBox();
                         }
-                        RemoveRow(tabPanelSignature, cmtBox.index);
-                        _listSignatureBox.Remove(cmtDelete);
+                        RemoveRow(tabPanelSignature, sigBox.index);
+                        _listSignatureBox.Remove(sigBoxToDelete);
                         buttonAddCmt.Enabled = true;
-                        if (_currentSigIndex == cmtBox.index)
+                        if (_currentSigIndex == sigBox.index)
                         {
                             _currentSigIndex = -1;
                             EditBtnDeleteSignature(true, _currentSigIndex);
@@ -387,26 +387,26 @@ namespace PrivoRio
                 if (!ApplyAll((Button)sender))
                     return;
                 Button btnEdit = (Button)sender;
-                foreach (var cmtBox in _listSignatureBox)
+                foreach (var sigBox in _listSignatureBox)
                 {
-                    if (cmtBox.btnName.Equals(btnEdit.Name))
+                    if (sigBox.btnName.Equals(btnEdit.Name))
                     {
                         // The same button toggles between reopening a confirmed box and confirming
                         // an open one.
-                        if (cmtBox.isConfirm)
+                        if (sigBox.isConfirm)
                         {
                             btnEdit.Image = Resources.correct_symbol;
 
                             buttonAddCmt.Enabled = false;
                             btAddNewSignature.Enabled = false;
-                            cmtBox.isConfirm = false;
-                            EditBtnDeleteSignature(false, cmtBox.index);
-                            _currentSigIndex = cmtBox.index;
-                            _currentPage = cmtBox.page;
+                            sigBox.isConfirm = false;
+                            EditBtnDeleteSignature(false, sigBox.index);
+                            _currentSigIndex = sigBox.index;
+                            _currentPage = sigBox.page;
                             pdfPictureReview.CurrentPage = _currentPage;
 
                             pdfPictureReview._allSignatureConfirm = CheckAllSignatureIsApply();
-                            pdfPictureReview.AddNewSignatureBox(_listSignatureBox, cmtBox.index, true);
+                            pdfPictureReview.AddNewSignatureBox(_listSignatureBox, sigBox.index, true);
                             // Setting numPage can raise its change handler, so this is done after
                             // the box is marked open and the preview has been updated.
                             numPage.Value = (decimal)_currentPage;
@@ -416,23 +416,23 @@ namespace PrivoRio
                             // Confirming saves the page shown in numPage and the rectangle
                             // currently drawn in the preview, then converts that rectangle into
                             // the llx/lly/urx/ury fields.
-                            cmtBox.page = (int)numPage.Value;
-                            cmtBox.rectangle = pdfPictureReview._currentRectange;
+                            sigBox.page = (int)numPage.Value;
+                            sigBox.rectangle = pdfPictureReview._currentRectange;
                             _currentSigIndex = -1;
 
                             btnEdit.Image = Resources.pencil;
-                            cmtBox.isConfirm = true;
+                            sigBox.isConfirm = true;
 
                             buttonAddCmt.Enabled = true;
                             btAddNewSignature.Enabled = true;
-                            EditBtnDeleteSignature(true, cmtBox.index);
+                            EditBtnDeleteSignature(true, sigBox.index);
 
-                            var rectangle = ConvertCmtBoxRectangle(cmtBox.rectangle);
-                            cmtBox.llx = rectangle.llx; cmtBox.lly = rectangle.lly; cmtBox.urx = rectangle.urx; cmtBox.ury = rectangle.ury;
+                            var rectangle = ConvertCmtBoxRectangle(sigBox.rectangle);
+                            sigBox.llx = rectangle.llx; sigBox.lly = rectangle.lly; sigBox.urx = rectangle.urx; sigBox.ury = rectangle.ury;
 
                             pdfPictureReview.CurrentPage = _currentPage;
                             pdfPictureReview._allSignatureConfirm = CheckAllSignatureIsApply();
-                            pdfPictureReview.AddNewSignatureBox(_listSignatureBox, cmtBox.index, true);
+                            pdfPictureReview.AddNewSignatureBox(_listSignatureBox, sigBox.index, true);
                         }
                     }
                 }
@@ -624,23 +624,23 @@ namespace PrivoRio
         {
             if (_listSignatureBox.Count == 1 && _currentSigIndexEditing != -1)
             {
-                foreach (var cmtBox in _listSignatureBox)
+                foreach (var sigBox in _listSignatureBox)
                 {
-                    if (cmtBox.index == _currentSigIndexEditing)
+                    if (sigBox.index == _currentSigIndexEditing)
                     {
-                        Button btnEdit = (Button)FindControl(tabPanelSignature, cmtBox.btnName);
+                        Button btnEdit = (Button)FindControl(tabPanelSignature, sigBox.btnName);
                         btnEdit.Image = Resources.correct_symbol;
 
                         buttonAddCmt.Enabled = false;
                         btAddNewSignature.Enabled = false;
-                        cmtBox.isConfirm = false;
-                        EditBtnDeleteSignature(false, cmtBox.index);
-                        _currentSigIndex = cmtBox.index;
-                        _currentPage = cmtBox.page;
+                        sigBox.isConfirm = false;
+                        EditBtnDeleteSignature(false, sigBox.index);
+                        _currentSigIndex = sigBox.index;
+                        _currentPage = sigBox.page;
                         pdfPictureReview.CurrentPage = _currentPage;
 
                         pdfPictureReview._allSignatureConfirm = CheckAllSignatureIsApply();
-                        pdfPictureReview.AddNewSignatureBox(_listSignatureBox, cmtBox.index, true);
+                        pdfPictureReview.AddNewSignatureBox(_listSignatureBox, sigBox.index, true);
                     }
                 }
                 buttonAddCmt.Enabled = true;
