@@ -154,7 +154,7 @@ namespace PrivoRio.Signatures
                     }
                 }
             }
-            foreach (string url in CertExtension.GetAuthorityInfoAccess(cert, AccessDescription.IdADCAIssuers))
+            foreach (string url in CertExtention.GetAuthorityInfoAccess(cert, AccessDescription.IdADCAIssuers))
             {
                 try
                 {
@@ -189,7 +189,7 @@ namespace PrivoRio.Signatures
 
         private static OcspCertStatus QueryOcsp(X509Certificate2 cert, X509Certificate2 issuer, string timeCheck)
         {
-            var urls = CertExtension.GetAuthorityInfoAccess(cert, AccessDescription.IdADOcsp);
+            var urls = CertExtention.GetAuthorityInfoAccess(cert, AccessDescription.IdADOcsp);
             if (urls.Count == 0) return OcspCertStatus.UNKNOWN;
             var parser = new X509CertificateParser();
             var ee = parser.ReadCertificate(cert.RawData);

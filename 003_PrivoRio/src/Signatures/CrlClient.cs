@@ -18,7 +18,7 @@ namespace PrivoRio.Signatures
                 }
                 else
                 {
-                    var crlUrls = CertExtension.GetCRLDistributionPoint(x509Cert);
+                    var crlUrls = CertExtention.GetCRLDistributionPoint(x509Cert);
                     if (crlUrls.Count == 0)
                     {
                         Common.Utils.LOG("CrlClient", "can't read crl URL from X509Certificate");

@@ -67,7 +67,7 @@ namespace PrivoRio.Signatures
         vefSigInValid
     }
 
-    public enum XML_SIGNING_TYPE
+    public enum XML_SIGING_TYPE
     {
     }
 

@@ -17,7 +17,7 @@ namespace PrivoRio.Signatures
     {
         public byte[] data { get; set; }
         public DateTime timeSigning { get; set; }
-        public XML_SIGNING_TYPE signingType { get; set; }
+        public XML_SIGING_TYPE signingType { get; set; }
         public Xml(byte[] data)
         {
             this.data = data;

@@ -10,7 +10,7 @@ namespace PrivoRio.Signatures
     /// <summary>
     /// Reads the URLs a certificate names in its extensions.
     /// </summary>
-    public class CertExtension
+    public class CertExtention
     {
         /// <summary>
         /// URLs of the CRL distribution points; empty when there are none.
